@@ -1,0 +1,13 @@
+using Framework.Console;
+
+namespace Game.Chat
+{
+    public enum Category
+    {
+        Chat,
+        People,
+
+        Settings
+    }
+
+}

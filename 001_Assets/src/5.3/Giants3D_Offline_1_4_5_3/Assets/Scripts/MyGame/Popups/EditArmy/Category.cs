@@ -1,0 +1,10 @@
+namespace Game.Popups.EditArmy
+{
+    public enum Category
+    {
+        Featured,
+        Mine,
+        Favourite,
+        Search
+    }
+}

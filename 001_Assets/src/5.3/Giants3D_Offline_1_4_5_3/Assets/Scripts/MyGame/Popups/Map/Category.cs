@@ -1,0 +1,10 @@
+namespace Game.Popups.Map
+{
+    public enum Category
+    {
+        Basic,
+        Mine,
+        Favourite,
+        Search
+    }
+}

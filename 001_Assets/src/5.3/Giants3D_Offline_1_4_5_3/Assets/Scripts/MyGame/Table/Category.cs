@@ -1,0 +1,14 @@
+namespace Game.Table
+{
+    public enum Category
+    {
+        Walls,
+        Hills,
+        Plants,
+        Relics,
+        Water,
+        Rocks,
+        Various,
+        Buildings,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Game.Popups
+{
+    public class NamePopupModel
+    {
+        public string Name;
+        public System.Action<string> SetName;
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using Framework.Common.Mvvm;
+using Framework.Data;
+
+namespace Game.Login
+{
+    [Serializable]
+    public class LoginModel : ObservableModel
+    {
+        public LoginModel()
+        {
+            Username = PlayerPrefsProxy.GetString("username", "");
+            Password = PlayerPrefsProxy.GetString("password", "");
+        }
+
+        public string Username { get; set; }
+        public string Password { get; set; }
+        public bool DidError { get; set; }
+        public bool Connected { get; set; }
+    }
+}

@@ -1,0 +1,130 @@
+using Framework.Text;
+using Game.Data;
+using Game.Languages;
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Game.Popups.EditModel
+{
+    public static class EditModelHelper
+    {
+        private static Dictionary<string, LocalizableString> _piecesNames;
+         
+        public static List<List<Transform>> GetColoringPieceTransformGroups(Transform pieceTransform)
+        {
+            List<List<Transform>> result = new List<List<Transform>>();
+
+            result.Add(new List<Transform>() { pieceTransform });
+
+            Dictionary<string, List<Transform>> groups = new Dictionary<string, List<Transform>>();            
+            for (int i = 0; i < pieceTransform.childCount; i++)
+            {
+                Transform child = pieceTransform.GetChild(i);
+                string childName = child.name;
+                if (PiecesNames.ContainsKey(childName))
+                {
+                    result.Add(new List<Transform>() { child });
+                }
+                else
+                {
+                    childName = childName.Split("_")[0];
+                    if (PiecesNames.ContainsKey(childName))
+                    {
+                        if (!groups.ContainsKey(childName))
+                        {
+                            groups.Add(childName, new List<Transform>());
+                        }
+                        groups[childName].Add(child);
+                    }                    
+                }                
+            }
+            foreach (var kv in groups) result.Add(kv.Value);
+            return result;
+        }
+
+        public static Transform GetPieceTransformByModel(ModelDataModel model, ModelPiecePositionModel piecePositionModel, Transform piecesContainer)
+        {
+            var i = Array.IndexOf(model.parsedCode.modelPiecePositions, piecePositionModel);
+            var t = piecesContainer.GetChild(i);
+
+            if(t.childCount > 0)
+            {
+                return t.GetChild(0);
+            }
+            return null;
+        }
+
+        public static ModelPiecePositionModel GetPieceModelByTransform(ModelDataModel model, Transform t)
+        {
+            return model.parsedCode.modelPiecePositions[t.parent.GetSiblingIndex()];
+        }
+
+        public static LayerNameIndexColor GetLayerNameIndexColor(ModelPiecePositionModel m, Transform t)
+        {
+            LayerNameIndexColor result = null;
+            foreach (var l in m.layers)
+            {                
+                if( l.n == t.name )
+                {                    
+                    result = l;
+                    break; 
+                }
+            }                        
+            if(result == null)
+            {                
+                result = new LayerNameIndexColor();
+                m.layers.Add(result);
+            }
+
+            result.n = t.name;            
+            for (var i = 0; i < t.childCount; i++)
+            {
+                if (t.GetChild(i).gameObject.activeSelf)
+                {
+                    result.i = t.GetChild(i).name;
+                    break;
+                }
+            }
+            return result;
+        }
+
+        public static Dictionary<string, LocalizableString> PiecesNames
+        {
+            get
+            {
+                InitializePiecesNames();
+                return _piecesNames;
+            }
+        }
+        private static void InitializePiecesNames()
+        {
+            if (_piecesNames == null)
+            {                                
+                _piecesNames = new Dictionary<string, LocalizableString>(StringComparer.InvariantCultureIgnoreCase);
+                _piecesNames.Add("Harness", new LocalizableString("57"));
+                _piecesNames.Add("Color", new LocalizableString("58"));
+                _piecesNames.Add("Armor", new LocalizableString("59"));
+                _piecesNames.Add("Tattoo", new LocalizableString("61"));
+                _piecesNames.Add("Shape", new LocalizableString("62"));
+                _piecesNames.Add("Blood", new LocalizableString("154"));
+                _piecesNames.Add("Cannon", new LocalizableString("184"));
+                _piecesNames.Add("Legs", new LocalizableString("198"));
+                _piecesNames.Add("Hair", new LocalizableString("199"));
+                _piecesNames.Add("Cloak", new LocalizableString("200"));
+                _piecesNames.Add("Horns", new LocalizableString("203"));
+                _piecesNames.Add("Wings", new LocalizableString("208"));
+                _piecesNames.Add("Top", new LocalizableString("286"));
+                _piecesNames.Add("Head", new LocalizableString("298"));
+                _piecesNames.Add("Tail", new LocalizableString("294"));
+                _piecesNames.Add("Skin", new LocalizableString("382"));
+                _piecesNames.Add("Filter", new LocalizableString("388"));
+                _piecesNames.Add("Fangs", new LocalizableString("393"));
+                _piecesNames.Add("Eyes", new LocalizableString("417"));
+                _piecesNames.Add("Torso", new LocalizableString("418"));
+                _piecesNames.Add("Body", new LocalizableString("419"));
+                _piecesNames.Add("Shadow", new LocalizableString("426"));
+            }
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using Framework.Mvvm;
+using Game.Data;
+
+namespace Game.Popups.Map
+{
+    public class MapsVM : ViewModelService<MapsModel, MapsService>
+    {
+        private Observable<PaginationModel> _searchPagination;
+
+        public MapsVM()
+        {
+            AddObservable("_searchPagination", ref _searchPagination, new PaginationModel { Min = 0, Max = 999 });
+        }
+
+        protected override void LocateServiceModel()
+        {
+            S.LoadMaps();
+            base.LocateServiceModel();
+        }
+        protected override void OnServiceInitialized()
+        {
+            SetAction("SetCategory", (Category c) => S.SetCategory(c));
+            SetAction("ListAllUserMaps", (string u) => S.ListAllUserMaps(u));
+            SetAction("DeleteLoadedMap", () => S.DeleteLoadedMap());
+            SetAction("SaveLoadedMapName", (string o) => S.SaveLoadedMapName(o));
+            SetAction("SetSearchFilter", (string o) => S.SetSearchFilter(o));
+            SetAction("SetSearchPage", (int o) => S.SetSearchPage(o));
+            SetAction("LoadMapOnTable", () => S.LoadMapOnTable());
+            SetAction("SelectMap", (RawDBMatchDataModel o) => S.SelectMap(o));
+        }
+        protected override void SetObservables()
+        {
+            Set("Category", M?.Category);
+            Set("LoadedMap", M?.LoadedMap);
+            SetList("Maps", M?.Maps);
+            Set("SearchFilter", M?.SearchFilter);
+            Set("SearchPage", M?.SearchPage);   
+            if (M != null) _searchPagination.Value.SetValue(M.SearchPage);
+            Set("Loading", M?.Loading);
+            Set("IsLoadedMapPersonal", M?.IsLoadedMapPersonal);
+            Set("Texture", M?.Texture);         
+        }        
+    }
+}

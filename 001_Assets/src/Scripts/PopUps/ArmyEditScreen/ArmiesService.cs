@@ -1,0 +1,485 @@
+using System;
+using System.Collections.Generic;
+using Framework.Common;
+using Framework.Data;
+using Framework.Events;
+using Framework.Extensions;
+using Framework.Languages;
+using Framework.Mvvm;
+using Framework.Popups.Message;
+using Game.Common.Data;
+using Game.Data;
+using Game.Languages;
+using Game.Popups.EditModel;
+using Game.Popups.PromoPurchasePro;
+using Game.Server;
+
+namespace Game.Popups.EditArmy
+{
+    public class ArmiesService : ModelService<ArmiesModel>
+    {
+        int _maxModelsPerArmy;
+        int _maxArmiesPerUser;
+
+        IDataService _dataService => Locator.Get<IDataService>();
+
+        public ArmiesService()
+        {
+            DomainEvents.Register<ModelSavedEvent>(OnModelSaved);
+        }
+
+        void OnModelSaved(ModelSavedEvent e)
+        {
+            if (Model.LoadedArmy?.id == e.Model.army_id)
+            {
+                foreach (var m in Model.LoadedArmy.models)
+                {
+                    if (m.id == e.Model.id)
+                    {
+                        m.ReplaceData(e.Model);
+                        return;
+                    }
+                }
+
+                Model.LoadedArmy.models = Model.LoadedArmy.models.AddToArray(e.Model);
+
+                Model.RaiseChange();
+                Model.LoadedArmy.RaiseChange();
+            }
+        }
+
+        public void LoadFirstArmy()
+        {
+            if (Model.LoadedArmy == null)
+            {
+                if (_dataService.UserData.HasProStatus)
+                    Model.Category = Category.Mine;
+                else
+                    Model.Category = Category.Featured;
+
+                LoadArmies();
+            }
+        }
+
+        void LoadArmies()
+        {
+            SetLoadedArmy(null);
+            Model.Armies = null;
+
+            if (_maxModelsPerArmy == 0)
+                _maxModelsPerArmy = int.Parse(_dataService.GameData.game_configs.max_models_per_army);
+
+            if (_maxArmiesPerUser == 0)
+                _maxArmiesPerUser = int.Parse(_dataService.GameData.game_configs.max_personal_armies);
+
+            var d = EndPoints.GetRequestBase("event", "getArmies");
+
+            if (Model.Category == Category.Featured)
+                d.Add("featured", 1);
+            else if (Model.Category == Category.Favourite)
+                d.Add("favourite", 1);
+            else if (Model.Category == Category.Search)
+            {
+                d.Add("search", Model.SearchFilter ?? "");
+                d.Add("page", Model.SearchPage);
+            }
+
+            Model.Loading = true;
+
+            Locator.Get<IRemoteCaller>().Call<ArmyDataModel[]>(EndPoints.Army, d, (ArmyDataModel[] armies) =>
+            {
+                if (armies != null)
+                {
+                    if (Model.Category == Category.Featured)
+                    {
+                        Array.Sort(armies, (a1, a2) => string.Compare(a1.name, a2.name, StringComparison.OrdinalIgnoreCase));
+                        M.AllFeaturedArmies = armies;
+
+                        if (string.IsNullOrEmpty(Model.FeaturedCategory))
+                            Model.FeaturedCategory = "Generic";
+
+                        ShowSelectedFeaturedCategory();
+                    }
+                    else
+                    {
+                        var b = new List<ArmyButton>();
+
+                        foreach (var a in armies)
+                            b.Add(new ArmyButton { Name = a.name, Army = a });
+
+                        Model.Armies = b;
+                    }
+
+                    if (armies.Length > 0)
+                    {
+                        ArmyDataModel selectedArmy = armies[0];
+                        
+                        foreach (ArmyDataModel army in armies)
+                        {
+                            if(army.id == _dataService.UserData.defaultArmyId)
+                            {
+                                selectedArmy = army;
+                                break;
+                            }
+                        }
+                        
+                        GetModels(selectedArmy);
+                    }
+                    else
+                    {
+                        Model.Loading = false;
+                        Model.RaiseChange();
+                    }
+                }
+                else
+                {
+                    Model.Loading = false;
+                    Model.RaiseChange();
+                }
+            }, null);
+            
+            Model.RaiseChange();
+        }
+
+        void ShowSelectedFeaturedCategory()
+        {
+            var b = new List<ArmyButton>();
+            List<string> catagories = new List<string>();
+
+            foreach (var army in M.AllFeaturedArmies)
+            {
+                if (army.name.Contains(" - "))
+                {
+                    var xs = army.name.Split(" - ");
+
+                    if (!catagories.Contains(xs[0]))
+                    {
+                        catagories.Add(xs[0]);
+                        b.Add(new ArmyButton { Name = xs[0], Template = ArmyButton.Templates.Category });
+                    }
+
+                    if (Model.FeaturedCategory == xs[0])
+                        b.Add(new ArmyButton { Name = xs[1], Army = army });
+                }
+            }
+
+            Model.Armies = b;
+        }
+
+        public void SetCategory(Category category)
+        {
+            if (Model.Category != category)
+            {
+                Model.Category = category;
+                Model.RaiseChange();
+                LoadArmies();
+            }
+        }
+
+        public void GetModels(ArmyDataModel army)
+        {
+            Model.Loading = true;
+            Model.RaiseChange();
+
+            var d = EndPoints.GetRequestBase("event", "getModels");
+            d.Add("id", army.id);
+
+            Locator.Get<IRemoteCaller>().Call<ArmyDataModel>(EndPoints.Army, d, SetLoadedArmy, null, false);
+        }
+
+        void SetLoadedArmy(ArmyDataModel army)
+        {
+            if (army != null)
+            {
+                if (Model?.Armies != null)
+                {
+                    foreach (var b in Model.Armies)
+                    {
+                        if (b?.Army != null && b.Army.id == army.id)
+                        {
+                            b.Army.models = army.models;
+                            b.Army.username = army.username;
+                            b.Army.favourite = army.favourite;
+                            b.RaiseChange();
+
+                            // Make sure that we reference the same object as the first armies
+                            army = b.Army;
+
+                            break;
+                        }
+                    }
+                }
+            }
+
+            Model.LoadedArmy = army;
+            Model.IsLoadedArmyPersonal = army?.user_id == _dataService.UserData.id;
+            Model.CanAddModel = Model.IsLoadedArmyPersonal && army?.models != null && army.models.Length < _maxModelsPerArmy;
+            Model.Loading = false;
+            Model.HighlightedModel = null;
+            Model.RaiseChange();
+        }
+
+        public void ListAllUserArmies(string username)
+        {
+            Model.SearchFilter = "u:" + username;
+            SetCategory(Category.Search);
+        }
+
+        public void StarArmy(ArmyDataModel army)
+        {
+            if (army != null && Locator.Get<BuyProOrRegisterGateService>().CanAccessGatedArea())
+            {
+                army.favourite = !army.favourite;
+                army.RaiseChange();
+
+                var d = EndPoints.GetRequestBase("event", "favourite");
+                d.Add("id", army.id);
+
+                Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, d);
+            }
+        }
+
+        public void SearchArmiesByArmyId(int armyId)
+        {
+            SetSearchFilter("a:" + armyId);
+        }
+
+        public void SearchArmiesByUsername(string username)
+        {
+            SetSearchFilter("u:" + username);
+        }
+
+        public void SetSearchFilter(string searchFilter)
+        {
+            Model.SearchFilter = searchFilter;
+            SetSearchPage(0);
+        }
+
+        public void SetSearchPage(int searchPage)
+        {
+            Model.SearchPage = searchPage;
+            Model.Category = Category.Search;
+            Model.RaiseChange();
+            LoadArmies();
+        }
+
+        public void AddNewArmy()
+        {
+            if (Locator.Get<BuyProOrRegisterGateService>().CanAccessGatedArea())
+            {
+                if (Model.Armies?.Count < _maxArmiesPerUser)
+                {
+                    SetLoading(true);
+
+                    var d = EndPoints.GetRequestBase("event", "new");
+                    d.Add("name", Words.army.Localize());
+
+                    Locator.Get<IRemoteCaller>().Call<ArmyDataModel>(EndPoints.Army, d,
+                        (ArmyDataModel army) =>
+                        {
+                            if (army != null)
+                            {
+                                var button = new ArmyButton { Army = army };
+                                Model.Armies.Add(button);
+                                GetModels(army);
+                            }
+                            else
+                                SetLoading(false);
+                        });
+                }
+                else
+                    Locator.Get<MessagePromptDeliveryService>().Deliver(Words.TOO_MANY_ARMIES.Localize());
+            }
+        }
+
+        void SetLoading(bool b)
+        {
+            if (Model.Loading != b)
+            {
+                Model.Loading = b;
+                Model.RaiseChange();
+            }
+        }
+
+        public void DeleteLoadedArmy()
+        {
+            if (Model.LoadedArmy != null && Model.LoadedArmy.user_id == _dataService.UserData.id)
+            {
+                var id = Model.LoadedArmy.id;
+
+                Locator.Get<MessagePromptDeliveryService>().Deliver(Words.areYouSureDeleteArmy.Localize(), () =>
+                {
+                    var d = EndPoints.GetRequestBase("event", "delete");
+                    d.Add("id", id.ToString());
+                    Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, d);
+
+                    Model.LoadedArmy = null;
+                    Model.IsLoadedArmyPersonal = false;
+                    Model.HighlightedModel = null;
+
+                    foreach (var a in Model.Armies)
+                    {
+                        if (a.Army.id == id)
+                        {
+                            Model.Armies.Remove(a);
+                            break;
+                        }
+                    }
+
+                    Model.RaiseChange();
+                });
+            }
+        }
+
+        public void CloneLoadedArmy()
+        {
+            if (Model.LoadedArmy != null && _dataService.UserData.Rank == PlayerRank.Legendary)
+            {
+                var id = Model.LoadedArmy.id;
+
+                Locator.Get<MessagePromptDeliveryService>().Deliver(Words.ARE_YOU_SURE_CLONE_ARMY.Localize(), () =>
+                {
+                    var d = EndPoints.GetRequestBase("event", "clone");
+                    d.Add("id", id.ToString());
+                    Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, d);
+
+                    Model.Category = Category.Mine;
+                    Model.RaiseChange();
+                    LoadArmies();
+                });
+            }
+        }
+
+        public void SaveLoadedArmyName(string armyName)
+        {
+            armyName = armyName.Trim();
+
+            if (armyName != "" && armyName != Model.LoadedArmy.name && Model.LoadedArmy.user_id == _dataService.UserData.id)
+            {
+                Model.LoadedArmy.name = armyName;
+                Model.LoadedArmy.RaiseChange();
+
+                var d = EndPoints.GetRequestBase();
+                d.Add("event", "changeName");
+                d.Add("id", Model.LoadedArmy.id.ToString());
+                d.Add("name", armyName);
+
+                Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, d);
+            }
+        }
+
+        public void SaveModel(ModelDataModel model)
+        {
+            if (model.user_id == _dataService.UserData.id && model.army_id == Model.LoadedArmy.id)
+            {
+                for (var i = 0; i < Model.LoadedArmy.models.Length; i++)
+                {
+                    if (Model.LoadedArmy.models[i].id == model.id)
+                    {
+                        Model.LoadedArmy.RaiseChange();
+                        return;
+                    }
+                }
+
+                Model.LoadedArmy.models = Model.LoadedArmy.models.AddToArray(model);
+                Model.LoadedArmy.RaiseChange();
+                Model.CanAddModel = Model.LoadedArmy.models.Length < _maxModelsPerArmy;
+                Model.RaiseChange();
+            }
+        }
+
+        public void DeleteModel(ModelDataModel model)
+        {
+            if (model != null)
+            {
+                var d = EndPoints.GetRequestBase("event", "delete");
+                d.Add("id", model.id);
+                Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Model, d);
+
+                // Remove the item from the loaded army
+                for (var i = 0; i < Model.LoadedArmy.models.Length; i++)
+                {
+                    if (Model.LoadedArmy.models[i].id == model.id)
+                    {
+                        Model.LoadedArmy.models = Model.LoadedArmy.models.RemoveFromArrayIndex(i);
+                        Model.LoadedArmy.RaiseChange();
+                        return;
+                    }
+                }
+            }
+        }
+
+        public void HighlightModel(ModelDataModel model)
+        {
+            if (Model.IsLoadedArmyPersonal)
+            {
+                if (Model.HighlightedModel != null && Model.HighlightedModel != model)
+                    SaveHighlightedModelIndex();
+
+                Model.HighlightedModel = model;
+                Model.RaiseChange();
+            }
+        }
+
+        public void SetHighlightedModelIndex(int index)
+        {
+            if (Model.HighlightedModel != null && Model.LoadedArmy != null)
+            {
+                var models = new List<ModelDataModel>(Model.LoadedArmy.models);
+                models.Remove(Model.HighlightedModel);
+                models.Insert(index, Model.HighlightedModel);
+                Model.LoadedArmy.models = models.ToArray();
+                Model.LoadedArmy.RaiseChange();
+            }
+        }
+
+        public void SaveHighlightedModelIndex()
+        {
+            if (Model.HighlightedModel != null && Model.LoadedArmy != null)
+            {
+                Model.HighlightedModel = null;
+                Model.RaiseChange();
+
+                var ids = new int[Model.LoadedArmy.models.Length];
+
+                for (var i = 0; i < Model.LoadedArmy.models.Length; i++)
+                {
+                    ids[i] = Model.LoadedArmy.models[i].id;
+                }
+
+                var data = EndPoints.GetRequestBase("event", "positionOrder");
+                data.Add("positions", ids);
+
+                Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Model, data);
+            }
+        }
+
+        public void SetDefaultArmy(ArmyDataModel army)
+        {
+            if (army != null)
+            {
+                var ud = Locator.Get<IDataService>().UserData;
+
+                if (ud.HasProStatus || army.free == 1)
+                {
+                    ud.defaultArmyId = army.id;
+                    PlayerPrefsProxy.SetInt("defaultArmyId", army.id);
+                    ud.RaiseChange();
+
+                    var d = EndPoints.GetRequestBase("event", "setDefault");
+                    d.Add("id", army.id);
+                    Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, d);
+                }
+                else
+                    Locator.Get<BuyProOrRegisterGateService>().InvokeGate();
+            }
+        }
+        
+        public void SetFeaturedCategory(string s)
+		{
+            M.FeaturedCategory = M.FeaturedCategory != s ? s : null;
+            ShowSelectedFeaturedCategory();
+            M.RaiseChange();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using Framework.Common.Mvvm;
+
+
+namespace Game.Lobby
+{
+	public class LobbyModel : ObservableModel
+	{
+	}
+}

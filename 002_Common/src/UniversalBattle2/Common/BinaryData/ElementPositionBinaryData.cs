@@ -1,0 +1,10 @@
+namespace Game.Common.BinaryData
+{
+    public class ElementPositionBinaryData
+    {
+        public int uniqueId;
+        public float x;
+        public float y;
+        public float rotation;
+    }
+}

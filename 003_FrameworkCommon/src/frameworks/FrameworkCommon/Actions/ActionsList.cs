@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace Framework.Common.Actions
+{
+    [Serializable]
+    public class ActionsList
+    {
+        public List<BaseAction> PendingActions;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Framework.Common.Actions
+{
+    public abstract class BaseAction
+    {
+        public abstract void Execute();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Framework.Common.Commands
+{
+    public interface ICommand
+    {
+        void Execute();
+
+        void Undo();
+    }
+}

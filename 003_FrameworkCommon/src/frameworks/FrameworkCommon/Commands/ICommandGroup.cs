@@ -1,0 +1,7 @@
+namespace Framework.Common.Commands
+{
+    public interface ICommandGroup
+    {
+        int GroupId { get; }
+    }
+}

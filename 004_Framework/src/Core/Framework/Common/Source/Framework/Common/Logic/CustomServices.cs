@@ -1,0 +1,9 @@
+using Framework.Mvvm;
+
+namespace Framework
+{
+    public abstract class CustomServices : ObservableBehaviour
+    {
+        public abstract void Init();
+    }
+}

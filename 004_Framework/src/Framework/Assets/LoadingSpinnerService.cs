@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+
+namespace Framework.Assets
+{
+	public class LoadingSpinnerService
+	{
+		private List<IDisposable> _disposables = new List<IDisposable>();
+
+		public IDisposable Add(IDisposable disposable)
+		{
+			_disposables.Add(disposable);
+
+			return disposable;
+		}
+
+		public bool IsAnyProcessAlive()
+		{
+			for (int i = _disposables.Count - 1; i >= 0; i--)
+			{
+				var disposable = _disposables[i];
+				if ((object)disposable == null || ((Utils.Disposable)disposable).IsDisposed)
+					_disposables.RemoveAt(i);
+			}
+
+			return _disposables.Count > 0;
+		}
+
+		public void KillAllProcesses()
+		{
+			for (int i = 0; i < _disposables.Count; i++)
+			{
+				var disposable = _disposables[i];
+				if ((object)disposable != null)
+					disposable.Dispose();
+			}
+
+			_disposables.Clear();
+		}
+	}
+}

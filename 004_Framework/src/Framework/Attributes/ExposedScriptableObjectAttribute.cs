@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace Framework.Attributes {
+    public class ExposedScriptableObjectAttribute : PropertyAttribute {
+    }
+}

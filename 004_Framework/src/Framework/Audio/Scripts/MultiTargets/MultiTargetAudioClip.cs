@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+namespace Framework.Audio
+{
+    [Serializable]
+    public class MultiTargetAudioClip : Mvvm.MultiTarget<AudioClip>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Framework.Automation
+{
+    public class IgnoreAutomator : MonoBehaviour
+    {
+    }
+}

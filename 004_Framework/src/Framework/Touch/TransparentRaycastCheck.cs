@@ -1,0 +1,48 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Framework.Touch
+{
+    [RequireComponent(typeof(Image))]
+    [RequireComponent(typeof(RectTransform))]
+    public class TransparentRaycastCheck : MonoBehaviour, ICanvasRaycastFilter
+    {
+        private Image _image;
+        private Sprite _sprite;
+
+        private void Start()
+        {
+            _image = GetComponent<Image>();
+        }
+
+        public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
+        {
+            if (!_image)
+            {
+                return true;
+            }
+
+            _sprite = _image.sprite;
+            var rectTransform = (RectTransform)transform;
+
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(transform as RectTransform, sp, eventCamera,
+                out Vector2 p);
+
+            var pivotedPos = new Vector2(p.x + rectTransform.pivot.x * rectTransform.rect.width,
+                p.y + rectTransform.pivot.y * rectTransform.rect.height);
+
+            var x = pivotedPos.x / rectTransform.rect.width;
+            var y = pivotedPos.y / rectTransform.rect.height;
+
+            try
+            {
+                return _sprite.texture.GetPixelBilinear(x, y).a > 0.3f;
+            }
+            catch
+            {
+                Destroy(this);
+                return true;
+            }
+        }
+    }
+}

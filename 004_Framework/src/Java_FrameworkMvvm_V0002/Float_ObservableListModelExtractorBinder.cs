@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+namespace Framework.Mvvm
+{
+    public class Float_ObservableListModelExtractorBinder : ObservableListModelExtractorBinder<Single>
+    {
+    }
+}

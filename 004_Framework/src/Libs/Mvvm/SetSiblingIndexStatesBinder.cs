@@ -1,0 +1,35 @@
+using UnityEngine;
+
+namespace Framework.Mvvm
+{
+    public class SetSiblingIndexStatesBinder : StatesBinder<SetSiblingIndexStatesBinder.Properties>
+    {
+        protected override void OnProperties(Properties properties)
+        {
+            Transform t = transform;
+            if (ExposedProperties.Contains(nameof(properties.AffectParent)))
+            {
+                if (properties.AffectParent) t = transform.parent;
+            }
+            if (ExposedProperties.Contains(nameof(properties.SetAsLastSibling)))
+            {
+                if (properties.SetAsLastSibling) t.SetAsLastSibling();
+            }
+            if (ExposedProperties.Contains(nameof(properties.SetAsFirstSibling)))
+            {
+                if (properties.SetAsFirstSibling) t.SetAsFirstSibling();
+            }
+        }
+        
+        [System.Serializable]
+        public class Properties : StatesBinderBase.PropertiesBase
+        {
+            [SerializeField]
+            public bool AffectParent;
+            [SerializeField]
+            public bool SetAsLastSibling;
+            [SerializeField]
+            public bool SetAsFirstSibling;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Tests.Test_SampleFeature
+{
+    public class RequestIncrementInt
+    {
+        public int ExpectedResult;
+    }
+}

@@ -1,0 +1,49 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Framework.Display
+{
+    [RequireComponent(typeof(RectTransform))]
+    [RequireComponent(typeof(SpriteRenderer))]
+    [ExecuteInEditMode]
+    public class SpriteRendererRectTransform : UIBehaviour
+    {
+        private RectTransform _rectTransform;
+        private SpriteRenderer _spriteRenderer;
+
+        protected override void Awake()
+        {
+            base.Awake();
+            this.UpdateScale();
+        }
+
+        protected override void OnRectTransformDimensionsChange()
+        {
+            this.UpdateScale();
+        }
+
+        [ContextMenu("Update Scale")]
+        public void UpdateScale()
+        {
+            if (!this._rectTransform)
+            {
+                this._rectTransform = GetComponent<RectTransform>();
+            }
+
+            if (!this._spriteRenderer)
+            {
+                this._spriteRenderer = GetComponent<SpriteRenderer>();
+            }
+
+            if (this._spriteRenderer.sprite)
+            {
+                var pixelsToUnits = this._spriteRenderer.sprite.pixelsPerUnit;
+
+                transform.localScale = new Vector2(
+                this._rectTransform.rect.width * pixelsToUnits / this._spriteRenderer.sprite.texture.width,
+                this._rectTransform.rect.height * pixelsToUnits / this._spriteRenderer.sprite.texture.height
+                );
+            }
+        }
+    }
+}

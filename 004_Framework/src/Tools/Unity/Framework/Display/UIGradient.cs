@@ -1,0 +1,158 @@
+using System.Collections.Generic;
+using UnityEngine.UI;
+using UnityEngine;
+
+namespace Framework.Display
+{
+    public class UIGradient : BaseMeshEffect
+    {
+        [SerializeField]
+        private Color32 _topLeftColor = new Color32(255, 255, 255, 255);
+
+        [SerializeField]
+        private Color32 _topRightColor = new Color32(255, 255, 255, 255);
+
+        [SerializeField]
+        private Color32 _bottomLeftColor = new Color32(255, 255, 255, 255);
+
+        [SerializeField]
+        private Color32 _bottomRightColor = new Color32(255, 255, 255, 255);
+
+        [SerializeField, Header("How Vertex colors should blend")]
+        private BlendMode blendMode;
+
+        private List<UIVertex> _vertexStream = new List<UIVertex>(4 * 9);
+
+        private const float divisor = 0.003921569f; // 1/255
+
+        public override void ModifyMesh(VertexHelper helper)
+        {
+            if (!isActiveAndEnabled)
+            {
+                return;
+            }
+
+            _vertexStream.Clear();
+            helper.GetUIVertexStream(_vertexStream);
+
+            if (_vertexStream.Count == 0)
+            {
+                return;
+            }
+
+            UIVertex vertex = _vertexStream[0];
+
+            float bottomY = vertex.position.x;
+            float topY = vertex.position.y;
+            float leftX = vertex.position.x;
+            float rightX = vertex.position.y;
+
+            for (int i = 1; i < _vertexStream.Count; i++)
+            {
+                vertex = _vertexStream[i];
+                Vector3 position = vertex.position;
+                if (bottomY > position.x)
+                {
+                    bottomY = position.x;
+                }
+
+                if (topY > position.y)
+                {
+                    topY = position.y;
+                }
+
+                if (leftX < position.x)
+                {
+                    leftX = position.x;
+                }
+
+                if (rightX < position.y)
+                {
+                    rightX = position.y;
+                }
+            }
+
+            float width = leftX - bottomY;
+            float height = rightX - topY;
+            for (int i = 0; i < helper.currentVertCount; i++)
+            {
+                vertex = new UIVertex();
+                helper.PopulateUIVertex(ref vertex, i);
+
+                Color32 originalColor = vertex.color;
+
+                float bottomLerp = (vertex.position.x - bottomY) / width;
+                float leftLerp = (vertex.position.y - topY) / height;
+
+                Color32 topLerpColor = Color32.Lerp(_topLeftColor, _topRightColor, bottomLerp);
+                Color32 bottomLerpColor = Color32.Lerp(_bottomLeftColor, _bottomRightColor, bottomLerp);
+
+                Color32 newColor = Color32.Lerp(bottomLerpColor, topLerpColor, leftLerp);
+
+                switch (blendMode)
+                {
+                    case BlendMode.None:
+                        vertex.color = ApplyNoBlend(originalColor, newColor);
+                        break;
+                    case BlendMode.Multiply:
+                        vertex.color = ApplyMultiply(originalColor, newColor);
+                        break;
+                    case BlendMode.Additive:
+                        vertex.color = ApplyAdditive(originalColor, newColor);
+                        break;
+                }
+
+                helper.SetUIVertex(vertex, i);
+            }
+        }
+
+        private Color32 ApplyNoBlend(Color32 originalColor, Color32 newColor)
+        {
+            float originalAlpha = originalColor.a * divisor;
+
+            return new Color32(
+                (newColor.r),
+                (newColor.g),
+                (newColor.b),
+                (byte)(newColor.a * originalAlpha)
+            );
+        }
+
+        private Color32 ApplyMultiply(Color32 originalColor, Color32 newColor)
+        {
+            float originalRedPercent = ((float)originalColor.r) * divisor;
+            float originalGreenPercent = ((float)originalColor.g) * divisor;
+            float originalBluePercent = ((float)originalColor.b) * divisor;
+            float originalAlpha = ((float)originalColor.a) * divisor;
+
+            return new Color32(
+                (byte)(newColor.r * originalRedPercent),
+                (byte)(newColor.g * originalGreenPercent),
+                (byte)(newColor.b * originalBluePercent),
+                (byte)(newColor.a * originalAlpha)
+            );
+        }
+
+        private Color32 ApplyAdditive(Color32 originalColor, Color32 newColor)
+        {
+            byte originalRed = originalColor.r;
+            byte originalGreen = originalColor.g;
+            byte originalBlue = originalColor.b;
+            float originalAlpha = ((float)originalColor.a) * divisor;
+
+            return new Color32(
+                (byte)(Mathf.Min(newColor.r + originalRed, 255)),
+                (byte)(Mathf.Min(newColor.g + originalGreen, 255)),
+                (byte)(Mathf.Min(newColor.b + originalBlue, 255)),
+                (byte)(newColor.a * originalAlpha)
+            );
+        }
+
+        public enum BlendMode
+        {
+            None,
+            Multiply,
+            Additive
+        }
+    }
+}
