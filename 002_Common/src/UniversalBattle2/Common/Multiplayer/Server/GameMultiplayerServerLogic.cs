@@ -125,8 +125,9 @@ namespace Game.Common.Multiplayer
                 symbol.x = newX * i - (symbolsLists.elements.Count - 1) * newX * 0.5f;
                 symbol.y = baseElement.length * rows * 0.5f + 25f;
 
-                symbol.x = (float)(Math.Cos(baseRotationRad) * symbol.x + Math.Sin(baseRotationRad) * symbol.y) + baseElement.x;
-                symbol.y = (float)(Math.Cos(baseRotationRad) * symbol.y + Math.Sin(baseRotationRad) * symbol.x) + baseElement.y;
+                float sx = symbol.x, sy = symbol.y;
+                symbol.x = (float)(Math.Cos(baseRotationRad) * sx - Math.Sin(baseRotationRad) * sy) + baseElement.x;
+                symbol.y = (float)(Math.Cos(baseRotationRad) * sy + Math.Sin(baseRotationRad) * sx) + baseElement.y;
                 elementsList.elements.Add(symbol);
                 allElementsOnTable.Add(symbol.uniqueId, symbol);
             }
