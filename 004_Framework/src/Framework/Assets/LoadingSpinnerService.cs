@@ -19,7 +19,7 @@ namespace Framework.Assets
 			for (int i = _disposables.Count - 1; i >= 0; i--)
 			{
 				var disposable = _disposables[i];
-				if ((object)disposable == null || ((Utils.Disposable)disposable).IsDisposed)
+				if ((object)disposable == null || ((Disposable)disposable).IsDisposed)
 					_disposables.RemoveAt(i);
 			}
 

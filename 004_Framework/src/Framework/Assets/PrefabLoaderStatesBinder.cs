@@ -88,7 +88,7 @@ namespace Framework.Assets
 
 		public void UpdateAssetSources()
 		{
-			for (int i = 0; i < _casesProperties.Count; i++)
+			for (int i = 0; i < _casesProperties.Length; i++)
 			{
 				var assetSource = _casesProperties[i].AssetSource;
 				assetSource.UpdateAsset();

@@ -15,7 +15,6 @@ namespace Framework.Automation
     using Framework.Mvvm;
     using Framework.Touch;
     using Framework.Utils;
-    using Framework.Utils.Timers;
     using Touch;
     using UnityEngine.EventSystems;
     

@@ -77,7 +77,7 @@ namespace Framework.Mvvm
                             SetLocalizableString(properties);
                             for (int i = 0; i < properties.TextFormatParams.Length; i++)
                             {
-                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && properties.NumberFormat != NumberToString.Format.Normal)
+                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && properties.NumberFormat != NumberToString.Format.None)
                                 {
                                     if (properties.TextFormatParams[i].GetValueType() == typeof(int))
                                     {
@@ -105,7 +105,7 @@ namespace Framework.Mvvm
                             SetLocalizableString(properties);
                             for (int i = 0; i < properties.TextFormatParams.Length; i++)
                             {
-                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && properties.NumberFormat != NumberToString.Format.Normal)
+                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && properties.NumberFormat != NumberToString.Format.None)
                                 {
                                     if (properties.TextFormatParams[i].GetValueType() == typeof(int))
                                     {
@@ -133,7 +133,7 @@ namespace Framework.Mvvm
                             SetLocalizableString(properties);
                             for (int i = 0; i < properties.TextFormatParams.Length; i++)
                             {
-                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && properties.NumberFormat != NumberToString.Format.Normal)
+                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && properties.NumberFormat != NumberToString.Format.None)
                                 {
                                     if (properties.TextFormatParams[i].GetValueType() == typeof(int))
                                     {
@@ -161,7 +161,7 @@ namespace Framework.Mvvm
                             SetLocalizableString(properties);
                             for (int i = 0; i < properties.TextFormatParams.Length; i++)
                             {
-                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && properties.NumberFormat != NumberToString.Format.Normal)
+                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && properties.NumberFormat != NumberToString.Format.None)
                                 {
                                     if (properties.TextFormatParams[i].GetValueType() == typeof(int))
                                     {

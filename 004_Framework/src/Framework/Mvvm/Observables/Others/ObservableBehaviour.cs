@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Framework.Mvvm
 {
-    public abstract class ObservableBehaviour : MonoBehaviour, IHasObservables, IDisposable
+    public abstract class ObservableBehaviour : ObservableBehaviourBase, IHasObservables, IDisposable
     {
         public Dictionary<string, IObservable> Observables { get; set; } = new Dictionary<string, IObservable>(1);
 

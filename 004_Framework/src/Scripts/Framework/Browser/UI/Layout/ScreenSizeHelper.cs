@@ -70,7 +70,7 @@ namespace Framework.Display
 
         private static event Action _onResizeDelegate = () => { };
 
-        public static void SetResizeDelegate(Action method, bool add)
+        public static void SetResizeDelegate(Action method, bool add = true)
         {
             _onResizeDelegate -= method;
             if (add)

@@ -1,0 +1,8 @@
+namespace Framework.Touch.BackButton
+{
+    public interface IBackButtonHandler
+    {
+        bool OnBackButton();
+        string GetId();
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Framework
+{
+    public interface IMain
+    {
+        MonoBehaviour Behaviour { get; }
+        GameObject gameObject { get; }
+        Transform transform { get; }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Framework
+{
+    public class ReadOnlyAttribute : PropertyAttribute
+    {
+    }
+}

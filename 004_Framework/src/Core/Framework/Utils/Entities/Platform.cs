@@ -1,0 +1,8 @@
+namespace Framework.Utils
+{
+    public enum Platform
+    {
+        Editor,
+        Windows
+    }
+}

@@ -1,0 +1,9 @@
+namespace Framework.Utils
+{
+    public interface IInitialLoaderService
+    {
+        InitialLoaderModel Model { get; }
+        void Load();
+        void SetIsError();
+    }
+}

@@ -1,0 +1,6 @@
+namespace Framework.Mvvm
+{
+    public interface IStickyInScroller
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Framework.Tooltips
+{
+	public interface ITooltipService
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Framework.Data
+{
+    public interface IRemoteCall : IDisposable
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Framework.Analytics.Events
+{
+    public enum Domain
+    {
+        GAME,
+        DEVICE,
+        POPUP,
+        PURCHASE,
+        ERROR
+    }
+}

@@ -1,0 +1,6 @@
+namespace Framework.Analytics.Events
+{
+    public enum ProgressionStatus
+    {
+    }
+}

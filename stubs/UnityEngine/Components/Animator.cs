@@ -1,0 +1,19 @@
+// Stand-in for the Unity engine (UnityEngine.Animator, RuntimeAnimatorController): parameters kept as values; no state machine runs.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        private readonly HashSet<string> _triggers = new HashSet<string>();
+        private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
+
+        public void SetTrigger(string name) => _triggers.Add(name);
+        public void ResetTrigger(string name) => _triggers.Remove(name);
+        public void SetBool(string name, bool value) => _bools[name] = value;
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+    }
+}

@@ -1,0 +1,25 @@
+// Stand-in for the Unity engine (UnityEngine.Time): clocks advanced by Engine.Frame.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float smoothDeltaTime => deltaTime;
+        public static float timeScale { get; set; } = 1f;
+        public static float realtimeSinceStartup { get; private set; }
+        public static int frameCount { get; private set; }
+
+        internal static void Advance(float dt)
+        {
+            frameCount++;
+            unscaledDeltaTime = dt;
+            deltaTime = dt * timeScale;
+            time += deltaTime;
+            unscaledTime += dt;
+            realtimeSinceStartup += dt;
+        }
+    }
+}
