@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Framework.Assets;
 using Framework.Common;
 using Framework.Common.Data;
-using Framework.Common.Parsing;
 using Framework.Data;
 using Framework.Extensions;
 using Framework.Mvvm;

@@ -9,6 +9,7 @@ using Framework.Purchases;
 using Framework.Utils;
 using Game.Common.Data;
 using Game.Data;
+using Game.Server;
 using UnityEngine;
 
 namespace Game.Popups.PromoPurchasePro

@@ -13,6 +13,7 @@ namespace UnityEngine
         private readonly MonoBehaviour _owner;
         private object _waitingFor;
         private float _resumeAt;
+        private int _yieldFrame; // a "yield return null" resumes in a later frame than the one it was yielded in
         internal IEnumerator Routine { get; }
         internal bool Done { get; private set; }
 
@@ -30,13 +31,13 @@ namespace UnityEngine
             if (Done) return false;
             switch (_waitingFor)
             {
-                case null: return !endOfFrame;
+                case null: return !endOfFrame && Time.frameCount > _yieldFrame;
                 case WaitForEndOfFrame _: return endOfFrame;
                 case WaitForSeconds _: return !endOfFrame && Time.time >= _resumeAt;
                 case CustomYieldInstruction c: return !endOfFrame && !c.keepWaiting;
                 case AsyncOperation op: return !endOfFrame && op.isDone;
                 case Coroutine co: return !endOfFrame && co.Done;
-                default: return !endOfFrame;
+                default: return !endOfFrame && Time.frameCount > _yieldFrame;
             }
         }
 
@@ -54,6 +55,7 @@ namespace UnityEngine
                 var current = top.Current;
                 if (current is IEnumerator nested) { _stack.Push(nested); continue; }
                 _waitingFor = current;
+                _yieldFrame = Time.frameCount;
                 if (current is WaitForSeconds w) _resumeAt = Time.time + w.Seconds;
                 return;
             }

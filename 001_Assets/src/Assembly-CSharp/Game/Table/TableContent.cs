@@ -4,7 +4,6 @@ using Framework.Analytics;
 using Framework.Analytics.Events;
 using Framework.Common;
 using Framework.Common.Data;
-using Framework.Common.Mvvm;
 using Framework.Data;
 using Framework.Display;
 using Framework.Extensions;
@@ -326,7 +325,7 @@ namespace Game.Table
 			if (b)
 			{
 				var elementType = SelectedModels[0].ElementType;
-				var flag = elementType == ElementType.ModelBase || elementType == ElementType.Model;
+				var flag = elementType == ElementType.Container || elementType == ElementType.Model;
 				if (flag)
 				{
 					_wheelingCurves.Assemble(SelectedModels[0], rotationPivot);
@@ -371,7 +370,7 @@ namespace Game.Table
 			for (var i = 0; i < count; i++)
 			{
 				var elementBinaryData = elements[i];
-				var isContainer = elementBinaryData.ElementType == ElementType.ModelBase;
+				var isContainer = elementBinaryData.ElementType == ElementType.Container;
 				if (!isContainer)
 				{
 					continue;
@@ -383,7 +382,7 @@ namespace Game.Table
 			for (var j = 0; j < count2; j++)
 			{
 				var elementBinaryData2 = elements[j];
-				var isModel = elementBinaryData2.ElementType != ElementType.ModelBase;
+				var isModel = elementBinaryData2.ElementType != ElementType.Container;
 				if (!isModel)
 				{
 					continue;
@@ -418,7 +417,7 @@ namespace Game.Table
 						for (var k = 0; k < count3; k++)
 						{
 							var elementBinaryData3 = elements[k];
-							var isModel2 = elementBinaryData3.ElementType != ElementType.ModelBase;
+							var isModel2 = elementBinaryData3.ElementType != ElementType.Container;
 							var hasNoContainerUniqueId = elementBinaryData3.containerUniqueId != containerUniqueId;
 							if (isModel2 && hasNoContainerUniqueId)
 							{
@@ -608,7 +607,7 @@ namespace Game.Table
 					{
 						elementType = SelectedModels[0]?.ElementType;
 						var num3 = elementType != null;
-						movementAxisLocked = (num3 && (elementType.GetValueOrDefault() == Game.Common.Data.ElementType.ModelBase ||
+						movementAxisLocked = (num3 && (elementType.GetValueOrDefault() == Game.Common.Data.ElementType.Container ||
 						                               elementType.GetValueOrDefault() == Game.Common.Data.ElementType.Model));
 					}
 					var condition = movementAxisLocked;
@@ -646,7 +645,7 @@ namespace Game.Table
 			else
 			{
 				var state = touchManager.State;
-				var condition2 = state == TouchManager.States.Began;
+				var condition2 = state == TouchManager.States.Down;
 				if (condition2)
 				{
 					var isDoubleClick = touchManager.isDoubleClick;
@@ -707,12 +706,12 @@ namespace Game.Table
 							var hasSelectedModels = SelectedModels.Count > 0;
 							if (hasSelectedModels)
 							{
-								var isSelectedModelsBase = SelectedModels[0].ElementType == ElementType.ModelBase;
+								var isSelectedModelsBase = SelectedModels[0].ElementType == ElementType.Container;
 								if (isSelectedModelsBase)
 								{
 									SelectAllModelsOfContainer(SelectedModels[0] as ModelsBaseContainer);
 								}
-								var isModelBase = touchedElement.ElementType == ElementType.ModelBase;
+								var isModelBase = touchedElement.ElementType == ElementType.Container;
 								if (isModelBase)
 								{
 									SelectAllModelsOfContainer(touchedElement as ModelsBaseContainer);
@@ -734,7 +733,7 @@ namespace Game.Table
 						}
 						AddToSelectedModels(touchedElement);
 						MoveElementOnTopSortingOrder(touchedElement);
-						var isSelectedModelsBase2 = SelectedModels[0].ElementType == ElementType.ModelBase;
+						var isSelectedModelsBase2 = SelectedModels[0].ElementType == ElementType.Container;
 						if (isSelectedModelsBase2)
 						{
 							(SelectedModels[0] as ModelsBaseContainer).Selected(true);
@@ -758,7 +757,7 @@ namespace Game.Table
 				else
 				{
 					state = touchManager.State;
-					var condition3 = state == TouchManager.States.Ended;
+					var condition3 = state == TouchManager.States.Up;
 					if (condition3)
 					{
 						if (_simulatingGroundTouch)
@@ -805,7 +804,7 @@ namespace Game.Table
 			if (isSelectionOne)
 			{
 				var model = SelectedModels[0].ElementType;
-				var correctModel = (model == ElementType.ModelBase || model == ElementType.Model);
+				var correctModel = (model == ElementType.Container || model == ElementType.Model);
 				if (correctModel)
 				{
 					var isSnapActive = _snapToEdgeIntent.Value;
@@ -827,7 +826,7 @@ namespace Game.Table
 			var component = ((Component)touchManager).GetComponent<ElementOnTable>();
 			var isNotBaseTongueVisible = !_isBaseTongueActive.Value;
 			var modelOnTable = component as ModelOnTable;
-			var extractModelBase = isNotBaseTongueVisible && component != null && component.ElementType != ElementType.ModelBase && modelOnTable != null && modelOnTable.ModelsBaseContainerLink != null;
+			var extractModelBase = isNotBaseTongueVisible && component != null && component.ElementType != ElementType.Container && modelOnTable != null && modelOnTable.ModelsBaseContainerLink != null;
 			if (extractModelBase)
 			{
 				component = modelOnTable.ModelsBaseContainerLink;
@@ -852,7 +851,7 @@ namespace Game.Table
 			var isActive = _isLineOfSightActive.Value;
 			var selectedModelsIsOne = SelectedModels.Count == 1;
 			var modelElementType = selectedModelsIsOne ? SelectedModels[0].ElementType : (ElementType?)null;
-			var condition = modelElementType == ElementType.ModelBase || modelElementType == ElementType.Model;
+			var condition = modelElementType == ElementType.Container || modelElementType == ElementType.Model;
 			var condition2 = selectedModelsIsOne && condition;
 			var lineOfSightIsActive = isActive && condition2;
 			if (lineOfSightIsActive)
@@ -1017,7 +1016,7 @@ namespace Game.Table
 						}
 						var count2 = elements.Count;
 						var elementsCountIsOne = count2 == 1;
-						var isModelsBase = elements[i].ElementType == ElementType.ModelBase;
+						var isModelsBase = elements[i].ElementType == ElementType.Container;
 						var containsModelsBases = elementsCountIsOne && isModelsBase;
 						if (containsModelsBases)
 						{
@@ -1059,7 +1058,7 @@ namespace Game.Table
 				_tc.Tools.MoveOnTop(element);
 				return;
 			}
-			var elementIsModelBase = element.ElementType == ElementType.ModelBase;
+			var elementIsModelBase = element.ElementType == ElementType.Container;
 			if (elementIsModelBase)
 			{
 				_tc.ModelBases.MoveOnTop(element);
@@ -1213,7 +1212,7 @@ namespace Game.Table
 				var count5 = SelectedModels.Count;
 				var onlyOneModel = count5 == 1;
 				var elementType2 = SelectedModels[0]?.ElementType;
-				var baseContainerOrModel = elementType2 == ElementType.ModelBase || elementType2 == ElementType.Model;
+				var baseContainerOrModel = elementType2 == ElementType.Container || elementType2 == ElementType.Model;
 				var selectOneOrBaseContainerOrModel = onlyOneModel && baseContainerOrModel;
 				Observable<bool> observable = canEditRotationPivot;
 				if (selectOneOrBaseContainerOrModel)
@@ -1255,7 +1254,7 @@ namespace Game.Table
 				var count7 = SelectedModels.Count;
 				var hasSelectedModel2 = count7 == 1;
 				var elementType4 = SelectedModels[0]?.ElementType;
-				var selectedIsBaseContainer = elementType4 == ElementType.ModelBase;
+				var selectedIsBaseContainer = elementType4 == ElementType.Container;
 				var elementType5 = SelectedModels[0]?.ElementType;
 				var selectedIsModelAndNotModelOnTable = elementType5 == ElementType.Model && (SelectedModels[0] as ModelOnTable)?.ModelsBaseContainerLink == null;
 				var baseContainerOrModelSelected = selectedIsBaseContainer || selectedIsModelAndNotModelOnTable;
@@ -1327,7 +1326,7 @@ namespace Game.Table
 				if (isSelectedElementExists)
 				{
 					SelectedModels[i].TouchManager.gameObject.GetOrAddComponent<ColorMultiplier>().color = Color.white;
-					var isBaseModel = SelectedModels[i].ElementType == ElementType.ModelBase;
+					var isBaseModel = SelectedModels[i].ElementType == ElementType.Container;
 					if (isBaseModel)
 					{
 						(SelectedModels[i] as ModelsBaseContainer).Selected(false);
@@ -1482,7 +1481,7 @@ namespace Game.Table
 				if (canShowDistanceLine)
 				{
 					var model = SelectedModels[0].ElementType;
-					var condition2 = model == ElementType.ModelBase || model == ElementType.Model;
+					var condition2 = model == ElementType.Container || model == ElementType.Model;
 					if (condition2)
 					{
 						var gameObjectSelected = SelectedModels[0].gameObject;
@@ -1494,7 +1493,7 @@ namespace Game.Table
 							if (gameObjectAndElementValid)
 							{
 								var element = touchedElement.ElementType;
-								var condition5 = element == Game.Common.Data.ElementType.ModelBase || element == Game.Common.Data.ElementType.Model;
+								var condition5 = element == Game.Common.Data.ElementType.Container || element == Game.Common.Data.ElementType.Model;
 								if (condition5)
 								{
 									var hasHoveringElementsContainerBase = touchedElement is ModelsBaseContainer;
@@ -1669,7 +1668,7 @@ namespace Game.Table
 						logMovingElement = true;
 						var elementType = value.ElementType;
 						var elementType2 = elementType;
-						var isModel = elementType2 == ElementType.ModelBase || elementType2 == ElementType.Model;
+						var isModel = elementType2 == ElementType.Container || elementType2 == ElementType.Model;
 						if (isModel)
 						{
 							Framework.Common.Locator.Get<ChatService>().LogMovingElement(userId, distance, rotation, value.Model.name);
@@ -1680,7 +1679,7 @@ namespace Game.Table
 				else if (!missingModelsLogged)
 				{
 					missingModelsLogged = true;
-					var anEvent = new ErrorEvent(ErrorEvent.ErrorSeverity.Normal, "MODELS_NOT_SYNC");
+					var anEvent = new ErrorEvent(ErrorEvent.ErrorSeverity.Error, "MODELS_NOT_SYNC");
 					Framework.Common.Locator.Get<IAnalyticsService>().LogError(anEvent);
 					var messagePromptModel = new MessagePromptModel(Words.error, Words.MODELS_NOT_SYNC);
 					Framework.Common.Locator.Get<MessagePromptDeliveryService>().Deliver(messagePromptModel);
@@ -1855,7 +1854,7 @@ namespace Game.Table
 			{
 				var elementOnTable = elementsOnTable[i];
 				list.AddUnique(elementOnTable.Model);
-				var isModelsBase = elementOnTable.ElementType == ElementType.ModelBase;
+				var isModelsBase = elementOnTable.ElementType == ElementType.Container;
 				if (isModelsBase)
 				{
 					var modelsOnTable = (elementOnTable as ModelsBaseContainer).ModelsOnTable;
@@ -2011,7 +2010,7 @@ namespace Game.Table
 			else
 			{
 				var state = touchManager.State;
-				var condition = state == TouchManager.States.Ended;
+				var condition = state == TouchManager.States.Up;
 				if (condition)
 				{
 					_tc.TableCommandsUndoRedo.ExecuteCommand(_tc.TableCommandsUndoRedo.MoveRotateElementsCommand);

@@ -59,7 +59,7 @@ namespace Game.Table
             }
             else
             {
-                if (touchManager.State == TouchManager.States.DOWN)
+                if (touchManager.State == TouchManager.States.Down)
                 {
                     _totalDistance = 0;
                     CalculateDistanceInInches();
@@ -68,7 +68,7 @@ namespace Game.Table
                     _lastDrawnLinePos = touchManager.currentLocalTouchPosition;
                     _multiplayer.SendMessage("Drawing", 0, x, y);
                 }
-                else if (touchManager.State == TouchManager.States.UP)
+                else if (touchManager.State == TouchManager.States.Up)
                 {
                     _touchDown.Value = false;
                 }

@@ -5,7 +5,6 @@ using Framework.Mvvm;
 using Framework.Touch;
 using Game.Data;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 namespace Game.Table
 {
@@ -159,12 +158,12 @@ namespace Game.Table
             }
             else
             {
-                if (touchManager.State == TouchManager.States.DOWN)
+                if (touchManager.State == TouchManager.States.Down)
                 {
                     _previousTwoFingersDistance = 0;
                     _tc.TableContent.SetDistanceLineWorldPosition(touchManager.currentWorldTouchPosition);
                 }
-                else if (touchManager.State == TouchManager.States.UP)
+                else if (touchManager.State == TouchManager.States.Up)
                 {
                     _tc.TableContent.ClearDistanceLine();
 

@@ -5,7 +5,7 @@ using Game.Common.BinaryData;
 using Game.Common.Data;
 using Game.Table.UndoCommands;
 using UnityEngine;
-using static Framework.Common.Locator;
+using Framework.Common;
 
 namespace Game.Table
 {
@@ -24,7 +24,7 @@ namespace Game.Table
         [SerializeField] private MarkerVM _clonableMarker = null;
         [SerializeField] private SpriteRenderer _highlighter = null;
 
-        private TableComponents _tc => Get<TableComponents>();
+        private TableComponents _tc => Locator.Get<TableComponents>();
         
         private Dictionary<int, MarkerVM> _allMarkers = new Dictionary<int, MarkerVM>();
 
@@ -69,7 +69,7 @@ namespace Game.Table
                 if (element == null || !element.IsInteractable) continue;
                 switch (element.ElementType)
                 {
-                    case ElementType.Base:
+                    case ElementType.Container:
                     case ElementType.Model:
                     {
                         if (_tc.TableContent.SelectedModels.Count != 1 && (element as ModelOnTable)?.ModelsBaseContainerLink != null) continue;
@@ -174,7 +174,7 @@ namespace Game.Table
             
             switch (element.ElementType)
             {
-                case ElementType.Base:
+                case ElementType.Container:
                 case ElementType.Model:
                     _selectionState.Value = _allMarkers.ContainsKey(element.uniqueId) ? SelectionState.Active : SelectionState.Inactive;
                     break;

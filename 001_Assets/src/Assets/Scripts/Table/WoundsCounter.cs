@@ -1,4 +1,3 @@
-using Framework.Common.Mvvm;
 using Framework.Extensions;
 using Framework.Mvvm;
 using Game.Common.BinaryData;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Text.RegularExpressions;
-using Framework.Common.Utils;
 using Framework.Display;
 using Game.Common.BinaryData;
 

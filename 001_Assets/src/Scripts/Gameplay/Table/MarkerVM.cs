@@ -1,4 +1,3 @@
-using Framework.Common.Mvvm;
 using Framework.Mvvm;
 
 namespace Game.Table

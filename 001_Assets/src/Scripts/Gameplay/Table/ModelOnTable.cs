@@ -2,12 +2,8 @@ using System.Collections.Generic;
 using Framework.Assets;
 using Framework.Common;
 using Framework.Common.Data;
-using Framework.Common.Mvvm;
-using Framework.Display;
 using Framework.Events;
 using Framework.Extensions;
-using Framework.Mvvm;
-using Framework.Other;
 using Framework.Touch;
 using Game.Common.BinaryData;
 using Game.Common.Data;
@@ -159,7 +155,7 @@ namespace Game.Table
                 _woundsCounter.Model = Model;
             }
 
-            bool isHidden = Model.ElementType == ElementType.Token && !IsInteractable && Model.hidden == 1;
+            bool isHidden = Model.ElementType == ElementType.Model && !IsInteractable && Model.hidden == 1;
             if (isHidden != _hidden)
             {
                 _hidden = isHidden;

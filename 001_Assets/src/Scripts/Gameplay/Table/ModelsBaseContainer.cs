@@ -2,13 +2,10 @@ using System.Collections.Generic;
 using Common.Data;
 using Framework.Common;
 using Framework.Common.Data;
-using Framework.Common.Mvvm;
 using Framework.Extensions;
-using Framework.Mvvm;
 using Game.Common.BinaryData;
 using Game.Common.Data;
 using Game.Common.Multiplayer;
-using Game.Data;
 using Game.Multiplayer;
 using UnityEngine;
 
@@ -123,7 +120,7 @@ namespace Game.Table
             Vector2 lastMainModelPosition = Vector2.zero;
             foreach (var element in ModelsOnTable)
             {
-                if (element.ElementType == ElementType.Token)
+                if (element.ElementType == ElementType.Model)
                 {
                     Vector2 position = Quaternion.Euler(0, 0, -Model.rotation) * new Vector2(element.Model.x - Model.x,
                                            element.Model.y - Model.y);

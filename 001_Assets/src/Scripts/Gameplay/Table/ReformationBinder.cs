@@ -1,7 +1,5 @@
 using Framework.Common;
-using Framework.Events;
 using Framework.Mvvm;
-using Game.ClassicPanel;
 using Game.Table.UndoCommands;
 using UnityEngine;
 

@@ -68,8 +68,8 @@ namespace Game.Table
                 bool usernameFound = false;
                 switch (element.ElementType)
                 {
-                    case ElementType.Token:
-                    case ElementType.DefaultModel:
+                    case ElementType.Container:
+                    case ElementType.Model:
                         if (Locator.Get<ChatService>().Model?.Players?.Count > 0)
                         {
                             foreach (PlayerBasicData player in Locator.Get<ChatService>().Model.Players)

@@ -4,7 +4,6 @@ using Framework.Common;
 using Framework.Data;
 using Framework.Events;
 using Framework.Extensions;
-using Framework.Languages;
 using Framework.Mvvm;
 using Framework.Popups.Message;
 using Game.Common.Data;

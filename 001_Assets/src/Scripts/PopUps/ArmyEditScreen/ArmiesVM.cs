@@ -1,5 +1,6 @@
 using System;
 using Framework.Mvvm;
+using Game.Data;
 
 
 namespace Game.Popups.EditArmy

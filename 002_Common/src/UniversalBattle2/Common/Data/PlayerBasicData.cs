@@ -3,7 +3,8 @@ namespace Game.Common.Data {
 		Guest = 0,
 		Registered = 1,
 		Pro = 2,
-        Moderator = 3
+        Moderator = 3,
+        Legendary = 4
     }
 
 	public partial class PlayerBasicData {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Framework.Common;
-using Framework.Common.Logging;
 using Framework.Common.Mvvm;
 using Framework.Extensions;
 using Framework.Mvvm;

@@ -1,6 +1,5 @@
 using Framework.Common.Mvvm;
 using Framework.Common;
-using Framework.Common.Logging;
 using Framework.Mvvm;
 using Framework.Popups.Message;
 using Game.Chat;

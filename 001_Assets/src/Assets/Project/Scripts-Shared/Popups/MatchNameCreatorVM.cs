@@ -49,7 +49,7 @@ namespace Game.Popups
             }
             if (_passwordTweener == null)
             {
-                _passwordTweener = new TweenerManager().SetEquation(TweenEquation.EquationEnum.EaseOutQuad);
+                _passwordTweener = new TweenerManager().SetEquation(TweenEquation.EquationEnum.QuadEaseOut);
                 TickerController.AddUpdateable(_passwordTweener);
             }
             _passwordTweener.Tween(0.2f, 0).SetUpdateDelegate(OnSizeChange, true);

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Framework.Common.Commands;
-using Game.Common.BinaryData;
-using UnityEngine;
 using static Framework.Common.Locator;
 
 namespace Game.Table.UndoCommands

@@ -5,7 +5,6 @@ using Framework.Extensions;
 using Game.Common.BinaryData;
 using Game.Common.Data;
 using Game.Multiplayer;
-using UnityEngine;
 using static Framework.Common.Locator;
 
 namespace Game.Table.UndoCommands
@@ -25,7 +24,7 @@ namespace Game.Table.UndoCommands
 
         public virtual void Execute()
         {
-            Get<TableComponents>().TableContent.AddElements(_elements, withSelfManage: true);
+            Get<TableComponents>().TableContent.AddElements(_elements, selectElements: true);
             if (_wasDeletedOnce)
             {
                 var elementsListBinaryData = new ElementsListBinaryData();
@@ -49,7 +48,7 @@ namespace Game.Table.UndoCommands
                 
                 if (_tableContent.AllElementsOnTable.TryGetValue(binaryData.uniqueId, out var elementBase) && !elementBase.gameObject.IsDestroyed())
                 {
-                    if (elementBase.ElementType == ElementType.Base)
+                    if (elementBase.ElementType == ElementType.Container)
                     {
                         while ((elementBase as ModelsBaseContainer).ModelsOnTable.Count > 0)
                         {

@@ -4,6 +4,7 @@ using Common.Data;
 using Framework.Common.Commands;
 using Framework.Common.Data;
 using Game.Common.BinaryData;
+using Game.Common.Data;
 using UnityEngine;
 using static Framework.Common.Locator;
 using IMultiplayerServerService = Game.Multiplayer.IMultiplayerServerService;
@@ -94,7 +95,7 @@ namespace Game.Table.UndoCommands
             var markersInTable = new Dictionary<ModelOnTable, Vector2>();
             foreach (var model in mbc.ModelsOnTable)
             {
-                if (model.ElementType == ElementType.Marker)
+                if (model.ElementType == ElementType.Tool)
                 {
                     markersInTable[model] = new Vector2(model.Model.x, model.Model.y);
                     continue;

@@ -49,7 +49,7 @@ namespace Game.Table
 
         private void OnChange(ElementOnTable element)
         {
-            if (element != null && (element.ElementType == ElementType.Unit || element.ElementType == ElementType.Model))
+            if (element != null && (element.ElementType == ElementType.Container || element.ElementType == ElementType.Model))
             {
                 _canEditLinesOfSight.Value = true;
 

@@ -70,7 +70,7 @@ namespace Game.Table
                     Locator.Get<TableComponents>().TableContent.PositionAroundModelModifiers();
                     SetBarAndText();
                 }
-                else if (touchManager.State == TouchManager.States.Ended && _moveCommand != null)
+                else if (touchManager.State == TouchManager.States.Up && _moveCommand != null)
                 {
                     Model.info = _positionsInfo = GetParsedString();
                     _moveCommand.SetPositionInfo(_positionsInfo);

@@ -1,7 +1,6 @@
 using Framework.Common;
 using Framework.Assets;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Game.Table
 {

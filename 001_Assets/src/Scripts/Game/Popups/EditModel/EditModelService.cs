@@ -2,7 +2,6 @@ using Framework.Assets;
 using Framework.Common;
 using Framework.Data;
 using Framework.Mvvm;
-using Framework.Netcode;
 using Game.Common.Data;
 using Game.Data;
 using System;

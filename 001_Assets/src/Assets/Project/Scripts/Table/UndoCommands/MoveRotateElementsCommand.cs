@@ -1,5 +1,4 @@
 using System;
-using Common.Extensions;
 using Framework.Common;
 using Framework.Common.Commands;
 using Framework.Common.Data;
@@ -57,7 +56,7 @@ namespace Game.Table.UndoCommands
                 IDataService dataService = Locator.Get<IDataService>();
                 switch (element.ElementType)
                 {
-                    case ElementType.Token:
+                    case ElementType.Container:
                     case ElementType.Model:
                         Locator.Get<ChatService>().LogMovingElement(dataService.UserData.id, movementDistanceInInches, movementRotation, element.Model.name);
                         break;

@@ -1,5 +1,4 @@
 using Framework.Common.Commands;
-using Game.Common.BinaryData;
 using Game.Multiplayer;
 using Framework.Common;
 

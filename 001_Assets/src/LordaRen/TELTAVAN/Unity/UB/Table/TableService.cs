@@ -1,7 +1,7 @@
 using Framework.Common;
 using Framework.Common.Data;
+using Framework.Common.Mvvm;
 using Framework.Mvvm;
-using Game.Common;
 using Game.Common.BinaryData;
 using Game.Common.Data;
 using Game.Data;
@@ -64,7 +64,7 @@ namespace Game.Table
         {
             Model.RoomData = roomData;
             Locator.Get<TableMapService>().Set(roomData.groundId, roomData.groundWidth, roomData.groundHeight);
-            _tc.TableContent.AddElementsFromUser(roomData.elements);
+            _tc.TableContent.AddElementsFromUser(roomData.elements, 0);
             if (roomData.mapLocked)
                 Locator.Get<TableMapService>().SetMapLockInternal(roomData.mapLocked);
         }

@@ -4,12 +4,8 @@ using Framework.Common;
 using Framework.Extensions;
 using Framework.Mvvm;
 using Framework.Ticker;
-using Game.Common.BinaryData;
-using Game.Common.Data;
 using Game.Data;
 using Game.Multiplayer;
-using TMPro;
-using UnityEngine;
 
 namespace Game.Table
 {
@@ -58,7 +54,7 @@ namespace Game.Table
 
                         _playing.Value = true;
                         _pausedSeconds = 0;
-                        _ticker ??= TickerController.AddTimeout(1, UpdateTimer);
+                        _ticker ??= TickerController.AddTimeout(1, UpdateTimer, true);
                     }
                 }
 

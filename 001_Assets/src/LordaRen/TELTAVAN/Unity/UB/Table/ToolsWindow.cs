@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Framework.Common;
 using Framework.Mvvm;
-using Game.Common.BinaryData;
 using Game.Common.Data;
 using Game.Data;
-using Game.Multiplayer;
 using Game.Server;
 using UnityEngine;
 
@@ -123,7 +121,7 @@ namespace Game.Table
 
         public void AddModel(ModelDataModel model, Vector2 dropPosition)
         {
-            _tc.TableContent.RequestToAddModels(model, ElementType.Symbol, dropPosition.x, dropPosition.y);
+            _tc.TableContent.RequestToAddModels(model, ElementType.Tool, dropPosition.x, dropPosition.y);
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Game.Table
             }
 
             var elementType = element.ElementType;
-            if (elementType == ElementType.Model || elementType == ElementType.Tooltab)
+            if (elementType == ElementType.Model || elementType == ElementType.Container)
             {
                 _selectionState.Value = element.activated == 1 ? SelectionState.Active : SelectionState.Inactive;
             }
@@ -82,7 +82,7 @@ namespace Game.Table
                 if (!e.IsInteractable)
                     continue;
                 var elementType = e.ElementType;
-                if (!(elementType == ElementType.Model || elementType == ElementType.Tooltab))
+                if (!(elementType == ElementType.Model || elementType == ElementType.Container))
                     continue;
                 if (_tc.TableContent.SelectedModels.Count == 1 || !((e as ModelOnTable)?.ModelsBaseContainerLink != null))
                 {
@@ -117,7 +117,7 @@ namespace Game.Table
                 if (_tc.TableContent.AllElementsOnTable.TryGetValue(i, out var e))
                 {
                     var elementType = e.ElementType;
-                    if (elementType == ElementType.Model || elementType == ElementType.Tooltab)
+                    if (elementType == ElementType.Model || elementType == ElementType.Container)
                     {
                         e.Model.activated = activated;
                         e.Model.RaiseChange();

@@ -7,6 +7,7 @@ using Framework.Ticker;
 using Framework.Utils;
 using Game.Data;
 using Game.Login;
+using Game.Server;
 using UnityEngine;
 
 

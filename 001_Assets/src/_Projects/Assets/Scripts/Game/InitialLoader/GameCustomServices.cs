@@ -4,7 +4,6 @@ using Framework.Analytics;
 using Framework.Analytics.Providers;
 using Framework.Common;
 using Framework.Common.Data;
-using Framework.Common.Text;
 using Framework.Data;
 using Framework.Purchases;
 using Framework.Text;

@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Common.Extensions;
 using Framework.Assets;
 using Framework.Common;
 using Framework.Common.Data;
 using Framework.Common.Mvvm;
-using Framework.Common.Text;
 using Framework.Data;
 using Framework.Mvvm;
 using Framework.Popups.Message;
-using Framework.Serialization;
 using Framework.Utils;
 using Game.Data;
 using Game.Languages;

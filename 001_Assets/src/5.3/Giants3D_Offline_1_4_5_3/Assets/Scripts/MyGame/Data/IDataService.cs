@@ -1,5 +1,4 @@
 using Framework.Common;
-using Framework.Common.Data.Struct;
 using Framework.Data;
 using Framework.Utils;
 using Game.Common.Data;

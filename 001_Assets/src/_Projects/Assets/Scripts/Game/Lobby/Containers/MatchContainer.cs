@@ -1,7 +1,6 @@
 using System;
 using Framework.Assets;
 using Framework.Common;
-using Framework.Common.Text;
 using Framework.Mvvm;
 using Framework.Popups;
 using Game.Multiplayer;

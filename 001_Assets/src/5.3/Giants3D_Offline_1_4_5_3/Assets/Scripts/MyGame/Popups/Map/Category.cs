@@ -5,6 +5,7 @@ namespace Game.Popups.Map
         Basic,
         Mine,
         Favourite,
-        Search
+        Search,
+        Mostused
     }
 }

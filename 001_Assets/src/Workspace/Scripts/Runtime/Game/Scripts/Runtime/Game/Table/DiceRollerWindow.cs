@@ -1,12 +1,10 @@
 using Framework.Common;
 using Framework.Mvvm;
-using Game.Common.Data;
 using Game.Data;
 using Game.Languages;
 using Game.Multiplayer;
 using PlayerIOClient;
 using UnityEngine;
-using UnityEngine.UI;
 using Message = PlayerIOClient.Message;
 
 namespace Game.Table

@@ -1,11 +1,10 @@
-using System;
 using System.Collections.Generic;
+using Framework.Common;
 using Framework.Common.Data;
 using Framework.Mvvm;
 using Game.Chat;
 using Game.Common.BinaryData;
 using Game.Common.Data;
-using Game.Data;
 using Game.Multiplayer;
 using PlayerIOClient;
 

@@ -1,7 +1,7 @@
+using Framework.Common;
 using Framework.Extensions;
 using Framework.Mvvm;
 using Framework.Touch;
-using Game.Common.Data;
 using Game.Data;
 using UnityEngine;
 using UnityEngine.EventSystems;

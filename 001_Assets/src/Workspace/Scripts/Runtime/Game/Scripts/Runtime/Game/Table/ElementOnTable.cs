@@ -3,7 +3,6 @@ using Framework.Display;
 using Framework.Extensions;
 using Framework.Mvvm;
 using Framework.Touch;
-using Game.Chat;
 using Game.Common.BinaryData;
 using Game.Common.Data;
 using Game.Data;

@@ -1,0 +1,7 @@
+namespace Game.Data
+{
+    public class MapsCount
+    {
+        public int maps_count;
+    }
+}
