@@ -195,7 +195,7 @@ namespace Game.Table
         public void GoToLobbyRoom()
         {
             PlayerIOHelper.JoinRoom("LobbyUB2_v10", "Lobby", "",
-                OnLobbyJoined);
+                OnLobbyJoined, true);
         }
 
         private void OnLobbyJoined(bool success)

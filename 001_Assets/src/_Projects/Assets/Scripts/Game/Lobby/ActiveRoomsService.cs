@@ -37,7 +37,7 @@ namespace Game.Lobby
 					string dateFormat = "MMMM dd, yyyy - H:mm:ss";
 					var date1 = DateTime.ParseExact(x.RoomData["date"], dateFormat, CultureInfo.InvariantCulture);
 					var date2 = DateTime.ParseExact(y.RoomData["date"], dateFormat, CultureInfo.InvariantCulture);
-					return date1 < date2 ? 1 : -1;
+					return date2.CompareTo(date1);
 				}
 			}
 
