@@ -53,7 +53,7 @@ namespace UnityEngine
         internal Component AttachComponent(Type type, bool runLifecycle)
         {
             if (type == typeof(Transform) && _components.Count > 0) return transform;
-            if (type == typeof(RectTransform) && transform is Transform old && !(old is RectTransform))
+            if (type == typeof(RectTransform) && _components.Count > 0 && transform is Transform old && !(old is RectTransform))
             {
                 var rt = (RectTransform)Create(type);
                 rt.CopyFrom(old);

@@ -1,8 +1,13 @@
-// Stand-in for the Unity engine (UnityEngine.Input): a player with no keyboard, mouse buttons or touches pressed.
+// Stand-in for the Unity engine (UnityEngine.Input): a player with no touches; keys held and mouse buttons released are
+// those a test puts in KeysHeld and MouseButtonsUp (none by default).
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public static class Input
     {
+        public static readonly HashSet<KeyCode> KeysHeld = new HashSet<KeyCode>();
+        public static readonly HashSet<int> MouseButtonsUp = new HashSet<int>();
         public static bool anyKey => false;
         public static bool anyKeyDown => false;
         public static int touchCount => 0;
@@ -12,12 +17,12 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta => Vector2.zero;
         public static Touch GetTouch(int index) => touches[index];
-        public static bool GetKey(KeyCode key) => false;
+        public static bool GetKey(KeyCode key) => KeysHeld.Contains(key);
         public static bool GetKeyDown(KeyCode key) => false;
         public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetMouseButton(int button) => false;
         public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
+        public static bool GetMouseButtonUp(int button) => MouseButtonsUp.Contains(button);
         public static float GetAxis(string axisName) => 0f;
         public static bool GetButtonDown(string buttonName) => false;
     }

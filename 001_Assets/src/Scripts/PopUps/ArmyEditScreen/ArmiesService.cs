@@ -41,6 +41,7 @@ namespace Game.Popups.EditArmy
                 }
 
                 Model.LoadedArmy.models = Model.LoadedArmy.models.AddToArray(e.Model);
+                Model.CanAddModel = Model.LoadedArmy.models.Length < _maxModelsPerArmy;
 
                 Model.RaiseChange();
                 Model.LoadedArmy.RaiseChange();
@@ -357,6 +358,8 @@ namespace Game.Popups.EditArmy
             {
                 Model.LoadedArmy.name = armyName;
                 Model.LoadedArmy.RaiseChange();
+                foreach (var b in Model.Armies)
+                    if (b.Army == Model.LoadedArmy) { b.Name = armyName; b.RaiseChange(); }
 
                 var d = EndPoints.GetRequestBase();
                 d.Add("event", "changeName");
@@ -401,6 +404,8 @@ namespace Game.Popups.EditArmy
                     if (Model.LoadedArmy.models[i].id == model.id)
                     {
                         Model.LoadedArmy.models = Model.LoadedArmy.models.RemoveFromArrayIndex(i);
+                        Model.CanAddModel = Model.LoadedArmy.models.Length < _maxModelsPerArmy;
+                        Model.RaiseChange();
                         Model.LoadedArmy.RaiseChange();
                         return;
                     }

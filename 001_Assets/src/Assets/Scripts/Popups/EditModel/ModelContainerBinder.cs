@@ -403,7 +403,7 @@ namespace Game.Popups.EditModel
                         Transform holder = _piecesContainer.transform.GetChild(i);
                         if (holder.gameObject.activeSelf && squaredlineRect.Overlaps(holder.GetBounds(_piecesContainer.transform)))
                         {
-                            _selectedPieces.Add(holder.gameObject.GetComponent<ModelPiecePositionVMLoader>().Model);
+                            _selectedPieces.AddUnique(holder.gameObject.GetComponent<ModelPiecePositionVMLoader>().Model);
                         }
                     }
                     FitModelInContainer();
@@ -415,7 +415,7 @@ namespace Game.Popups.EditModel
         {
             Deselect();
 
-            if (_piecesContainer.transform.childCount == 0)
+            if (_editingModel.parsedCode.modelPiecePositions.Length == 0)
             {
                 Locator.Get<MessagePromptDeliveryService>().Deliver(Words.pleaseAddModelPieces.Localize());
                 return;
