@@ -89,7 +89,7 @@ namespace Game.Table
 
         public void AddModel(ModelDataModel model)
         {
-            _tc.TableContent.RequestToAddModels(model, Game.Common.Data.ElementType.Model, 0, 0);
+            _tc.TableContent.RequestToAddModels(model, Game.Common.Data.ElementType.Scenic, 0, 0);
 
             Model.RaiseChange(MODEL_REQUESTED);
         }

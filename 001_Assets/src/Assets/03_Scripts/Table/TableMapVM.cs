@@ -33,7 +33,7 @@ namespace Game.Table
 
         public void AddModel(ModelDataModel model, Vector2 dropPosition)
         {
-            Locator.Get<TableComponents>().TableContent.RequestToAddModels(model, Common.Data.ElementType.Model, dropPosition.x, dropPosition.y);
+            Locator.Get<TableComponents>().TableContent.RequestToAddModels(model, Common.Data.ElementType.Scenic, dropPosition.x, dropPosition.y);
         }
     }
 }
