@@ -22,7 +22,6 @@ namespace Tests.Jobs;
 // user signed in; prompts delivered go to Prompts.
 public abstract class EditorTest : GameTest
 {
-    protected readonly List<MessagePromptModel> Prompts = new();
     protected UserDataModel Me;
 
     protected EditorTest()
@@ -34,11 +33,7 @@ public abstract class EditorTest : GameTest
     protected void Ready(int rank = 1)
     {
         StartGame();
-        var loader = ShowLoadingScreen();
-        Invoke(loader, "_load");
-        Assert.True(RunUntil(() => loader.Get<bool>("_isDone")));
-        var delivery = Locator.Get<MessagePromptDeliveryService>().Model;
-        delivery.OnChange += () => { if (delivery.Message != null) Prompts.Add(delivery.Message); };
+        Assert.True(Load().Get<bool>("_isDone"));
         SignIn("alice", "secret", rank);
         Me = Locator.Get<IDataService>().UserData;
     }

@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
 using Backend;
 using Framework;
 using Framework.Common;
 using Framework.Mvvm;
+using Framework.Popups.Message;
 using Framework.Utils;
 using Game.Login;
 using Newtonsoft.Json.Linq;
@@ -19,6 +21,7 @@ public abstract class GameTest : FrameworkTest
 {
     protected readonly BackendServer Backend = BackendServer.StartNew();
     protected Main Main { get; private set; }
+    protected readonly List<MessagePromptModel> Prompts = new();
 
     protected GameTest()
     {
@@ -37,12 +40,23 @@ public abstract class GameTest : FrameworkTest
         }
     };
 
-    /// <summary>Boots the game and runs frames until Main has registered the services.</summary>
+    /// <summary>Boots the game and runs frames until Main has registered the services; prompts delivered go to Prompts.</summary>
     protected Main StartGame()
     {
         Main = Player.Boot(Settings);
         Assert.True(RunUntil(() => IsReady(Main)));
+        var delivery = Locator.Get<MessagePromptDeliveryService>().Model;
+        delivery.OnChange += () => { if (delivery.Message != null) Prompts.Add(delivery.Message); };
         return Main;
+    }
+
+    /// <summary>The initial loader run as its loading screen runs it, until it is done or in error.</summary>
+    protected InitialLoaderVM Load()
+    {
+        var loader = ShowLoadingScreen();
+        Invoke(loader, "_load");
+        Assert.True(RunUntil(() => loader.Get<bool>("_isDone") || loader.Get<bool>("_isError")));
+        return loader;
     }
 
     /// <summary>The loading screen, as the player shows it; returns its view model once started.</summary>

@@ -29,7 +29,6 @@ namespace Tests.Jobs;
 // Base of the gate tests: the game started with its game data loaded by the initial loader, and a user signed in with a rank (0: a guest; 2 and above: raised by Store.SetRank).
 public abstract class GateTest : GameTest
 {
-    protected readonly List<MessagePromptModel> Prompts = new();
     protected static List<PopupModel> Popups => Locator.Get<IPopupsStackService>().Model.Popups;
     protected static UserDataModel User => Locator.Get<IDataService>().UserData;
 
@@ -37,11 +36,7 @@ public abstract class GateTest : GameTest
     protected void Begin(int rank)
     {
         StartGame();
-        var delivery = Locator.Get<MessagePromptDeliveryService>().Model;
-        delivery.OnChange += () => { if (delivery.Message != null) Prompts.Add(delivery.Message); };
-        var loader = ShowLoadingScreen();
-        Invoke(loader, "_load");
-        Assert.True(RunUntil(() => loader.Get<bool>("_isDone")));
+        Assert.True(Load().Get<bool>("_isDone"));
         if (rank == 0)
         {
             var login = Locator.Get<LoginService>();

@@ -39,9 +39,7 @@ public abstract class TableTest : GameTest
     protected void EnterRoom(System.Action before = null)
     {
         StartGame();
-        var loader = ShowLoadingScreen(); // the game data (unit symbols) comes with the loader
-        Invoke(loader, "_load");
-        Assert.True(RunUntil(() => Locator.Get<IDataService>().GameData != null && loader.Get<bool>("_isDone")));
+        Assert.True(Load().Get<bool>("_isDone")); // the game data (unit symbols) comes with the loader
         SignIn();
         foreach (var id in new[] { 111, 206 }) Backend.Store.FindModel(id).Image = AssetServer.GroundPng; // opaque
         before?.Invoke();

@@ -23,14 +23,11 @@ namespace Tests.Jobs;
 // and lobby changes it raises recorded; a second player on the room server through the Player.IO SDK (Peer).
 public abstract class RoomsTest : GameTest
 {
-    protected readonly List<MessagePromptModel> Prompts = new();
     protected int GoneToTable, GoneToLobby;
 
     protected void Start()
     {
         StartGame();
-        var delivery = Locator.Get<MessagePromptDeliveryService>().Model;
-        delivery.OnChange += () => { if (delivery.Message != null) Prompts.Add(delivery.Message); };
         var lobby = Locator.Get<LobbyService>().Model;
         lobby.OnChange += () => { if (lobby.GetChangedName() == LobbyService.GO_TO_TABLE) GoneToTable++; };
         var table = Locator.Get<TableService>().Model;

@@ -17,18 +17,10 @@ namespace Tests.Jobs;
 // The start: no saved sign-in, saved sign-in, initial message, deprecation, backend down.
 public class GameStartTests : GameTest
 {
-    private readonly List<MessagePromptModel> _prompts = new();
-
-    // Boots, runs the loader to done or error and returns it; prompts delivered meanwhile go to _prompts.
     private InitialLoaderVM Start()
     {
         StartGame();
-        var delivery = Locator.Get<MessagePromptDeliveryService>().Model;
-        delivery.OnChange += () => { if (delivery.Message != null) _prompts.Add(delivery.Message); };
-        var loader = ShowLoadingScreen();
-        Invoke(loader, "_load");
-        Assert.True(RunUntil(() => loader.Get<bool>("_isDone") || loader.Get<bool>("_isError")));
-        return loader;
+        return Load();
     }
 
     private static void SaveSignIn(string username, string password)
@@ -78,7 +70,7 @@ public class GameStartTests : GameTest
 
         Assert.Equal(4, loader.Get<int>("_stepId"));
         Assert.False(loader.Get<bool>("_isError"));
-        Assert.Single(_prompts);
+        Assert.Single(Prompts);
         Assert.Equal(0, PlayerPrefs.GetInt("autoLogin", 1));
         Assert.True(PageLoaded("Login"));
     }
@@ -92,7 +84,7 @@ public class GameStartTests : GameTest
 
         var loader = Start();
 
-        var prompt = Assert.Single(_prompts);
+        var prompt = Assert.Single(Prompts);
         Assert.Equal(("Maintenance", "Back soon", block == 1), (prompt.Title, prompt.Message, prompt.DisableDefaultClose));
         Assert.Equal(block == 1, loader.Get<bool>("_isError"));
         Assert.Equal(block == 1 ? 3 : 4, loader.Get<int>("_stepId"));
