@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Mathf): float maths helpers as Unity defines them.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -20,37 +21,13 @@ namespace UnityEngine
         public static int Abs(int value) => Math.Abs(value);
 
         public static float Min(float a, float b) => a < b ? a : b;
-        public static float Min(params float[] values)
-        {
-            if (values.Length == 0) return 0f;
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
-            return m;
-        }
+        public static float Min(params float[] values) => values.Length == 0 ? 0f : values.Min();
         public static int Min(int a, int b) => a < b ? a : b;
-        public static int Min(params int[] values)
-        {
-            if (values.Length == 0) return 0;
-            int m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
-            return m;
-        }
+        public static int Min(params int[] values) => values.Length == 0 ? 0 : values.Min();
         public static float Max(float a, float b) => a > b ? a : b;
-        public static float Max(params float[] values)
-        {
-            if (values.Length == 0) return 0f;
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
-            return m;
-        }
+        public static float Max(params float[] values) => values.Length == 0 ? 0f : values.Max();
         public static int Max(int a, int b) => a > b ? a : b;
-        public static int Max(params int[] values)
-        {
-            if (values.Length == 0) return 0;
-            int m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
-            return m;
-        }
+        public static int Max(params int[] values) => values.Length == 0 ? 0 : values.Max();
 
         public static float Ceil(float f) => (float)Math.Ceiling(f);
         public static float Floor(float f) => (float)Math.Floor(f);
