@@ -3,6 +3,10 @@ using System.Linq;
 using Game.Common.Data;
 using Game.Data;
 using Game.Table;
+using Framework.Mvvm;
+using Framework.Touch;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Jobs;
@@ -35,6 +39,35 @@ public class TableAddTests : TableTest
         Assert.All(added, e => Assert.Equal(ElementType.Tool, e.ElementType));
         Assert.Equal("...", Field<TMPro.TMP_Text>(added[2], "_text").text);
         Assert.Equal(4, BobGot.Count(m => m.Type == "AddElementsList"));
+    }
+
+    [Fact]
+    public void AToolDraggedFromItsWindowLandsAtTheDropPoint()
+    {
+        EnterRoom();
+        var tools = Add<ToolsWindow>();
+        Assert.True(RunUntil(() => tools.Get<IList<ModelDataModel>>("_models")?.Any(m => m.id == 27) == true));
+        var icon = new GameObject("Icon", typeof(RawImage));
+        icon.SetActive(false);
+        var drag = Add<DragAndDropAddModel>(("_isRotatedObserver", new Observer()), ("_scrollRect", new GameObject("Scroll", typeof(ScrollRect)).GetComponent<ScrollRect>()),
+            ("_selectIcon", icon.GetComponent<RawImage>()), ("_addModelAtPosition", tools));
+        Invoke(drag, "_selectModel", tools.Get<IList<ModelDataModel>>("_models").First(m => m.id == 27));
+        Input.MouseButtonsHeld.Add(0);
+        ExtendedStandaloneInputModule.Instance.GetPointerEventData(-1).pointerEnter = Tc.GroundCollider.gameObject;
+        Input.mousePosition = Px(30, 10);
+        Engine.Frame();
+        Input.MouseButtonsHeld.Clear();
+        Input.MouseButtonsUp.Add(0);
+        Engine.Frame();
+        Input.MouseButtonsUp.Clear();
+        Frames();
+
+        var tool = Assert.Single(Tc.Tools.Elements);
+        Assert.Equal(27, tool.ModelId);
+        var at = Tc.TableElements.InverseTransformPoint(new Vector3(30, 10));
+        Assert.Equal(at.x, tool.transform.localPosition.x, 2);
+        Assert.Equal(at.y, tool.transform.localPosition.y, 2);
+        Assert.Equal(27, List(Last(BobGot, "AddElementsList")).elements[0].modelId);
     }
 
     [Fact]

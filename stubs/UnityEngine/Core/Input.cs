@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.Input): a player with no touches; keys held and mouse buttons released are
-// those a test puts in KeysHeld and MouseButtonsUp (none by default).
+// Stand-in for the Unity engine (UnityEngine.Input): a player with no touches; keys held, mouse buttons held and mouse
+// buttons released are those a test puts in KeysHeld, MouseButtonsHeld and MouseButtonsUp (none by default).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,6 +7,7 @@ namespace UnityEngine
     public static class Input
     {
         public static readonly HashSet<KeyCode> KeysHeld = new HashSet<KeyCode>();
+        public static readonly HashSet<int> MouseButtonsHeld = new HashSet<int>();
         public static readonly HashSet<int> MouseButtonsUp = new HashSet<int>();
         public static bool anyKey => false;
         public static bool anyKeyDown => false;
@@ -20,7 +21,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => KeysHeld.Contains(key);
         public static bool GetKeyDown(KeyCode key) => false;
         public static bool GetKeyUp(KeyCode key) => false;
-        public static bool GetMouseButton(int button) => false;
+        public static bool GetMouseButton(int button) => MouseButtonsHeld.Contains(button);
         public static bool GetMouseButtonDown(int button) => false;
         public static bool GetMouseButtonUp(int button) => MouseButtonsUp.Contains(button);
         public static float GetAxis(string axisName) => 0f;
