@@ -51,14 +51,15 @@ public class BinaryDataTests
             groundId = 3, groundWidth = 60, groundHeight = 44, mapLocked = true,
             players = new() {
                 new() { id = 1, username = "ann", rank = 3 },
-                new() { id = 2, username = "bob", rank = 0, isSpectator = true } },
+                new() { id = 2, username = "bob", rank = 0, isSpectator = true },
+                new() { id = 3, username = "cy", rank = 4 } },
             elements = new() { Element(ElementType.Container, 10), Element(ElementType.Model, 11) } };
 
         var got = RoundTrip(room);
 
         Assert.Equal(("Room", (string)null, "ann", true, 77), (got.name, got.password, got.roomCreatedBy, got.isLobby, got.autoincrementModelId));
         Assert.Equal((3, 60, 44, true), (got.groundId, got.groundWidth, got.groundHeight, got.mapLocked));
-        Assert.Equal(new[] { (1, "ann", PlayerRank.Moderator, false), (2, "bob", PlayerRank.Guest, true) },
+        Assert.Equal(new[] { (1, "ann", PlayerRank.Moderator, false), (2, "bob", PlayerRank.Guest, true), (3, "cy", PlayerRank.Legendary, false) },
             got.players.ConvertAll(p => (p.id, p.username, p.Rank, p.isSpectator)));
         Assert.Equal(new[] { (10, ElementType.Container, 3, 0), (11, ElementType.Model, 0, 11) },
             got.elements.ConvertAll(e => (e.uniqueId, e.ElementType, e.containerColumns, e.containerUniqueId)));
@@ -66,14 +67,15 @@ public class BinaryDataTests
 
     static DiceRollsList Rolls() => new DiceRollsList { diceRolls = new() {
         new() { userId = 1, faces = 6, results = new() { 2, 5 } },
-        new() { userId = 2, faces = 20, results = new() } } };
+        new() { userId = 2, faces = 20, results = new() },
+        new() { userId = 3, faces = 8, results = null } } };
 
     [Fact]
     public void DiceRollsListKeepsEveryRoll()
     {
         var got = RoundTrip(Rolls());
 
-        Assert.Equal(new[] { (1, 6, "2,5"), (2, 20, "") },
+        Assert.Equal(new[] { (1, 6, "2,5"), (2, 20, ""), (3, 8, "") },
             got.diceRolls.ConvertAll(r => (r.userId, r.faces, string.Join(",", r.results))));
     }
 

@@ -10,6 +10,6 @@ namespace Game.Common.Data
 {
 	public partial class PlayerBasicData
 	{
-		public PlayerRank Rank { get { switch (rank) { case 0: return PlayerRank.Guest; case 1: return PlayerRank.Registered; case 2: return PlayerRank.Pro; case 3: return PlayerRank.Moderator; default: throw new ArgumentOutOfRangeException(); } } }
+		public PlayerRank Rank { get { switch (rank) { case 0: return PlayerRank.Guest; case 1: return PlayerRank.Registered; case 2: return PlayerRank.Pro; case 3: return PlayerRank.Moderator; case 4: return PlayerRank.Legendary; default: throw new ArgumentOutOfRangeException(); } } }
 	}
 }

@@ -262,6 +262,7 @@ namespace Framework.Common.Data
                 var c = parser.Binary_Class_Generic(t);
                 GetInt(c._position);
                 AddToBytes(c._bytes, c._position);
+                parser.Release(c);
             }
             else
             {
@@ -271,7 +272,7 @@ namespace Framework.Common.Data
                 {
                     throw new ArgumentOutOfRangeException(nameof(size), size, "Object size exceeds the remaining data.");
                 }
-                parser.Binary_Class_Generic(t, _bytes, _position);
+                parser.Release(parser.Binary_Class_Generic(t, _bytes, _position));
                 _position += size;
             }
 
@@ -313,7 +314,7 @@ namespace Framework.Common.Data
 
         public List<string> GetListString(List<string> list = null)
         {
-            return new List<string>(GetArrayString((list == null) ? null : list.ToArray()));
+            return new List<string>(GetArrayString((list == null) ? new string[0] : list.ToArray()));
         }
 
         public string[] GetArrayString(string[] arr = null)
@@ -343,7 +344,7 @@ namespace Framework.Common.Data
 
         public List<int> GetListInt(List<int> list = null)
         {
-            return new List<int>(GetArrayInt((list == null) ? null : list.ToArray()));
+            return new List<int>(GetArrayInt((list == null) ? new int[0] : list.ToArray()));
         }
 
         public int[] GetArrayInt(int[] arr = null)
@@ -402,7 +403,7 @@ namespace Framework.Common.Data
 
         public List<float> GetListFloat(List<float> list = null)
         {
-            return new List<float>(GetArrayFloat((list == null) ? null : list.ToArray()));
+            return new List<float>(GetArrayFloat((list == null) ? new float[0] : list.ToArray()));
         }
 
         public float[] GetArrayFloat(float[] arr = null)

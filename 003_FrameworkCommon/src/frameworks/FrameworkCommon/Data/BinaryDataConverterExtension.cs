@@ -9,6 +9,7 @@ namespace Framework.Common.Data
             var c = Locator.Get<BinaryDataConverterParser>().Binary_Class_Generic(obj);
             var bytes = new byte[c._position];
             Array.Copy(c._bytes, bytes, c._position);
+            Locator.Get<BinaryDataConverterParser>().Release(c);
             return bytes;
         }
 
@@ -16,12 +17,14 @@ namespace Framework.Common.Data
         {
             var t = new T();
             var c = Locator.Get<BinaryDataConverterParser>().Binary_Class_Generic(t, serializedData);
+            Locator.Get<BinaryDataConverterParser>().Release(c);
             return t;
         }
 
         public static void SetObject<T>(this T t, byte[] serializedData) where T : new()
         {
-            Locator.Get<BinaryDataConverterParser>().Binary_Class_Generic(t, serializedData);
+            var parser = Locator.Get<BinaryDataConverterParser>();
+            parser.Release(parser.Binary_Class_Generic(t, serializedData));
         }
     }
 }

@@ -38,8 +38,12 @@ namespace Framework.Common.Data
         {
             var c = _pool.Get(bytes, position);
             (_parsers[typeof(T)] as BinaryDataParser<T>).Parse(c, item);
-            _pool.Release(c);
             return c;
+        }
+
+        internal void Release(BinaryDataConverter c)
+        {
+            _pool.Release(c);
         }
 
         public byte[] GetBinaryData<T>(T obj) where T : new()
@@ -47,19 +51,20 @@ namespace Framework.Common.Data
             var c = Binary_Class_Generic(obj);
             var bytes = new byte[c._position];
             Array.Copy(c._bytes, bytes, c._position);
+            _pool.Release(c);
             return bytes;
         }
 
         public T GetObject<T>(byte[] serializedData) where T : new()
         {
             var t = new T();
-            Binary_Class_Generic(t, serializedData);
+            Release(Binary_Class_Generic(t, serializedData));
             return t;
         }
 
         public void SetObject<T>(T t, byte[] serializedData) where T : new()
         {
-            Binary_Class_Generic(t, serializedData);
+            Release(Binary_Class_Generic(t, serializedData));
         }
     }
 
