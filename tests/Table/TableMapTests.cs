@@ -58,6 +58,19 @@ public class TableMapTests : TableTest
     }
 
     [Fact]
+    public void ARectangleSelectsTheMapPiecesAddedAfterTheLock()
+    {
+        EnterRoom();
+        AddMapPiece();
+        Invoke(_map, "ToggleLock");
+        Invoke(_map, "AddModel", Map.Models[0]);
+        Frames();
+        var rock = Tc.Scenics.Elements.Last();
+        Drag(Tc.GroundCollider.GetComponent<TouchManager>(), Px(-200, -200), Px(200, 200));
+        Assert.Equal(new[] { rock }, Content.SelectedModels);
+    }
+
+    [Fact]
     public void ResettingTheMapAfterConfirmingClearsItsPiecesAndUndoBringsThemBack()
     {
         EnterRoom();
@@ -126,6 +139,24 @@ public class TableMapTests : TableTest
         Invoke(Tc.TableZoom, "ZoomIn");
         Invoke(Tc.TableZoom, "ResetTableFit");
         Assert.Equal((fit, Vector3.zero), (board.localScale.x, board.localPosition));
+    }
+
+    [Fact]
+    public void ZoomingAfterPanningKeepsThePointInTheMiddle()
+    {
+        EnterRoom();
+        var board = Tc.TableElements;
+        Input.KeysHeld.Add(KeyCode.LeftShift);
+        Drag(Tc.GroundCollider.GetComponent<TouchManager>(), Px(0, 0), Px(30, 40));
+        Input.KeysHeld.Clear();
+        Assert.NotEqual(Vector3.zero, board.localPosition);
+        var middle = board.InverseTransformPoint(Vector3.zero);
+        foreach (var zoom in new[] { "ZoomIn", "ZoomIn", "ZoomIn", "ZoomOut" })
+        {
+            Invoke(Tc.TableZoom, zoom);
+            Assert.Equal(middle.x, board.InverseTransformPoint(Vector3.zero).x, 2);
+            Assert.Equal(middle.y, board.InverseTransformPoint(Vector3.zero).y, 2);
+        }
     }
 
     [Fact]

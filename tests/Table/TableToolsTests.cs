@@ -1,8 +1,11 @@
 using System;
+using System.Collections;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using Framework.Data;
 using Framework.Touch;
+using Game.Data;
 using Game.Table;
 using TMPro;
 using UnityEngine;
@@ -36,6 +39,21 @@ public class TableToolsTests : TableTest
         for (int i = 0; i < 30; i++) Engine.Frame();
         Assert.Equal(152.4f, circle.transform.localPosition.x, 1);
         Assert.StartsWith("6''", text.text);
+    }
+
+    [Fact]
+    public void PickingTheSymbolsTwiceWhileTheyLoadShowsThem()
+    {
+        EnterRoom();
+        ((IDictionary)typeof(ToolsWindow).GetField("_modelsCache", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear(); // none loaded yet
+        var tools = Add<ToolsWindow>();
+        var shown = 0;
+        ((Framework.Mvvm.Observable<IList>)tools.Observables["_models"]).AddListener(l => shown += l?.Cast<ModelDataModel>().Any(m => m.id == 28) == true ? 1 : 0);
+        var symbols = Enum.ToObject(typeof(ToolsWindow).GetNestedType("Category", BindingFlags.NonPublic), 19);
+        Invoke(tools, "_setCategory", symbols);
+        Invoke(tools, "_setCategory", symbols);
+        Assert.True(RunUntil(() => shown == 2)); // each answer shows them
+        Assert.False(tools.Get<bool>("_loading"));
     }
 
     [Fact]
@@ -84,5 +102,21 @@ public class TableToolsTests : TableTest
 
         Invoke(Content, "_toggleNameLabelsActive");
         Assert.Empty(Tc.TableElements.GetComponentsInChildren<ElementNameLabel>());
+    }
+
+    [Fact]
+    public void ANameLabelShowsTheStatsBlockOfTheInfo()
+    {
+        EnterRoom();
+        AddUnit(1, 1);
+        Invoke(Content, "_toggleNameLabelsActive");
+        Frames();
+        var model = Tc.Models.Elements[0];
+        var label = Field<TMP_Text>(model.GetComponentInChildren<ElementNameLabel>(), "_text");
+        BobSends("ChangeModelInfo", model.UniqueId, "Hero", "Brave.\n[S]d=info[/S]");
+        Assert.Equal("Hero", label.text); // shown in the info only
+        BobSends("ChangeModelInfo", model.UniqueId, "Hero", "[S]w=0,x\nsw|Hit[/S]");
+        Assert.StartsWith("Hero\n", label.text);
+        Assert.EndsWith("Hit</color>", label.text);
     }
 }

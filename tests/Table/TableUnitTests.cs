@@ -1,6 +1,9 @@
 using System.Linq;
 using Framework.Common.Data;
+using Framework.Events;
 using Game.Common.BinaryData;
+using Game.Data;
+using Game.Popups.EditModel;
 using Game.Table;
 using Xunit;
 
@@ -82,6 +85,17 @@ public class TableUnitTests : TableTest
         Invoke(Content, "_removeWound");
         Assert.Equal(1, model.Model.wounds);
         Assert.True(Content.Get<bool>("_canRemoveWound"));
+    }
+
+    [Fact]
+    public void AModelSavedInTheEditorReloadsOnlyThatModelOnTheTable()
+    {
+        EnterRoom();
+        AddUnit(1, 1, modelId: 111);
+        AddUnit(1, 1, modelId: 112);
+        var (guard, sergeant) = (Tc.Models.Elements.Single(e => e.ModelId == 111), Tc.Models.Elements.Single(e => e.ModelId == 112));
+        DomainEvents.Raise(new ModelSavedEvent(new ModelDataModel { id = 111, version = 2 })); // as the editor's save answer does
+        Assert.Equal((2, 0), (guard.Model.version, sergeant.Model.version));
     }
 
     [Fact]

@@ -218,7 +218,7 @@ namespace Game.Table
                         for (int i = 0; i < _tc.Scenics.Elements.Count; i++)
                         {
                             element = _tc.Scenics.Elements[i];
-                            if (!element.GetComponent<BoxCollider2D>().enabled) break;
+                            if (!element.GetComponent<BoxCollider2D>().enabled) continue;
 
                             var bounds = element.transform.GetBounds(_tc.Scenics.transform);
                             if (_squaredLinesRect.Overlaps(bounds))

@@ -25,6 +25,12 @@ namespace Game.Table
         }
         
         protected override void OnModelChange() => _material.SetFloat(_Size, Model.Size);
+
+        protected override void OnDestroy()
+        {
+            Destroy(_material);
+            base.OnDestroy();
+        }
         
         Vector3 _lastPositionAndRotation = Vector3.zero;
         Vector2 _lastBaseSize = Vector2.zero;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Framework.Display;
 using Game.Common.BinaryData;
@@ -67,8 +68,8 @@ namespace Game.Table
                     // 1 display type
                     if (line.StartsWith("d="))
                     {
-                        var showType = (ShowType)System.Enum.Parse(typeof(ShowType), line.Substring("d=".Length));
-                        Show = showType;
+                        if (System.Enum.TryParse(line.Substring("d=".Length), true, out ShowType showType))
+                            Show = showType;
                     }
                     // 2 wound limit
                     else if (line.StartsWith("w="))
@@ -81,10 +82,11 @@ namespace Game.Table
 
                         foreach (var parsedWidthType in parsedWidthTypes)
                         {
-                            stats[i] = int.Parse(parsedWidthType.Trim());
+                            if (!int.TryParse(parsedWidthType.Trim(), out stats[i])) continue;
                             _woundsString[stats[i]] = new List<string>();
                             i++;
                         }
+                        System.Array.Resize(ref stats, i);
                     }
                     // 3 wounds values
                     else if (!string.IsNullOrWhiteSpace(line))
@@ -156,7 +158,7 @@ namespace Game.Table
 
             //W przpadku gdy brak deifnicji W3 -> zostanie wybrat poprzedni w sortowanej tablicy
             List<string> previousElement = null;
-            foreach (var item in this._woundsString)
+            foreach (var item in this._woundsString.OrderBy(p => p.Key))
             {
                 if (item.Key > wounds)
                 {

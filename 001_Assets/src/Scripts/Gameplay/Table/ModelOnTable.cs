@@ -45,7 +45,7 @@ namespace Game.Table
 
         private void OnModelReload(ModelSavedEvent m)
         {
-            if (Model.version != m.Model.version)
+            if (Model.modelId == m.Model.id && Model.version != m.Model.version)
             {
                 Model.version = m.Model.version;
                 LoadModel();

@@ -52,6 +52,7 @@ namespace Game.Popups
                     }
                 }
             }
+            _username.Value = null;
         }
 
         private void Save()

@@ -151,7 +151,7 @@ namespace Game.Table.UndoCommands
                                 movDist = MathExtensions.ArcDistanceFromOrigin(rotation, elementOnTable.Model.width);
                             }
                             _movementDistance = movDist;
-                            _movementRotation = newElement.rotation;
+                            _movementRotation = newElement.rotation - element.rotation;
                         }
                     }
                 }

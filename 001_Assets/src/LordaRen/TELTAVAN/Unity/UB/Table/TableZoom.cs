@@ -58,8 +58,8 @@ namespace Game.Table
             _tc.Ground.transform.parent.SetScale(Mathf.Min(_tc.Ground.transform.parent.GetScale() * scale, 20));
 
             var pos2 = _tc.Ground.transform.parent.InverseTransformPoint(centerPoint);
-            _tc.Ground.transform.parent.SetX((mapInvert * (pos2.x - pos.x)) * _tc.Ground.transform.parent.GetScale());
-            _tc.Ground.transform.parent.SetY((mapInvert * (pos2.y - pos.y)) * _tc.Ground.transform.parent.GetScale());
+            _tc.Ground.transform.parent.SetX((mapInvert * (pos2.x - pos.x)) * _tc.Ground.transform.parent.GetScale(), true);
+            _tc.Ground.transform.parent.SetY((mapInvert * (pos2.y - pos.y)) * _tc.Ground.transform.parent.GetScale(), true);
 
             _tc.TableContent.PositionAroundModelModifiers();
             IsFitted = false;
@@ -81,8 +81,8 @@ namespace Game.Table
                 GetTableMinScale()));
 
             var pos2 = _tc.Ground.transform.parent.InverseTransformPoint(centerPoint);
-            _tc.Ground.transform.parent.SetX((mapInvert * (pos2.x - pos.x)) * _tc.Ground.transform.parent.GetScale());
-            _tc.Ground.transform.parent.SetY((mapInvert * (pos2.y - pos.y)) * _tc.Ground.transform.parent.GetScale());
+            _tc.Ground.transform.parent.SetX((mapInvert * (pos2.x - pos.x)) * _tc.Ground.transform.parent.GetScale(), true);
+            _tc.Ground.transform.parent.SetY((mapInvert * (pos2.y - pos.y)) * _tc.Ground.transform.parent.GetScale(), true);
 
             if (_tc.Ground.transform.parent.GetScale() <= GetTableMinScale() && Input.touchCount < 2)
                 ResetTableFit();

@@ -104,7 +104,7 @@ namespace Game.Table
                                 });
                             }
                             
-                            _modelsCache.Add(category, list.ToArray());
+                            _modelsCache[category] = list.ToArray();
                             _category.Value = category;
                             _models.Value = _modelsCache[category];
                         }
