@@ -66,6 +66,10 @@ namespace Framework.Mvvm
                     c.gameObject.SetActive(active);
                 }
             }
+            else if (c is Renderer renderer)
+            {
+                renderer.enabled = active;
+            }
             else
             {
                 var behaviour = c as Behaviour;

@@ -10,6 +10,7 @@ namespace Framework.Mvvm
 	public class FadeActiveStatesBinder : StatesBinder<FadeActiveStatesBinder.Properties>
 	{	
 		private Dictionary<GameObject, TweenerManager> _tweeners;
+		private List<TickerTimeout> _timeouts = new List<TickerTimeout>();
 
 
 
@@ -96,12 +97,12 @@ namespace Framework.Mvvm
 				{
 					if (go.activeSelf == false)
 					{
-						TickerController.AddTimeout(delay, delegate () { go.SetActive(true); });
+						_timeouts.Add(TickerController.AddTimeout(delay, delegate () { go.SetActive(true); }));
 					}
 				}
 				else if (go.activeSelf)
 				{
-					TickerController.AddTimeout(delay, delegate () { go.SetActive(false); });
+					_timeouts.Add(TickerController.AddTimeout(delay, delegate () { go.SetActive(false); }));
 				}
 			}
 			else
@@ -175,6 +176,9 @@ namespace Framework.Mvvm
 			{
 				kvp.Value.StopTween(true);
 			}
+
+			_timeouts.ForEach(t => t.Dispose());
+			_timeouts.Clear();
 		}
 		#endregion
 	}

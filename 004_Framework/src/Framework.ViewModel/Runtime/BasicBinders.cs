@@ -46,8 +46,8 @@ namespace Framework.Mvvm
             var list = _listObserver?.GetValue<System.Collections.IList>();
             if (list != null) {
                 int count = list.Count;
-                _index.Value = _wrap ? MathExtensions.PositiveMod(i, count) : Mathf.Clamp(i, 0, count - 1);
-                _model.Value = list[_index];
+                _index.Value = count == 0 ? 0 : _wrap ? MathExtensions.PositiveMod(i, count) : Mathf.Clamp(i, 0, count - 1);
+                _model.Value = count == 0 ? null : list[_index];
             }
         }
         
@@ -163,16 +163,21 @@ namespace Framework.Mvvm
         private void Awake()
         {
             _number.AddListener<int>(OnNumberChange);
+            _module.AddListener<int>(m => OnNumberChange(_number.GetValue<int>()));
         }
 
         private void OnNumberChange(int i)
         {
-            _int.Value = i % _module.GetValue<int>();
+            var module = _module.GetValue<int>();
+            if (module != 0) {
+                _int.Value = i % module;
+            }
         }
 
         private void OnDestroy()
         {
             _number.SafeDispose();
+            _module.SafeDispose();
         }
     }
 

@@ -44,7 +44,7 @@ namespace Framework.Extensions
                               timeSpan.Minutes, timeSpan.Seconds);
                 case RangeDisplay.HOURS:
                     return lexicalDisplay == true
-                        ? string.Format("{0}h", Math.Round(timeSpan.Hours + timeSpan.Minutes/60.0f))
+                        ? string.Format("{0}h", Math.Round(Math.Floor(timeSpan.TotalHours) + timeSpan.Minutes/60.0f))
                         : string.Format("{0:00}:{1:00}:{2:00}", Math.Floor(timeSpan.TotalHours), timeSpan.Minutes,
                               timeSpan.Seconds);
                 case RangeDisplay.MINUTES:

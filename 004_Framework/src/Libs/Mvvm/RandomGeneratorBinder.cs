@@ -23,7 +23,7 @@ namespace Framework.Mvvm
         void Awake()
         {
             _randomFloat.Value = RandomUtil.Float(_min, _max);
-            _randomInt.Value = Mathf.FloorToInt(_randomFloat.Value) % (int)_max; // it's not really random, but good enough.
+            _randomInt.Value = Mathf.FloorToInt(_randomFloat.Value) % Mathf.Max(1, (int)_max); // it's not really random, but good enough.
         }
     }
 }

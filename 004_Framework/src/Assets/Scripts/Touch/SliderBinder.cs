@@ -47,7 +47,7 @@ namespace Framework.Touch
 
             if (_onChangeAction != null && _onChangeAction.IsSet())
             {
-                ((ObservableAction<float>)_onChangeAction.Observable).ParamValue = v;
+                ((IObservableAction)_onChangeAction.Observable).ParamValue = v;
                 _onChangeAction.Invoke();
             }
         }

@@ -161,8 +161,7 @@ namespace Framework.Extensions
                 return defaultValue;
             }
             
-            list.TryGetValue(key, out var val);
-            if (val != null)
+            if (list.TryGetValue(key, out var val) && val != null)
             {
                 return val;
             }

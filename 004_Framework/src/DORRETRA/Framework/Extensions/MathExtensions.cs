@@ -26,6 +26,7 @@ namespace Framework.Extensions
 
         public static Quaternion SmoothDamp(this Quaternion rot, Quaternion target, ref Quaternion deriv, float time)
         {
+            if (Time.deltaTime == 0f) return rot;
             float dot = Quaternion.Dot(rot, target);
             float multi = dot > 0f ? 1f : -1f;
             target.x *= multi;

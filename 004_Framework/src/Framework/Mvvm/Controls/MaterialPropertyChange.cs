@@ -112,7 +112,7 @@ namespace Framework.Mvvm
 
         void Update()
         {
-            if (_previousFloat == null || _previousFloat != _float)
+            if (_previousFloat == null || _previousFloat != _float || _materialIndex > -1 && _previousMaterialIndex != _materialIndex)
             {
                 Debug.Log(this);
                 if (_materialIndex > -1 && _previousMaterialIndex != _materialIndex || !_initialized)

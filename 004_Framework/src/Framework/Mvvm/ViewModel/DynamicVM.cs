@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace Framework.Mvvm
@@ -49,7 +50,7 @@ namespace Framework.Mvvm
 
                 if (keyValuePair.Type == TypeStringObject.TypeEnum.Bool)
                 {
-                    Set(name, keyValuePair.Value.Equals(bool.TrueString));
+                    Set(name, bool.TrueString.Equals(keyValuePair.Value, StringComparison.OrdinalIgnoreCase));
                     if (keyValuePair.HasSet)
                     {
                         SetAction<bool>("Set" + name, (v) =>
@@ -65,7 +66,7 @@ namespace Framework.Mvvm
                 }
                 else if (keyValuePair.Type == TypeStringObject.TypeEnum.Float)
                 {
-                    if (!float.TryParse(keyValuePair.Value, out var integer))
+                    if (!float.TryParse(keyValuePair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var integer))
                     {
                         integer = 0;
                     }

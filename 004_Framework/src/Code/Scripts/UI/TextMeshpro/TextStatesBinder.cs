@@ -77,7 +77,7 @@ namespace Framework.Mvvm
                             SetLocalizableString(properties);
                             for (int i = 0; i < properties.TextFormatParams.Length; i++)
                             {
-                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && properties.NumberFormat != NumberToString.Format.None)
+                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && (properties.NumberFormat != NumberToString.Format.None || properties.TextFormatParams[i].GetValueType() == typeof(LocalizableString)))
                                 {
                                     if (properties.TextFormatParams[i].GetValueType() == typeof(int))
                                     {
@@ -89,7 +89,7 @@ namespace Framework.Mvvm
                                     }
                                     else if (properties.TextFormatParams[i].GetValueType() == typeof(LocalizableString))
                                     {
-                                        _args[i] = Locator.Get<ILocalizationService>().Localize(properties.TextFormatParams[i].GetValue<LocalizableString>());
+                                        _args[i] = properties.TextFormatParams[i].GetValue<LocalizableString>()?.Localize();
                                     }
                                 }
                                 else
@@ -105,7 +105,7 @@ namespace Framework.Mvvm
                             SetLocalizableString(properties);
                             for (int i = 0; i < properties.TextFormatParams.Length; i++)
                             {
-                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && properties.NumberFormat != NumberToString.Format.None)
+                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && (properties.NumberFormat != NumberToString.Format.None || properties.TextFormatParams[i].GetValueType() == typeof(LocalizableString)))
                                 {
                                     if (properties.TextFormatParams[i].GetValueType() == typeof(int))
                                     {
@@ -117,7 +117,7 @@ namespace Framework.Mvvm
                                     }
                                     else if (properties.TextFormatParams[i].GetValueType() == typeof(LocalizableString))
                                     {
-                                        _args[i] = Locator.Get<ILocalizationService>().Localize(properties.TextFormatParams[i].GetValue<LocalizableString>());
+                                        _args[i] = properties.TextFormatParams[i].GetValue<LocalizableString>()?.Localize();
                                     }
                                 }
                                 else
@@ -133,7 +133,7 @@ namespace Framework.Mvvm
                             SetLocalizableString(properties);
                             for (int i = 0; i < properties.TextFormatParams.Length; i++)
                             {
-                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && properties.NumberFormat != NumberToString.Format.None)
+                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && (properties.NumberFormat != NumberToString.Format.None || properties.TextFormatParams[i].GetValueType() == typeof(LocalizableString)))
                                 {
                                     if (properties.TextFormatParams[i].GetValueType() == typeof(int))
                                     {
@@ -145,7 +145,7 @@ namespace Framework.Mvvm
                                     }
                                     else if (properties.TextFormatParams[i].GetValueType() == typeof(LocalizableString))
                                     {
-                                        _args[i] = Locator.Get<ILocalizationService>().Localize(properties.TextFormatParams[i].GetValue<LocalizableString>());
+                                        _args[i] = properties.TextFormatParams[i].GetValue<LocalizableString>()?.Localize();
                                     }
                                 }
                                 else
@@ -161,7 +161,7 @@ namespace Framework.Mvvm
                             SetLocalizableString(properties);
                             for (int i = 0; i < properties.TextFormatParams.Length; i++)
                             {
-                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && properties.NumberFormat != NumberToString.Format.None)
+                                if (properties.TextFormatParams[i].GetValueType() != typeof(string) && (properties.NumberFormat != NumberToString.Format.None || properties.TextFormatParams[i].GetValueType() == typeof(LocalizableString)))
                                 {
                                     if (properties.TextFormatParams[i].GetValueType() == typeof(int))
                                     {
@@ -173,7 +173,7 @@ namespace Framework.Mvvm
                                     }
                                     else if (properties.TextFormatParams[i].GetValueType() == typeof(LocalizableString))
                                     {
-                                        _args[i] = Locator.Get<ILocalizationService>().Localize(properties.TextFormatParams[i].GetValue<LocalizableString>());
+                                        _args[i] = properties.TextFormatParams[i].GetValue<LocalizableString>()?.Localize();
                                     }
                                 }
                                 else

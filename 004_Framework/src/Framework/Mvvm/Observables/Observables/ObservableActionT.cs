@@ -26,7 +26,7 @@ namespace Framework.Mvvm
 
         public void SetValueObject(object obj)
         {
-            Value = (Action<T>)obj;
+            Value = obj is Action<System.Enum> action ? v => action((System.Enum)(object)v) : (Action<T>)obj;
         }
 
         public void Set(Action<T> action)

@@ -36,7 +36,7 @@ namespace Framework.Mvvm
             {
                 return (T)Observable.GetValueObject();
             }
-            else if (!Observable.GetValueType().IsAssignableFrom(typeof(T)) || Observable is Observable<object> || Observable.GetValueType().IsEnum)
+            else if (!(Observable is Observable<T>) || Observable is Observable<object> || Observable.GetValueType().IsEnum)
             {
                 return (T)Observable.GetValueObject();
             }

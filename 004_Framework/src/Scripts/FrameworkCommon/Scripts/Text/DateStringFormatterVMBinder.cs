@@ -47,7 +47,10 @@ namespace Framework.Text
 
 			if (_isRelativeDate)
 			{
-				DateTime.TryParseExact(s, _dateFormatOrigin, CultureInfo.InvariantCulture, DateTimeStyles.None, out var valueTime);
+				if (!DateTime.TryParseExact(s, _dateFormatOrigin, CultureInfo.InvariantCulture, DateTimeStyles.None, out var valueTime))
+				{
+					return;
+				}
 				var calculatedDate = valueTime.RelativePast();
 				_string.Value = calculatedDate.Translate();
 			}

@@ -103,9 +103,9 @@ namespace Framework.Text
 				{
 					((Observable<string>) _stringObserver.Observable).Value = s;
 				}
-				else if (_stringObserver.Observable.GetValueType() == typeof(int) && !string.IsNullOrEmpty(s))
+				else if (_stringObserver.Observable.GetValueType() == typeof(int) && int.TryParse(s, out var number))
 				{
-					((Observable<int>) _stringObserver.Observable).Value = Convert.ToInt32(s);
+					((Observable<int>) _stringObserver.Observable).Value = number;
 				}
 			}
 

@@ -48,7 +48,7 @@ namespace Framework.Display
 
                 if (ExposedProperties.Contains("Material"))
                 {
-                    if (_spriteRenderer.material != properties.Material)
+                    if (_spriteRenderer.sharedMaterial != properties.Material)
                     {
                         _spriteRenderer.material = properties.Material;
                     }
