@@ -147,6 +147,47 @@ public class NetworkTests : FrameworkTest
     }
 
     [Fact]
+    public void MissingAssetInALoadedBundleAnswersNullAndTheCachedBundleLoadsAtOnce()
+    {
+        _server.Add($"/assets/AssetBundles/{MiscUtils.GetPlatformName()}/ui", Bundle("ui"));
+        var assets = BootAssets();
+        bool answered = false;
+        Texture2D icon = new Texture2D(1, 1);
+
+        assets.CreateAssetAsync<Texture2D>(new AssetSource("Icon.png", "ui"), t => { answered = true; icon = t; });
+
+        Assert.True(RunUntil(() => answered));
+        Assert.Null(icon);
+        var again = assets.LoadAssetBundleAndDependencies("ui");
+        Assert.True(again.IsDone && again.IsSuccess);
+    }
+
+    [Fact]
+    public void TextureWithMipmapsLoadsAndStaysNonReadable()
+    {
+        _server.Add("/assets/flag.png", Png(3, 5));
+        IAssetLoader flag = null;
+
+        BootAssets().LoadTexture2D("flag.png", l => flag = l, nonReadable: true, mipmaps: true);
+
+        Assert.True(RunUntil(() => flag != null));
+        var texture = (Texture2D)flag.GetAsset();
+        Assert.Equal((3, 5, false), (texture.width, texture.height, texture.isReadable));
+    }
+
+    [Fact]
+    public void PNGLoaderBinderWithoutParamsLoadsItsUrl()
+    {
+        _server.Add("/assets/flag.png", Png(3, 5));
+        BootAssets();
+
+        var binder = Add<PNGLoaderBinder>(("_url", "flag.png"));
+
+        Assert.True(RunUntil(() => binder.Get<bool>("_isLoaded")));
+        Assert.Equal(3, binder.Get<Texture2D>("_texture").width);
+    }
+
+    [Fact]
     public void LoadsOfOneAssetShareOneDownloadThenTheCache()
     {
         _server.Add("/assets/flag.png", Png(3, 5));

@@ -6,11 +6,13 @@ using Framework.Analytics.Events;
 using Framework.Assets;
 using Framework.Audio;
 using Framework.Common;
+using Framework.Data;
 using Framework.Events;
 using Framework.Popups;
 using Framework.Popups.Message;
 using Framework.Text;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Decisions = Framework.Popups.Message.MessagePromptModel.Decisions;
 using States = Framework.Popups.PopupModel.States;
@@ -63,6 +65,25 @@ public class ServicesTests : FrameworkTest
         b.DisableDefaultClose = true;
         Invoke(vm, "_tryCloseLastPopup");
         Assert.Equal(States.Ready, b.State);
+    }
+
+    [Fact]
+    public void PopupBlackoutDestroysItsRenderTexturesWithIt()
+    {
+        var go = new GameObject("Blackout", typeof(RectTransform));
+        go.SetActive(false);
+        var image = go.AddComponent<RawImage>();
+        var blackout = go.AddComponent<PopupBlackoutStatesBinder>();
+        SetField(blackout, "_rawImage", image);
+        SetField(blackout, "_blitMaterial", new Material(Shader.Find("Blur")));
+        go.SetActive(true);
+        var texture = image.texture;
+
+        UnityEngine.Object.Destroy(go);
+        Engine.Frame();
+        Engine.Frame(); // what its OnDestroy destroys goes at the end of the next frame
+
+        Assert.True(texture == null);
     }
 
     [Fact]
@@ -151,6 +172,17 @@ public class ServicesTests : FrameworkTest
     {
         Locator.Register<IAnalyticsService>(new AnalyticsService()); // no providers left behind
         base.Dispose();
+    }
+
+    [Fact]
+    public void DiskCacheSavesAgainAfterDeleteAll()
+    {
+        DiskCache.Save("army", new List<int> { 3 });
+        DiskCache.DeleteAll();
+        DiskCache.Save("army", new List<int> { 4 });
+
+        Assert.Equal(new List<int> { 4 }, DiskCache.Load<List<int>>("army"));
+        DiskCache.DeleteAll(); // the next test has another persistent folder
     }
 
     [Fact]

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Framework.Display;
+using Framework.Extensions;
 using Framework.Tweens;
 using UnityEngine;
 using Xunit;
@@ -41,5 +43,34 @@ public class TweenTests : FrameworkTest
 
         Assert.Equal(new Vector3(2, 2, 2), tweener.transform.localScale);
         Assert.False(tweener.TweenerManager.IsTweening);
+    }
+
+    [Fact]
+    public void TweenOfRotationXKeepsYAndZ()
+    {
+        var tweener = Add<Tweener>();
+        tweener.transform.localEulerAngles = new Vector3(0, 0, 270);
+
+        tweener.TweenerManager.Tween(0.1f).RotateToX(30);
+        Engine.Frame(0.1f);
+
+        var euler = tweener.transform.localEulerAngles;
+        Assert.Equal((30f, 0f, 270f), ((float)System.Math.Round(euler.x, 3), (float)System.Math.Round(euler.y, 3), (float)System.Math.Round(euler.z, 3)));
+    }
+
+    [Fact]
+    public void SizesAndBoundsAreInLocalSpace()
+    {
+        var sized = new GameObject("Sized").AddComponent<BoundsOverride>();
+        sized.rect = new Rect(0, 0, 10, 20);
+        sized.transform.localScale = new Vector3(2, 2, 1);
+        sized.transform.SetWidth(30);
+        sized.transform.SetHeight(30);
+        Assert.Equal((30f, 30f), (sized.transform.GetWidth(), sized.transform.GetHeight()));
+
+        var mesh = new GameObject("Mesh").AddComponent<MeshRenderer>();
+        mesh.transform.position = new Vector3(100, 50, 0);
+        mesh.bounds = new Bounds(new Vector3(100, 50, 0), new Vector3(10, 20, 0));
+        Assert.Equal(new Rect(-5, -10, 10, 20), mesh.transform.GetBounds());
     }
 }

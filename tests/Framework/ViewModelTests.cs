@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using Framework.Assets;
 using Framework.Common;
 using Framework.Extensions;
 using Framework.Mvvm;
@@ -260,5 +261,23 @@ public class ViewModelTests : FrameworkTest
         Engine.Frame();
         Assert.Same(second, image.material);
         Assert.Equal(0.5f, second.GetFloat("_Fill"));
+    }
+
+    [Fact]
+    public void PrefabLoaderBinderInstantiatesItsPrefabField()
+    {
+        var loader = Add<PrefabLoaderBinder>(("_prefab", new GameObject("Piece")));
+        Engine.Frame();
+
+        Assert.Equal(1, loader.transform.childCount);
+    }
+
+    [Fact]
+    public void AssetSourceGeneratorWithoutParamsGivesItsNames()
+    {
+        var generator = Add<AssetSourceGenerator>(("_assetName", "Icon.png"), ("_assetBundleName", "ui"));
+        Engine.Frame();
+
+        Assert.Equal(new AssetSource("Icon.png", "ui"), generator.Get<AssetSource>("_assetSource"));
     }
 }

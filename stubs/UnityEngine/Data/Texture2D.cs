@@ -99,6 +99,7 @@ namespace UnityEngine
         public Color[] GetPixels() => GetPixels(0, 0, _width, _height);
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
+            if (!isReadable) throw new InvalidOperationException($"Texture '{name}' is not readable, the texture memory can not be accessed from scripts.");
             var result = new Color[blockWidth * blockHeight];
             for (int j = 0; j < blockHeight; j++)
                 for (int i = 0; i < blockWidth; i++)

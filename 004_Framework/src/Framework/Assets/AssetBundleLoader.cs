@@ -11,7 +11,7 @@ namespace Framework.Assets {
 
         protected override AssetBundle GetContentFromWebRequest(UnityWebRequest webRequest) {
             var assetBundle = DownloadHandlerAssetBundle.GetContent(webRequest);
-            Debug.Log($"[Assets] Getting asset bundle {assetBundle.name}, with hash128 {hash128}");
+            Debug.Log($"[Assets] Getting asset bundle {assetBundle?.name}, with hash128 {hash128}");
             return assetBundle;
         }
 

@@ -49,6 +49,8 @@ namespace Framework.Assets
 					}
 				}
 			}
+			if (_paramsObservers == null || _paramsObservers.Length == 0)
+				GenerateParams();
 		}
 
 		private void BindParams(uint newParams) => GenerateParams();

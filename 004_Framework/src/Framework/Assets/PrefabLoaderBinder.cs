@@ -14,6 +14,7 @@ namespace Framework.Assets
 
 		protected override void Start()
 		{
+			base.Start();
 			_prefabObserver.AddListener<GameObject>(OnChangePrefab);
 		}
 

@@ -11,7 +11,7 @@ namespace Framework.Assets
         private Sprite _sprite;
 
         protected override UnityWebRequest GetWebRequest(string url) =>
-            UnityWebRequestTexture.GetTexture(url + "?t=" + Random.value.ToString(), nonReadable);
+            UnityWebRequestTexture.GetTexture(url + "?t=" + Random.value.ToString(), nonReadable && !mipmaps);
 
         protected override Texture2D GetContentFromWebRequest(UnityWebRequest webRequest) =>
             AdjustMipMaps(DownloadHandlerTexture.GetContent(webRequest));
@@ -25,7 +25,7 @@ namespace Framework.Assets
             {
                 byte[] fileData = File.ReadAllBytes(url);
                 result = new Texture2D(2, 2);
-                result.LoadImage(fileData, nonReadable);
+                result.LoadImage(fileData, nonReadable && !mipmaps);
             }
 
             return AdjustMipMaps(result);
@@ -40,7 +40,7 @@ namespace Framework.Assets
             {
                 Texture2D mipMapedTexture = new Texture2D(texture.width, texture.height, TextureFormat.RGBA32, true);
                 mipMapedTexture.SetPixels(texture.GetPixels());
-                mipMapedTexture.Apply(true);
+                mipMapedTexture.Apply(true, nonReadable);
                 texture = mipMapedTexture;
                 texture.filterMode = FilterMode.Trilinear;
             }

@@ -218,8 +218,11 @@ namespace Framework.Extensions
             }
 
             rotation.x = value;
-            rotation.y = (transform.localEulerAngles.y+360.0f) % 180.0f;
-            rotation.z = (transform.localEulerAngles.z+360.0f) % 180.0f;
+            if (rotation.y >= 180.0f && rotation.z >= 180.0f) // X past 90 reads back as (180 - x, y + 180, z + 180)
+            {
+                rotation.y = (transform.localEulerAngles.y+360.0f) % 180.0f;
+                rotation.z = (transform.localEulerAngles.z+360.0f) % 180.0f;
+            }
 
             transform.localEulerAngles = rotation;
         }
@@ -432,7 +435,7 @@ namespace Framework.Extensions
         /// <param name="value"></param>
         public static void SetWidth(this Transform transform, float value, bool additive = false)
         {
-            var width = transform.GetBounds().width/transform.lossyScale.x;
+            var width = transform.GetBounds().width;
             
             if (additive)
             {
@@ -464,7 +467,7 @@ namespace Framework.Extensions
         /// <param name="value"></param>
         public static void SetHeight(this Transform transform, float value, bool additive = false)
         {
-            var height = transform.GetBounds().height / transform.lossyScale.y;
+            var height = transform.GetBounds().height;
 
             if (additive)
             {
@@ -515,7 +518,7 @@ namespace Framework.Extensions
             {
                 Bounds bounds = transform.gameObject.GetComponent<Renderer>().bounds;
 
-                rect = new Rect(bounds.min.x, bounds.min.y, bounds.max.x - bounds.min.x, bounds.max.y - bounds.min.y);
+                rect = new Rect(bounds.min.x - transform.position.x, bounds.min.y - transform.position.y, bounds.max.x - bounds.min.x, bounds.max.y - bounds.min.y);
 
                 rect.x /= transform.lossyScale.x;
                 rect.width /= transform.lossyScale.x;
@@ -609,9 +612,9 @@ namespace Framework.Extensions
         /// <param name="transform"></param>
         public static Transform ClearImmediate(this Transform transform)
         {
-            foreach (Transform child in transform)
+            for (int i = transform.childCount - 1; i >= 0; i--)
             {
-                Object.DestroyImmediate(child.gameObject);
+                Object.DestroyImmediate(transform.GetChild(i).gameObject);
             }
 
             return transform;

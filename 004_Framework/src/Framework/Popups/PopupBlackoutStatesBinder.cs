@@ -97,6 +97,8 @@ namespace Framework.Popups
             if (_rt != null)
             {
                 _rt.DiscardContents();
+                Destroy(_rt);
+                Destroy(_tempBuffer);
             }
             
             base.OnDestroy();

@@ -123,6 +123,7 @@ namespace Framework.Popups
                                                                      else
                                                                      {
                                                                          Debug.Log($"Failed to load Popup: {popupModel.ContentAssetSource}");
+                                                                         _pendingPopupModels.Remove(popupModel);
                                                                      }
                                                                  });
 

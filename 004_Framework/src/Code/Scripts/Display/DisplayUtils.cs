@@ -85,6 +85,7 @@ namespace Framework.Display
                 var trimmed = new Texture2D((int)rect.width, (int)rect.height, TextureFormat.RGBA32, false);
                 trimmed.SetPixels(texture.GetPixels((int)rect.x, (int)rect.y, (int)rect.width, (int)rect.height));
                 trimmed.Apply();
+                Object.Destroy(texture);
                 texture = trimmed;
             }
 

@@ -114,6 +114,7 @@ namespace Framework.Data
             if (Directory.Exists(folder))
             {
                 Directory.Delete(folder, true);
+                _folderExists = false;
             }
         }
     }

@@ -11,6 +11,7 @@ namespace Framework.Tooltips
 		private Tooltip _tooltip;
 		private string _message;
 		private Vector2 _position;
+		private bool _closed;
 
 		public TooltipService()
 		{
@@ -26,6 +27,7 @@ namespace Framework.Tooltips
 
 		public void CloseTooltip()
 		{
+			_closed = true;
 			if (_tooltip != null && _tooltip.gameObject.activeSelf)
 			{
 				_tooltip.gameObject.SetActive(false);
@@ -36,6 +38,7 @@ namespace Framework.Tooltips
 		{
 			_message = message;
 			_position = position;
+			_closed = false;
 			if (_tooltip == null)
 			{
 				Debug.Log("Generating first tooltip");
@@ -56,6 +59,7 @@ namespace Framework.Tooltips
 					_tooltip.SafeDestroy();
 				_tooltip = toolTip;
 				SetCurrentTooltip();
+				_tooltip.gameObject.SetActive(!_closed);
 			}
 		}
 

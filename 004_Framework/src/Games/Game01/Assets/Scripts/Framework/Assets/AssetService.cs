@@ -267,6 +267,7 @@ namespace Framework.Assets
             if (bundle == null)
             {
                 Debug.LogWarning("[Assets] AssetBundle Not Found: " + assetSource.AssetBundleName);
+                callback.SafeCall(default);
             }
             else
             {
@@ -337,6 +338,7 @@ namespace Framework.Assets
                             else
                             {
                                 Debug.LogWarning("[Assets] " + assetSource + ", Object couldn't be created!");
+                                callback.SafeCall(default);
                             }
                         }
                         else
@@ -347,6 +349,7 @@ namespace Framework.Assets
                     else
                     {
                         Debug.LogWarning("[Assets] " + assetSource + " is Null!");
+                        callback.SafeCall(default);
                     }
                 }
             }
@@ -552,7 +555,7 @@ namespace Framework.Assets
 
             if (dlcDependenciesLoading == false && assetsToDownload == 0)
             {
-                onComplete.SafeCall(true);
+                operation.Success(true);
             }
             
             return operation;
@@ -602,7 +605,7 @@ namespace Framework.Assets
         private string GetStreamingAssetsPath(bool isAssetBundle)
         {
             string prepath = "";
-            prepath = Application.dataPath + "/StreamingAssets/";
+            prepath = Application.streamingAssetsPath + "/";
             if (isAssetBundle)
             {
                 prepath += $"AssetBundles/{MiscUtils.GetPlatformName()}/";

@@ -27,7 +27,7 @@ namespace Framework.Assets
 
         public override string ToString() => $"Name: {AssetName},  BundleName: {AssetBundleName}";
         public override bool Equals(object obj) => obj is AssetSource other && other.AssetName.Equals(AssetName, System.StringComparison.OrdinalIgnoreCase) && other.AssetBundleName.Equals(AssetBundleName, System.StringComparison.OrdinalIgnoreCase);
-        public override int GetHashCode() => base.GetHashCode();
+        public override int GetHashCode() => System.StringComparer.OrdinalIgnoreCase.GetHashCode(AssetName ?? "") ^ System.StringComparer.OrdinalIgnoreCase.GetHashCode(AssetBundleName ?? "");
 
         public void UpdateAsset() { }
 

@@ -30,6 +30,7 @@ namespace Framework.Assets
             _assetNameParam.AddListener<int>(OnChange);
             _assetBundleNameParam.AddListener<string>(OnChange);
             _assetBundleNameParam.AddListener<int>(OnChange);
+            GenerateAssetSource();
         }
 
         private void OnChange(int obj) => GenerateAssetSource();
