@@ -8,9 +8,11 @@ using Framework.Audio;
 using Framework.Common;
 using Framework.Data;
 using Framework.Events;
+using Framework.Mvvm;
 using Framework.Popups;
 using Framework.Popups.Message;
 using Framework.Text;
+using Framework.Touch.BackButton;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -126,6 +128,60 @@ public class ServicesTests : FrameworkTest
         Assert.True(next.MusicDisabled);
         Assert.False(next.SoundsDisabled);
         Assert.Equal(0.25f, next.SoundsVolume);
+    }
+
+    [Fact]
+    public void MusicStaysSilentWhenItsVolumeIsChangedWhileOff()
+    {
+        var main = Boot();
+        Assert.True(Engine.RunUntil(() => IsReady(main)));
+        var music = Locator.Get<IAudioService>().PlayMusic(null);
+        var vm = Add<AudioVM>();
+        Engine.Frame();
+
+        Invoke(vm, "ToggleMusic");
+        Invoke(vm, "SetMusicVolume", 0.5f);
+        Assert.Equal(0f, music.volume);
+        Invoke(vm, "ToggleMusic");
+        Assert.Equal(0.5f, music.volume);
+    }
+
+    [Fact]
+    public void BackButtonReachesBindersStartedBeforeThePriorityIdsButNotDestroyedOnes()
+    {
+        var popups = new PopupsStackService();
+        Locator.Register<IPopupsStackService>(popups);
+        var vm = Add<PopupsStackVM>();
+        Observer Obs(string name)
+        {
+            var o = new Observer();
+            SetField(o, "_component", vm);
+            SetField(o, "_observableName", name);
+            return o;
+        }
+        BackButtonBinder Binder()
+        {
+            var action = new ActionObserver();
+            SetField(action, "_action", Obs("_tryCloseLastPopup"));
+            return Add<BackButtonBinder>(("_stopPropagation", Obs("_isAnyPopupReady")), ("_backButtonAction", action));
+        }
+        var binders = new[] { Binder(), Binder() };
+        Engine.Frame(); // both register before an input module sets the priority ids
+        PopupModel Ready(string prefab)
+        {
+            var popup = popups.AddPopup(new AssetSource(prefab, "ui"));
+            popups.SetState(popup, States.Ready);
+            return popup;
+        }
+        var first = Ready("A.prefab");
+        Locator.Get<BackButtonService>().Raise();
+        Assert.Equal(States.Close, first.State);
+
+        foreach (var binder in binders) UnityEngine.Object.Destroy(binder.gameObject); // the panel closes
+        Engine.Frame();
+        var second = Ready("B.prefab");
+        Locator.Get<BackButtonService>().Raise();
+        Assert.Equal(States.Ready, second.State);
     }
 
     private sealed class Provider : IAnalyticsProvider

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Framework.Display;
 using Framework.Extensions;
 using Framework.Tweens;
@@ -24,6 +25,20 @@ public class TweenTests : FrameworkTest
         Assert.Equal(new Vector3(3, -2, 0), tweener.transform.localPosition);
         Assert.Equal(90f, tweener.transform.localEulerAngles.z, 3);
         Assert.Equal(false, tweener.Observables["_isTweening"].GetValueObject());
+    }
+
+    [Fact]
+    public void FastForwardEndsATweenStillInItsDelayWhileTheGameIsPaused()
+    {
+        var tweener = Add<Tweener>();
+        Time.timeScale = 0; // paused: the frame's delta is zero
+        Engine.Frame();
+        Time.timeScale = 1;
+
+        tweener.TweenerManager.Tween(0.2f, 0.5f).MoveToX(3);
+        Assert.True(Task.Run(tweener.TweenerManager.FastForward).Wait(5000));
+
+        Assert.Equal(3f, tweener.transform.localPosition.x);
     }
 
     [Fact]

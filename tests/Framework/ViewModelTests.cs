@@ -5,7 +5,9 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Framework.Assets;
+using Framework.Automation;
 using Framework.Common;
+using Framework.Display;
 using Framework.Extensions;
 using Framework.Mvvm;
 using Framework.Popups;
@@ -279,5 +281,65 @@ public class ViewModelTests : FrameworkTest
         Engine.Frame();
 
         Assert.Equal(new AssetSource("Icon.png", "ui"), generator.Get<AssetSource>("_assetSource"));
+    }
+
+    [Fact]
+    public void SpriteCutFromAnAtlasIsSampledAndScaledByItsOwnRect()
+    {
+        var atlas = new Texture2D(8, 2); // columns 4 and 5 clear, the rest opaque
+        for (int x = 0; x < 8; x++) for (int y = 0; y < 2; y++) if (x / 2 != 2) atlas.SetPixel(x, y, Color.white);
+        var sprite = Sprite.Create(atlas, new Rect(4, 0, 4, 2), new Vector2(0.5f, 0.5f), 1); // its left half clear
+        var piece = new GameObject("Piece", typeof(RectTransform)); // 100 x 100
+        piece.AddComponent<SpriteRenderer>().sprite = sprite;
+        piece.AddComponent<SpriteRendererRectTransform>();
+        var touch = piece.AddComponent<SpriteRendererTouchAlphaCheck>();
+        var image = new GameObject("Image", typeof(RectTransform));
+        image.AddComponent<Image>().sprite = sprite;
+        var raycast = image.AddComponent<TransparentRaycastCheck>();
+        Engine.Frame();
+
+        Assert.Equal((25f, 50f), (piece.transform.localScale.x, piece.transform.localScale.y));
+        Assert.Equal((true, false), (touch.IsAlphaPixel(new Vector3(-1, 0)), touch.IsAlphaPixel(new Vector3(1, 0))));
+        Assert.Equal((false, true), (raycast.IsRaycastLocationValid(new Vector2(-25, 0), null), raycast.IsRaycastLocationValid(new Vector2(25, 0), null)));
+    }
+
+    [Fact]
+    public void PageSnapCentresAOnePageListWhoseContentHasNoLayout()
+    {
+        var snap = Add<ScrollRectPageSnap>();
+        var content = new GameObject("Content", typeof(RectTransform));
+        content.transform.SetParent(snap.transform, false);
+        new GameObject("Page", typeof(RectTransform)).transform.SetParent(content.transform, false);
+        var scroll = snap.GetComponent<ScrollRect>();
+        scroll.content = (RectTransform)content.transform;
+        for (int i = 0; i < 5; i++) Engine.Frame();
+
+        Assert.Equal(0f, scroll.horizontalNormalizedPosition);
+        Assert.Equal(0.5f, (float)snap.Get<IList>("_relativePositions")[0]);
+    }
+
+    [Fact]
+    public void FlexibleSpacingLaysOutASingleFullRow()
+    {
+        var layout = Add<RectTransformLayout>(("_layoutType", 1), ("_flexibleSpacing", true), ("_gridConstraint", 2), ("_spacing", 10f)); // vertical
+        var a = new GameObject("A", typeof(RectTransform)).transform;
+        var b = new GameObject("B", typeof(RectTransform)).transform;
+        a.SetParent(layout.transform, false);
+        b.SetParent(layout.transform, false);
+        Engine.Frame();
+
+        Assert.Equal((-55f, 55f), (((RectTransform)a).anchoredPosition.x, ((RectTransform)b).anchoredPosition.x));
+    }
+
+    [Fact]
+    public void AutomatorPlaybackToQuitOnFinishQuitsTheApplication()
+    {
+        Add<ExtendedStandaloneInputModule>();
+        var automator = Add<Automator>();
+
+        automator.StartPlayback(true);
+
+        Assert.True(Engine.RunUntil(() => Engine.Quitting, 50, 0.1f));
+        Assert.False(automator.IsPlaying);
     }
 }

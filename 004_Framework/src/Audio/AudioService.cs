@@ -40,7 +40,7 @@ namespace Framework.Audio {
             Model.MusicVolume = volume;
             Model.RaiseChange();
 
-            if (_musicSource != null) {
+            if (_musicSource != null && !Model.MusicDisabled) {
                 _musicSource.volume = volume;
             }
 
@@ -88,6 +88,9 @@ namespace Framework.Audio {
                 if (Model.MusicDisabled) {
                     _musicSource.volume = 0;
                     _musicFadeTimeout.SafeDispose();
+                    if (_musicSource.clip != _musicAudioClip) {
+                        PlayCurrentMusicClip();
+                    }
                 }
                 else {
                     _musicSource.volume = Model.MusicVolume;

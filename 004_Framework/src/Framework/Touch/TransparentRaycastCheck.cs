@@ -36,7 +36,8 @@ namespace Framework.Touch
 
             try
             {
-                return _sprite.texture.GetPixelBilinear(x, y).a > 0.3f;
+                return _sprite.texture.GetPixelBilinear((_sprite.textureRect.x + x * _sprite.textureRect.width) / _sprite.texture.width,
+                    (_sprite.textureRect.y + y * _sprite.textureRect.height) / _sprite.texture.height).a > 0.3f;
             }
             catch
             {

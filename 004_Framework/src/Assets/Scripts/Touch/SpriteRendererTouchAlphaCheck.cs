@@ -24,7 +24,7 @@ namespace Framework.Touch
 
                 var xPixelOffset = currentLocalTouchPosition.x*sprite.pixelsPerUnit + sprite.pivot.x;
                 var yPixelOffset = currentLocalTouchPosition.y*sprite.pixelsPerUnit + sprite.pivot.y;
-                var alpha = sprite.texture.GetPixel((int) xPixelOffset, (int) yPixelOffset).a;
+                var alpha = sprite.texture.GetPixel((int) (sprite.textureRect.x + xPixelOffset), (int) (sprite.textureRect.y + yPixelOffset)).a;
 
                 return alpha < 0.2f;
             }

@@ -332,7 +332,7 @@ namespace Framework.Automation
                                         else if (_currentGameObject && _currentGameObject.transform)
                                         {
                                             Debug.LogWarning($"Automation: Bypassing position for {_automationSteps[_step].name}!");
-                                            _fakeBaseInput.fakeMousePosition = pointerData.position = new Vector2(_currentGameObject.transform.position.x, _currentGameObject.transform.position.y);
+                                            _fakeBaseInput.fakeMousePosition = pointerData.position = ScreenSizeHelper.UICamera.WorldToScreenPoint(new Vector2(_currentGameObject.transform.position.x, _currentGameObject.transform.position.y));
                                             found = true;
                                         }
                                     }
@@ -457,7 +457,10 @@ namespace Framework.Automation
             Debug.Log("Automator Playback ended after: " + (Time.unscaledTime - time) + ". All Wait times total: " + allWaitTimes);
 
             if(quitOnFinish)
+            {
                 yield return new WaitForSeconds(2f);
+                Application.Quit();
+            }
 
             StopPlayback();
         }

@@ -15,6 +15,11 @@ namespace Framework.Touch.BackButton
             Locator.Get<BackButtonService>().Register(this);
         }
 
+        private void OnDestroy()
+        {
+            Locator.Get<BackButtonService>().Unregister(this);
+        }
+
         public bool OnBackButton()
         {
             var stop = _stopPropagation.GetValue<bool>();

@@ -5,7 +5,7 @@ namespace Framework.Touch.BackButton
     public class BackButtonService
     {
         private List<IBackButtonHandler> _handlers = new List<IBackButtonHandler>();
-        private string[] _priorityIds;
+        private string[] _priorityIds = new string[0];
         public string[] PriorityIds
         {
             set

@@ -173,7 +173,7 @@ namespace Framework.Display
 
 			if (_layoutType == LayoutType.Vertical)
 			{
-				if (_flexibleSpacing && childCount > 0 && rectTransform.GetChild(0))
+				if (_flexibleSpacing && childCount > _gridConstraint && rectTransform.GetChild(0))
 				{
 					_spacing = (rectTransform.rect.height - _extraPaddingStart - _extraPaddingEnd - ((RectTransform) rectTransform.GetChild(0).transform).rect.height * childCount /
 					       _gridConstraint) / ((float)childCount / _gridConstraint - 1);
@@ -313,7 +313,7 @@ namespace Framework.Display
 			}
 			else if (_layoutType == LayoutType.Horizontal)
 			{
-				if (_flexibleSpacing && childCount > 0 && rectTransform.GetChild(0))
+				if (_flexibleSpacing && childCount > _gridConstraint && rectTransform.GetChild(0))
 				{
 					float maxSize = _sizeConstraint > 0 ? _sizeConstraint : rectTransform.rect.width;
 					_spacing = (maxSize - _extraPaddingStart - _extraPaddingEnd - ((RectTransform) rectTransform.GetChild(0).transform).rect.width * childCount /

@@ -252,7 +252,7 @@ namespace Framework.Display
 
                     for (int i = 0; i < this.PagesCount(); i++)
                     {
-                        var pos = this._rectTransformLayout.ExtraPaddingStart + sizeOfContentHalved + (widthOfScrollContent + this._rectTransformLayout.Spacing) * i +
+                        var pos = (this._rectTransformLayout?.ExtraPaddingStart ?? 0) + sizeOfContentHalved + (widthOfScrollContent + (this._rectTransformLayout?.Spacing ?? 0)) * i +
                         this._scrollRect.content.localPosition.x;
 
                         if (this._scrollRect.movementType == ScrollRect.MovementType.Unrestricted)
@@ -312,13 +312,13 @@ namespace Framework.Display
                     var viewWidth = _scrollRect.viewport.rect.width;
                     var contentWidth = _scrollRect.content.rect.width;
 
-                    if (contentWidth > viewWidth)
+                    if (contentWidth > viewWidth && _rectTransformLayout != null)
                     {
                         interval = (contentWidth + _rectTransformLayout.ExtraPaddingStart + (_rectTransformLayout.ExtraPaddingEnd - _rectTransformLayout.Spacing) - viewWidth) / (contentWidth - viewWidth);
                     }
                 }
 
-                return interval / count;
+                return count != 0 ? interval / count : interval;
             }
         }
 

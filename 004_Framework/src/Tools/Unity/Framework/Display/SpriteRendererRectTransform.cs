@@ -40,8 +40,8 @@ namespace Framework.Display
                 var pixelsToUnits = this._spriteRenderer.sprite.pixelsPerUnit;
 
                 transform.localScale = new Vector2(
-                this._rectTransform.rect.width * pixelsToUnits / this._spriteRenderer.sprite.texture.width,
-                this._rectTransform.rect.height * pixelsToUnits / this._spriteRenderer.sprite.texture.height
+                this._rectTransform.rect.width * pixelsToUnits / this._spriteRenderer.sprite.rect.width,
+                this._rectTransform.rect.height * pixelsToUnits / this._spriteRenderer.sprite.rect.height
                 );
             }
         }

@@ -37,7 +37,7 @@ namespace Framework.Display
             LeftMargin = Mathf.Ceil(rect.x * scale);
             Width = Mathf.Ceil(rect.width * scale);
 
-            Active = rect.x > 0 || rect.max.x > 0 || rect.y > 0 || rect.max.y > 0;
+            Active = rect.x > 0 || rect.max.x < Screen.width || rect.y > 0 || rect.max.y < Screen.height;
         }
 
         public float TopMargin { get; }

@@ -138,6 +138,7 @@ namespace Framework.Tweens
 		{
 			while (IsTweening)
 			{
+				_delayInSeconds = 0;
 				TimeElapsed = _durationInSeconds + 1;
 				Update();
 			}
@@ -177,7 +178,7 @@ namespace Framework.Tweens
 			}
 			else
 			{
-				Debug.LogWarning("TweenType Name Error: " + tweenTypeValue.typeName + " on " + Transform.parent.name + "/" + Transform.name);
+				Debug.LogWarning("TweenType Name Error: " + tweenTypeValue.typeName + " on " + Transform.parent?.name + "/" + Transform.name);
 			}
 		}
 
