@@ -241,6 +241,22 @@ public class EditModelTests : EditorTest
     }
 
     [Fact]
+    public void BackspaceRemovesTheSelectedPiecesButNotWhileTypingInATextField()
+    {
+        OpenWith(-60, 60);
+        Select(0);
+        var name = Rect("Name", _binder.transform).AddComponent<TMPro.TMP_InputField>(); // the model's name field
+        EventSystem.current.SetSelectedGameObject(name.gameObject);
+        void Backspace() { Input.KeysDown.Add(KeyCode.Backspace); Engine.Frame(); Input.KeysDown.Clear(); }
+        Backspace();
+        Assert.Equal(2, Pieces.Length);
+
+        EventSystem.current.SetSelectedGameObject(null);
+        Backspace();
+        Assert.Single(Pieces);
+    }
+
+    [Fact]
     public void TheBaseWidthLengthShapeAndPickedColourAreSetAndUndone()
     {
         Open();
@@ -307,6 +323,28 @@ public class EditModelTests : EditorTest
         Assert.Equal((1f, 1f), (piece.cg, piece.cb));
         Redo();
         Assert.Equal(0f, piece.cg);
+    }
+
+    [Fact]
+    public void UndoingTheColourOfALayerGroupRestoresEachLayer()
+    {
+        OpenWith(0);
+        var piece = Pieces[0];
+        var body = Holder(0).GetChild(0);
+        foreach (var n in new[] { "Tattoo_1", "Tattoo_2" }) // one colouring group of two layers, as in the piece's asset
+        {
+            new GameObject(n).transform.SetParent(body, false);
+            piece.layers.Add(new LayerNameIndexColor { n = n, cr = n == "Tattoo_1" ? 0.2f : 0.8f });
+        }
+        Select(0);
+        _binder.Get<PaginationModel>("_coloringGroup").SetValue(1);
+        Invoke(_binder, "_onColoringGroupChange");
+        Invoke(_binder, "_setPieceColor", Color.blue);
+        Assert.Equal((0f, 0f), (piece.layers[0].cr, piece.layers[1].cr));
+
+        Undo();
+        Assert.Equal((0.2f, 0.8f), (piece.layers[0].cr, piece.layers[1].cr));
+        Assert.Equal(0.2f, body.Find("Tattoo_1").GetComponent<ColorMultiplier>().color.r);
     }
 
     [Fact]

@@ -72,6 +72,7 @@ public abstract class EditorTest : GameTest
     public override void Dispose()
     {
         Input.KeysHeld.Clear();
+        Input.KeysDown.Clear();
         Input.MouseButtonsUp.Clear();
         base.Dispose();
     }

@@ -62,6 +62,16 @@ public class MapsTests : EditorTest
     }
 
     [Fact]
+    public void APreviewThatFailsToLoadEndsTheLoadingWithNoPreview()
+    {
+        Screen();
+        AddMap("Broken", Me.id, "alice").Image = new byte[] { 1, 2, 3 }; // not a PNG
+        Load("SetCategory", Category.Mine);
+        Load("SelectMap", _vm.Get<IList<RawDBMatchDataModel>>("Maps").Single(m => m.name == "Broken"));
+        Assert.Null(_vm.Get<Texture2D>("Texture"));
+    }
+
+    [Fact]
     public void TheOwnerRenamesAndDeletesAMapButNotAnothersMap()
     {
         Screen();

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.Input): a player with no touches; keys held, mouse buttons held and mouse
-// buttons released are those a test puts in KeysHeld, MouseButtonsHeld and MouseButtonsUp (none by default).
+// Stand-in for the Unity engine (UnityEngine.Input): a player with no touches; keys held, keys pressed, mouse buttons
+// held and mouse buttons released are those a test puts in KeysHeld, KeysDown, MouseButtonsHeld and MouseButtonsUp
+// (none by default).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,6 +8,7 @@ namespace UnityEngine
     public static class Input
     {
         public static readonly HashSet<KeyCode> KeysHeld = new HashSet<KeyCode>();
+        public static readonly HashSet<KeyCode> KeysDown = new HashSet<KeyCode>();
         public static readonly HashSet<int> MouseButtonsHeld = new HashSet<int>();
         public static readonly HashSet<int> MouseButtonsUp = new HashSet<int>();
         public static bool anyKey => false;
@@ -19,7 +21,7 @@ namespace UnityEngine
         public static Vector2 mouseScrollDelta => Vector2.zero;
         public static Touch GetTouch(int index) => touches[index];
         public static bool GetKey(KeyCode key) => KeysHeld.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => false;
+        public static bool GetKeyDown(KeyCode key) => KeysDown.Contains(key);
         public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetMouseButton(int button) => MouseButtonsHeld.Contains(button);
         public static bool GetMouseButtonDown(int button) => false;

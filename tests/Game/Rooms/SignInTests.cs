@@ -37,6 +37,7 @@ public class SignInTests : RoomsTest
         Assert.Equal("$2alice", LobbyPlayers());
         Assert.Equal(1, PlayerPrefs.GetInt("autoLogin"));
         Assert.Equal("alice", PlayerPrefs.GetString("username"));
+        Assert.Equal("secret".MD5String(), PlayerPrefs.GetString("password")); // kept for the next start, not the password itself
     }
 
     [Fact]
@@ -71,6 +72,10 @@ public class SignInTests : RoomsTest
         Assert.Equal(0, user.rank);
         Assert.Equal("$0" + user.username, LobbyPlayers());
         Assert.Equal(0, PlayerPrefs.GetInt("autoLogin", 1));
+
+        Invoke(login, "SignOut");
+        SignIn(); // an account's sign-in after the guest's is kept for the next start
+        Assert.Equal(1, PlayerPrefs.GetInt("autoLogin"));
     }
 
     [Fact]
@@ -112,7 +117,7 @@ public class SignInTests : RoomsTest
         Assert.Equal(1, success());
         Assert.Equal("pw".MD5String(), Backend.Store.FindUser("bob").hashedPassword);
         Assert.Equal("bob", Locator.Get<LoginService>().Model.Username);
-        Assert.Equal("pw", PlayerPrefs.GetString("password"));
+        Assert.Equal("pw".MD5String(), PlayerPrefs.GetString("password"));
 
         Submit("BOB", "other@example.com");
         Assert.Equal(Words.usernameAlreadyUsed.Localize(), LastPrompt);

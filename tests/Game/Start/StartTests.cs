@@ -24,7 +24,7 @@ public class GameStartTests : GameTest
     }
 
     private static void SaveSignIn(string username, string password)
-    {   // as LoginService leaves them after a sign-in
+    {   // as LoginService leaves them after a sign-in (the password's MD5; earlier versions kept the password itself)
         PlayerPrefs.SetInt("autoLogin", 1);
         PlayerPrefs.SetString("username", username);
         PlayerPrefs.SetString("password", password);
@@ -44,18 +44,21 @@ public class GameStartTests : GameTest
         Assert.True(PageLoaded("Login"));
     }
 
-    [Fact]
-    public void WithSavedSignInTheLoaderSignsInAndEndsOnTheLobby()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void WithSavedSignInTheLoaderSignsInAndEndsOnTheLobby(bool hashed)
     {
         Backend.Store.AddUser("alice", "secret".MD5String(), "alice@example.com");
-        SaveSignIn("alice", "secret");
+        SaveSignIn("alice", hashed ? "secret".MD5String() : "secret");
 
         var loader = Start();
 
         Assert.Equal(4, loader.Get<int>("_stepId"));
         Assert.False(loader.Get<bool>("_isError"));
         Assert.True(Locator.Get<LoginService>().Model.Connected);
-        Assert.Contains(Backend.Calls, c => c.Endpoint == "LoadUser" && (string)c.Parameters["u"] == "alice");
+        Assert.Contains(Backend.Calls, c => c.Endpoint == "LoadUser" && (string)c.Parameters["u"] == "alice" && (string)c.Parameters["p"] == "secret".MD5String());
+        Assert.Equal("secret".MD5String(), PlayerPrefs.GetString("password"));
         Assert.True(PageLoaded("Lobby"));
         Assert.Null(Main.transform.Find("Login"));
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Framework.Assets;
 using Framework.Common;
 using Framework.Data;
@@ -31,7 +32,7 @@ namespace Game.Login
             Model.Username = username;
             Model.Password = password;
             PlayerPrefsProxy.SetString("username", Model.Username);
-            PlayerPrefsProxy.SetString("password", Model.Password);
+            PlayerPrefsProxy.SetString("password", MiscUtils.MD5String(Model.Password));
             Model.RaiseChange();
         }
 
@@ -48,10 +49,13 @@ namespace Game.Login
             if (!String.IsNullOrEmpty(Model.Username) && !String.IsNullOrEmpty(Model.Password))
             {
                 Model.DidError = false;
+                _guestLogin = false;
                 Debug.Log("Try to SignIn Username: " + Model.Username);
+                // Only the password's MD5 is saved (LoadUser takes it as p): restored at start as the password, it is sent as saved
+                var hashedPassword = Model.Password == PlayerPrefsProxy.GetString("password", "") && Regex.IsMatch(Model.Password, "^[0-9a-f]{32}$") ? Model.Password : MiscUtils.MD5String(Model.Password);
                 PlayerPrefsProxy.SetString("username", Model.Username);
-                PlayerPrefsProxy.SetString("password", Model.Password);
-                var parameters = new Dictionary<string, string> { { "u", Model.Username }, { "p", MiscUtils.MD5String(Model.Password) } };
+                PlayerPrefsProxy.SetString("password", hashedPassword);
+                var parameters = new Dictionary<string, string> { { "u", Model.Username }, { "p", hashedPassword } };
                 var request = Locator.Get<IRemoteCaller>().Call<UserDataModel>(EndPoints.LoadUser, parameters, OnSignInResponse);
                 Locator.Get<LoadingSpinnerService>().Add(request);
             }

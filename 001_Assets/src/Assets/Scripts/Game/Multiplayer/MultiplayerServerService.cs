@@ -68,6 +68,10 @@ namespace Game.Multiplayer
                         successCallback(false);
                     });
             }
+            else
+            {
+                successCallback(false);
+            }
         }
 
         private void OnDisconnect(object sender, string message)

@@ -20,7 +20,9 @@ using Game.Server;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Game.Popups.EditModel
@@ -213,7 +215,9 @@ namespace Game.Popups.EditModel
                 _containerDirty = true;
                 _undoGroupId++;
             }
-            if (Input.GetKeyDown(KeyCode.Delete) || Input.GetKeyDown(KeyCode.Backspace))
+            GameObject selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
+            TMP_InputField typingField = selected ? selected.GetComponent<TMP_InputField>() : null;
+            if ((Input.GetKeyDown(KeyCode.Delete) || Input.GetKeyDown(KeyCode.Backspace)) && !(typingField && typingField.isFocused))
             {
                 RemoveSelectedPiecesRequest();
                 _containerDirty = true;

@@ -229,9 +229,9 @@ namespace Game.Popups.Map
                 if (loader != null && loader.Loaded)
 				{					
 					Model.Texture = loader.GetAsset() as Texture2D;                    
-                    Model.Loading = false;
-                    Model.RaiseChange();                    
                 }
+                Model.Loading = false;
+                Model.RaiseChange();                    
             });
             Model.RaiseChange();
         }

@@ -450,7 +450,7 @@ namespace Game.Chat
             Model.ChatMessages.Add(chatMessageInfo);
             Model.RaiseChange("ChatMessages");
 
-            if (playerBasicData.id != _dataService.UserData.id)
+            if (playerBasicData != null && playerBasicData.id != _dataService.UserData.id)
             {
                 Model.RaiseChange(ReceivedNewMessage);
             }

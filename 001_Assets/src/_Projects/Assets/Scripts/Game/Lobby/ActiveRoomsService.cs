@@ -41,7 +41,7 @@ namespace Game.Lobby
 				}
 			}
 
-			return -1;
+			return (y?.RoomData != null && y.RoomData.ContainsKey("date") ? 1 : 0) - (x?.RoomData != null && x.RoomData.ContainsKey("date") ? 1 : 0);
 		}
 
 		void OnListErrorCallback(PlayerIOClient.PlayerIOError error)
@@ -52,7 +52,7 @@ namespace Game.Lobby
 
 		public void ApplyFilter()
 		{
-			if (Model.UnfilteredRooms != null && Model.UnfilteredRooms.Length > 0)
+			if (Model.UnfilteredRooms != null)
 			{
 				Model.Filter = Model.Filter ?? "";
 				string auxFilter = Model.Filter.ToLowerInvariant().Trim();

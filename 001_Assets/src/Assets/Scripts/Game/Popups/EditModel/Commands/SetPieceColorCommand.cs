@@ -17,13 +17,13 @@ namespace Game.Popups.EditModel.Commands
 		private readonly Transform _piecesContainer;
 		private readonly int _coloringPieceGroupIndex;
 		private readonly Color? _color;
-		private Color? _colorUndo;
+		private readonly Dictionary<string, Color> _colorUndo = new Dictionary<string, Color>();
 		private readonly float? _hue;
-		private float? _hueUndo;
+		private readonly Dictionary<string, float> _hueUndo = new Dictionary<string, float>();
 		private readonly float? _saturation;
-		private float? _saturationUndo;
+		private readonly Dictionary<string, float> _saturationUndo = new Dictionary<string, float>();
 		private readonly float? _valueLight;
-		private float? _valueLightUndo;
+		private readonly Dictionary<string, float> _valueLightUndo = new Dictionary<string, float>();
 
 		public int GroupId => _groupId;
 
@@ -48,10 +48,11 @@ namespace Game.Popups.EditModel.Commands
 
 		public void Undo()
 		{
-			Set(_coloringPieceGroupIndex, _colorUndo, _hueUndo, _saturationUndo, _valueLightUndo);
+			Set(_coloringPieceGroupIndex, _color, _hue, _saturation, _valueLight, true);
 		}
 
-		private void Set(int coloringPieceGroupIndex, Color? color, float? hue, float? saturation, float? valueLight)
+		// Each transform of the group gets back its own old value on undo
+		private void Set(int coloringPieceGroupIndex, Color? color, float? hue, float? saturation, float? valueLight, bool undo = false)
 		{
 			Transform origPieceTransform = _piecesContainer.GetChild(_index).GetChild(0);
 			List<List<Transform>> coloringPieceTransformGroups =
@@ -70,11 +71,12 @@ namespace Game.Popups.EditModel.Commands
 
 					if (color.HasValue)
 					{
+						if (undo) color = _colorUndo[coloringPieceTransform.name];
 						colorMultiplier.color = color.Value;
 
 						if (coloringPieceGroupIndex == 0)
 						{
-							_colorUndo = new Color(modelPiecePosition.cr, modelPiecePosition.cg, modelPiecePosition.cb);
+							_colorUndo[coloringPieceTransform.name] = new Color(modelPiecePosition.cr, modelPiecePosition.cg, modelPiecePosition.cb);
 							modelPiecePosition.cr = color.Value.r;
 							modelPiecePosition.cg = color.Value.g;
 							modelPiecePosition.cb = color.Value.b;
@@ -83,7 +85,7 @@ namespace Game.Popups.EditModel.Commands
 						{
 							LayerNameIndexColor layerNameIndexColor =
 								EditModelHelper.GetLayerNameIndexColor(modelPiecePosition, coloringPieceTransform);
-							_colorUndo = new Color(layerNameIndexColor.cr, layerNameIndexColor.cg,
+							_colorUndo[coloringPieceTransform.name] = new Color(layerNameIndexColor.cr, layerNameIndexColor.cg,
 								layerNameIndexColor.cb);
 							layerNameIndexColor.cr = color.Value.r;
 							layerNameIndexColor.cg = color.Value.g;
@@ -93,57 +95,60 @@ namespace Game.Popups.EditModel.Commands
 
 					if (hue.HasValue)
 					{
+						if (undo) hue = _hueUndo[coloringPieceTransform.name];
 						Vector3 newHsv = colorMultiplier.hsv;
 						newHsv.x = hue.Value;
 						colorMultiplier.hsv = newHsv;
 						if (coloringPieceGroupIndex == 0)
 						{
-							_hueUndo = modelPiecePosition.ch;
+							_hueUndo[coloringPieceTransform.name] = modelPiecePosition.ch;
 							modelPiecePosition.ch = hue.Value;
 						}
 						else
 						{
 							LayerNameIndexColor layerNameIndexColor =
 								EditModelHelper.GetLayerNameIndexColor(modelPiecePosition, coloringPieceTransform);
-							_hueUndo = layerNameIndexColor.ch;
+							_hueUndo[coloringPieceTransform.name] = layerNameIndexColor.ch;
 							layerNameIndexColor.ch = hue.Value;
 						}
 					}
 
 					if (saturation.HasValue)
 					{
+						if (undo) saturation = _saturationUndo[coloringPieceTransform.name];
 						Vector3 newHsv = colorMultiplier.hsv;
 						newHsv.y = saturation.Value;
 						colorMultiplier.hsv = newHsv;
 						if (coloringPieceGroupIndex == 0)
 						{
-							_saturationUndo = modelPiecePosition.cs;
+							_saturationUndo[coloringPieceTransform.name] = modelPiecePosition.cs;
 							modelPiecePosition.cs = saturation.Value;
 						}
 						else
 						{
 							LayerNameIndexColor layerNameIndexColor =
 								EditModelHelper.GetLayerNameIndexColor(modelPiecePosition, coloringPieceTransform);
-							_saturationUndo = layerNameIndexColor.cs;
+							_saturationUndo[coloringPieceTransform.name] = layerNameIndexColor.cs;
 							layerNameIndexColor.cs = saturation.Value;
 						}
 					}
 
 					if (valueLight.HasValue)
 					{
+						if (undo) valueLight = _valueLightUndo[coloringPieceTransform.name];
 						Vector3 newHsv = colorMultiplier.hsv;
 						newHsv.z = valueLight.Value;
 						colorMultiplier.hsv = newHsv;
 						if (coloringPieceGroupIndex == 0)
 						{
-							_valueLightUndo = modelPiecePosition.cv;
+							_valueLightUndo[coloringPieceTransform.name] = modelPiecePosition.cv;
 							modelPiecePosition.cv = valueLight.Value;
 						}
 						else
 						{
 							LayerNameIndexColor layerNameIndexColor =
 								EditModelHelper.GetLayerNameIndexColor(modelPiecePosition, coloringPieceTransform);
-							_valueLightUndo = layerNameIndexColor.cv;
+							_valueLightUndo[coloringPieceTransform.name] = layerNameIndexColor.cv;
 							layerNameIndexColor.cv = valueLight.Value;
 						}
 					}
