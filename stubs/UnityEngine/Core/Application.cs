@@ -11,7 +11,7 @@ namespace UnityEngine
         internal static void RaiseLog(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
 
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-        public static string streamingAssetsPath => dataPath + (OperatingSystem.IsMacOS() ? "/Resources/Data/StreamingAssets" : "/StreamingAssets");
+        public static string streamingAssetsPath => dataPath + "/StreamingAssets";
         public static string persistentDataPath
         {
             get
