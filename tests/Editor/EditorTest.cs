@@ -5,7 +5,6 @@ using Backend;
 using Framework.Assets;
 using Framework.Common;
 using Framework.Events;
-using Framework.Mvvm;
 using Framework.Popups.Message;
 using Game.Data;
 using Game.Login;
@@ -46,14 +45,6 @@ public abstract class EditorTest : GameTest
             Backend.Store.Models.Add(new ModelRecord { id = Store.NextId(Backend.Store.Models, m => m.id), user_id = userId, army_id = army.id, name = "M" + i,
                 code = Store.EmptyModelCode(25, 25, 0), position = i });
         return army;
-    }
-
-    protected static Observer Obs(MonoBehaviour component, string name)
-    {
-        var o = new Observer();
-        SetField(o, "_component", component);
-        SetField(o, "_observableName", name);
-        return o;
     }
 
     protected static GameObject Rect(string name, Transform parent = null, bool active = true)

@@ -50,14 +50,6 @@ public class ViewModelTests : FrameworkTest
         return vm;
     }
 
-    private static Observer Obs(MonoBehaviour component, string name)
-    {
-        var o = new Observer();
-        SetField(o, "_component", component);
-        SetField(o, "_observableName", name);
-        return o;
-    }
-
     // A states binder's case as its inspector makes it: chosen when the first observer equals the state, else always (a default).
     private static T Case<T>(T properties, int? state = null) where T : StatesBinderBase.PropertiesBase
     {
