@@ -65,16 +65,6 @@ public class ViewModelTests : FrameworkTest
         return properties;
     }
 
-    // A component beside another on its object, its serialized fields set before Awake.
-    private static T AddBeside<T>(Component beside, params (string name, object value)[] fields) where T : MonoBehaviour
-    {
-        beside.gameObject.SetActive(false);
-        var component = beside.gameObject.AddComponent<T>();
-        foreach (var (name, value) in fields) SetField(component, name, value);
-        beside.gameObject.SetActive(true);
-        return component;
-    }
-
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
