@@ -53,8 +53,8 @@ namespace Framework.Common.Commands
 
                 if (cmd is ICommandGroup cmdGroup)
                 {
-                    var nextCmdIndex = _commands[_index] as ICommandGroup;
-                    if (cmdGroup.GroupId == nextCmdIndex?.GroupId)
+                    var nextCmdGroup = _commands[_index] as ICommandGroup;
+                    if (cmdGroup.GroupId == nextCmdGroup?.GroupId)
                     {
                         Undo();
                     }
@@ -75,8 +75,8 @@ namespace Framework.Common.Commands
 
                 if (cmd is ICommandGroup cmdGroup)
                 {
-                    var nextCmdIndex = _commands[_index + 1] as ICommandGroup;
-                    if (cmdGroup.GroupId == nextCmdIndex?.GroupId)
+                    var nextCmdGroup = _commands[_index + 1] as ICommandGroup;
+                    if (cmdGroup.GroupId == nextCmdGroup?.GroupId)
                     {
                         Execute();
                     }

@@ -102,7 +102,7 @@ namespace Framework.Common.Data
             {
                 if(s == null)
                 {
-                    GetUShort(65535);
+                    GetUShort(ushort.MaxValue);
                 }
                 else if(s == string.Empty)
                 {
@@ -125,7 +125,7 @@ namespace Framework.Common.Data
                 {
                     s = string.Empty;
                 }
-                else if(counter == 65535)
+                else if(counter == ushort.MaxValue)
                 {
                     s = null;
                 }

@@ -79,8 +79,7 @@ namespace Framework.Common.Data
 
         internal BinaryDataConverter Get(byte[] bytes = null, int position = 0)
         {
-            BinaryDataConverter instance;
-            instance = _items.TryTake(out var item) ? item : new BinaryDataConverter();
+            var instance = _items.TryTake(out var item) ? item : new BinaryDataConverter();
             instance.Init(bytes, position);
             return instance;
         }
