@@ -114,15 +114,15 @@ namespace Game.Common.Multiplayer
             }
 
             // We add the symbols
-            ElementsListBinaryData symbolsLists = _bdc.GetObject<ElementsListBinaryData>(symbolsBytes);
-            for (int i = 0; i < symbolsLists.elements.Count; i++) {
-                ElementBinaryData symbol = symbolsLists.elements[i];
+            ElementsListBinaryData symbolsList = _bdc.GetObject<ElementsListBinaryData>(symbolsBytes);
+            for (int i = 0; i < symbolsList.elements.Count; i++) {
+                ElementBinaryData symbol = symbolsList.elements[i];
                 symbol.uniqueId = ++roomData.autoincrementModelId;
                 symbol.containerUniqueId = containerUniqueId;
 
-                float newX = baseElement.width + formationSpace;
+                float spacingX = baseElement.width + formationSpace;
                 symbol.rotation = rotation;
-                symbol.x = newX * i - (symbolsLists.elements.Count - 1) * newX * 0.5f;
+                symbol.x = spacingX * i - (symbolsList.elements.Count - 1) * spacingX * 0.5f;
                 symbol.y = baseElement.length * rows * 0.5f + 25f;
 
                 float sx = symbol.x, sy = symbol.y;
