@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Framework.Common;
 using Framework.Data;
 using Framework.Mvvm;
-using Framework.Multiplier;
 using UnityEngine;
 
 namespace Framework.Multiplayer

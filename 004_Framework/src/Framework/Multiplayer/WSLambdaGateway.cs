@@ -1,4 +1,4 @@
-namespace Framework.Multiplier
+namespace Framework.Multiplayer
 {
     public class WSLambdaGateway
     {

@@ -5,7 +5,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Framework.Multiplier
+namespace Framework.Multiplayer
 {
     public class WSClientService
     {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Framework.Common.Mvvm;
 
-namespace Framework.Multiplier
+namespace Framework.Multiplayer
 {
     [Serializable]
     public class WSClientModel : ObservableModel

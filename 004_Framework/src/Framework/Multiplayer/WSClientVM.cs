@@ -1,7 +1,7 @@
 using Framework.Common;
 using Framework.Mvvm;
 
-namespace Framework.Multiplier
+namespace Framework.Multiplayer
 {
     public class WSClientVM : ViewModel<WSClientModel>
     {
