@@ -187,7 +187,7 @@ namespace Framework.Display
 
 				outerSize.y = 0;
 
-				int childrenInRow = 0;
+				int placedChildren = 0;
 
 				float maxHeight = 0;
 
@@ -213,7 +213,7 @@ namespace Framework.Display
 
 						_tracker.Add(this, child, DrivenTransformProperties.AnchoredPositionX | DrivenTransformProperties.AnchoredPositionY);
 
-						if (childrenInRow == 0)
+						if (placedChildren == 0)
 						{
 							outerSize.y += _extraPaddingStart;
 						}
@@ -238,7 +238,7 @@ namespace Framework.Display
 
 						child.SetAnchoredY(-outerSize.y + child.rect.height * child.pivot.y - child.rect.height);
 
-						childrenInRow++;
+						placedChildren++;
 						columnCount++;
 						maxHeight = Mathf.Max(maxHeight, child.rect.height);
 
@@ -274,7 +274,7 @@ namespace Framework.Display
 
 						if (child != null)
 						{
-							if (childrenInRow > 1 && childrenInRow < _gridConstraint)
+							if (placedChildren > 1 && placedChildren < _gridConstraint)
 							{
 								outerSize.x += child.rect.width + Spacing;
 							}
@@ -328,7 +328,7 @@ namespace Framework.Display
 
 				outerSize.x = 0;
 
-				int childrenInRow = 0;
+				int placedChildren = 0;
 
 				float maxWidth = 0;
 				List<RectTransform> cachedRectTransformsPerLine = new List<RectTransform>();
@@ -353,7 +353,7 @@ namespace Framework.Display
 
 						_tracker.Add(this, child, DrivenTransformProperties.AnchoredPositionX | DrivenTransformProperties.AnchoredPositionY);
 
-						if (childrenInRow == 0)
+						if (placedChildren == 0)
 						{
 							outerSize.x += _extraPaddingStart;
 						}
@@ -379,7 +379,7 @@ namespace Framework.Display
 
 						child.SetAnchoredX(outerSize.x + child.rect.width * child.pivot.x);
 
-						childrenInRow++;
+						placedChildren++;
 						columnCount++;
 						maxWidth = Mathf.Max(maxWidth, child.rect.width);
 
@@ -415,7 +415,7 @@ namespace Framework.Display
 
 						if (child != null)
 						{
-							if (childrenInRow > 1 && childrenInRow < _gridConstraint)
+							if (placedChildren > 1 && placedChildren < _gridConstraint)
 							{
 								outerSize.y += child.rect.height + Spacing;
 							}

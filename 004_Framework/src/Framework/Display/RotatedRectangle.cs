@@ -13,8 +13,6 @@ namespace Framework.Display
         public float height;
 
         public float rotation;
-
-        private const float Deg2Rad = 0.017453292f;
         
 
         public override string ToString()
@@ -62,7 +60,7 @@ namespace Framework.Display
                 cornerReference.x *= -1;
             }
             
-            float angleInRadians = rotation * Deg2Rad;
+            float angleInRadians = rotation * Mathf.Deg2Rad;
             
             float oldX = cornerReference.x;
             float oldY = cornerReference.y;
@@ -176,7 +174,7 @@ namespace Framework.Display
 
         Vector2 RotatePoint(Vector2 point, float angle)
         {
-            float rad = angle * Deg2Rad;
+            float rad = angle * Mathf.Deg2Rad;
             float sin = Mathf.Sin(rad);
             float cos = Mathf.Cos(rad);
             return new Vector2(
@@ -215,8 +213,8 @@ namespace Framework.Display
             float w = otherRectangle.width;
             float h = otherRectangle.height;
             float r = otherRectangle.rotation;
-            float x = otherRectangle.x;
-            float y = otherRectangle.y;
+            float otherX = otherRectangle.x;
+            float otherY = otherRectangle.y;
 
             directions["top"] = new Vector2[Mathf.Max(1, (int)(w / 12.5f))];
             directions["bottom"] = new Vector2[Mathf.Max(1, (int)(w / 12.5f))];
@@ -225,9 +223,9 @@ namespace Framework.Display
                 directions["top"][i] = RotatePoint(
                                            new Vector2(-w / 2 + w / (directions["top"].Length + 1) * (i + 1), h * 0.5f),
                                            r) +
-                                       new Vector2(x, y);
+                                       new Vector2(otherX, otherY);
                 directions["bottom"][i] = RotatePoint(new Vector2(-w / 2 + w / (directions["bottom"].Length + 1) * (i + 1), -h * 0.5f), r) +
-                                          new Vector2(x, y);
+                                          new Vector2(otherX, otherY);
             }
 
             directions["left"] = new Vector2[Mathf.Max(1, (int)(h / 12.5f))];
@@ -235,9 +233,9 @@ namespace Framework.Display
             for (int i = 0; i < directions["left"].Length; i++)
             {
                 directions["left"][i] = RotatePoint(new Vector2(-w * 0.5f, -h / 2 + h / (directions["left"].Length + 1) * (i + 1)), r) +
-                                        new Vector2(x, y);
+                                        new Vector2(otherX, otherY);
                 directions["right"][i] = RotatePoint(new Vector2(+w * 0.5f, -h / 2 + h / (directions["right"].Length + 1) * (i + 1)), r) +
-                                         new Vector2(x, y);
+                                         new Vector2(otherX, otherY);
             }
 
             // determine the effective rotation based on the shortest vector
@@ -247,14 +245,14 @@ namespace Framework.Display
 
             foreach (var direction in directions)
             {
-                foreach (Vector2 tuple1 in direction.Value)
+                foreach (Vector2 candidatePoint in direction.Value)
                 {
-                    float distance = Vector2.Distance(topPoint, tuple1);
+                    float distance = Vector2.Distance(topPoint, candidatePoint);
                     if (distance < bestDistance)
                     {
                         bestDistance = distance;
                         bestDirection = direction.Key;
-                        bestPoint = tuple1;
+                        bestPoint = candidatePoint;
                     }
                 }
             }

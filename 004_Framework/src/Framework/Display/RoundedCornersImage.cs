@@ -69,8 +69,8 @@ namespace Framework.Display
                     int xx, yy, xx2, yy2;
                     if ((x == 0 && y == 2 && !topLeft) || (x == 2 && y == 2 && !topRight) || (x == 2 && y == 0 && !bottomRight) || (x == 0 && y == 0 && !bottomLeft))
                     {
-                        int zero = 1;
-                        xx2 = yy2 = yy = xx = zero;
+                        int centerUvIndex = 1;
+                        xx2 = yy2 = yy = xx = centerUvIndex;
                     }
                     else
                     {

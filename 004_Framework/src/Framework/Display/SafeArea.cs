@@ -7,7 +7,7 @@ namespace Framework.Display
         public SafeArea(Rect rect, float scale)
         {
             bool isLandscape = Screen.width > Screen.height;
-            float currentRatio = (float) Screen.width / (float) Screen.height;
+            float currentRatio = (float) Screen.width / Screen.height;
             if (!isLandscape && currentRatio <= 0.515f)
             {
                 if (Screen.height - rect.max.y < 0.01f)

@@ -12,7 +12,7 @@ namespace Framework.Display
         private const float TARGET_DPI = 300;
 
         private static float _defaultOrthographicSize;
-        private static float _defaultProspectiveSize;
+        private static float _defaultCameraZ;
         
         private static int ScreenWidth;
         private static int ScreenHeight;
@@ -55,7 +55,7 @@ namespace Framework.Display
             
             UICamera = uiCamera;
             _defaultOrthographicSize = uiCamera.orthographicSize;
-            _defaultProspectiveSize = uiCamera.transform.localPosition.z;
+            _defaultCameraZ = uiCamera.transform.localPosition.z;
             
             CheckIfScreenResized();
 
@@ -90,7 +90,7 @@ namespace Framework.Display
 
                 IsLandscape = Screen.width > Screen.height;
 
-                AspectRatio = (float) Screen.width / (float) Screen.height;
+                AspectRatio = (float) Screen.width / Screen.height;
 
                 if (!IsLandscape && AspectRatio < 0.5607477f)
                 {
@@ -102,7 +102,7 @@ namespace Framework.Display
                     UICamera.orthographicSize = _defaultOrthographicSize  * scale;
                 }
 
-                UICamera.transform.SetZ(UICamera.orthographicSize / (_defaultOrthographicSize / _defaultProspectiveSize));
+                UICamera.transform.SetZ(UICamera.orthographicSize / (_defaultOrthographicSize / _defaultCameraZ));
 
                 Height = UICamera.orthographicSize * 2;
                 Width = Mathf.Ceil(Height * AspectRatio);

@@ -14,7 +14,7 @@ namespace Framework.Display
         #region Variables
         private ScrollRect _scrollRect;
 
-        private int _tempPage;
+        private int _targetPage;
         private bool _isPressing;
 
         private bool _findPage;
@@ -90,16 +90,12 @@ namespace Framework.Display
 
         void GoPreviousPage()
         {
-            var page = GetCurrentPage() - 1;
-
-            GoToPage(page);
+            GoToPage(GetCurrentPage() - 1);
         }
 
         void GoNextPage()
         {
-            var page = GetCurrentPage() + 1;
-
-            GoToPage(page);
+            GoToPage(GetCurrentPage() + 1);
         }
 
         public void GoToPage(int page, bool moveImmediately = false)
@@ -108,16 +104,16 @@ namespace Framework.Display
             {
                 if (_scrollRect && _scrollRect.movementType == ScrollRect.MovementType.Unrestricted)
                 {
-                    _tempPage = page;
+                    _targetPage = page;
                 }
                 else
                 {
-                    _tempPage = Mathf.Clamp(page, 0, PagesCount() - 1);
+                    _targetPage = Mathf.Clamp(page, 0, PagesCount() - 1);
                 }
             }
             else
             {
-                _tempPage = page;
+                _targetPage = page;
             }
 
             _moveToCenterOfPage = true;
@@ -178,7 +174,7 @@ namespace Framework.Display
 
             if (_findPage)
             {
-                _tempPage = GetCurrentPage();
+                _targetPage = GetCurrentPage();
 
                 if (_isPressing == false && Mathf.Abs(_scrollRect.velocity.x) < _decelerationThreshold)
                 {
@@ -187,7 +183,7 @@ namespace Framework.Display
 
                     if (_quickSwipe != 0 && MathExtensions.PositiveMod(GetCurrentPage(), PagesCount()) == _page.Value)
                     {
-                        _tempPage += _quickSwipe;
+                        _targetPage += _quickSwipe;
                     }
                 }
             }
@@ -196,7 +192,7 @@ namespace Framework.Display
             {
                 _scrollRect.velocity = Vector2.zero;
 
-                var center = NormalizedInterval * _tempPage;
+                var center = NormalizedInterval * _targetPage;
 
                 _page.Value = MathExtensions.PositiveMod(GetCurrentPage(), PagesCount());
 

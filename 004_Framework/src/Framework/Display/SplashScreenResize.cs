@@ -12,7 +12,7 @@ namespace Framework.Display
             var rawImageComponent = gameObject.GetComponent<RawImage>();
             rawImageComponent.color = new Color(1, 1, 1, 1);
             bool isLandscapeImage = rawImageComponent.texture.width > rawImageComponent.texture.height;
-            float screenAspectRatio = (float)Screen.width / (float)Screen.height;
+            float screenAspectRatio = (float)Screen.width / Screen.height;
 
             if (isLandscapeImage && Screen.width < Screen.height)
             {

@@ -37,11 +37,11 @@ namespace Framework.Display
 
             if (this._spriteRenderer.sprite)
             {
-                var pixelsToUnits = this._spriteRenderer.sprite.pixelsPerUnit;
+                var pixelsPerUnit = this._spriteRenderer.sprite.pixelsPerUnit;
 
                 transform.localScale = new Vector2(
-                this._rectTransform.rect.width * pixelsToUnits / this._spriteRenderer.sprite.rect.width,
-                this._rectTransform.rect.height * pixelsToUnits / this._spriteRenderer.sprite.rect.height
+                this._rectTransform.rect.width * pixelsPerUnit / this._spriteRenderer.sprite.rect.width,
+                this._rectTransform.rect.height * pixelsPerUnit / this._spriteRenderer.sprite.rect.height
                 );
             }
         }

@@ -42,38 +42,38 @@ namespace Framework.Display
 
             UIVertex vertex = _vertexStream[0];
 
-            float bottomY = vertex.position.x;
-            float topY = vertex.position.y;
-            float leftX = vertex.position.x;
-            float rightX = vertex.position.y;
+            float minX = vertex.position.x;
+            float minY = vertex.position.y;
+            float maxX = vertex.position.x;
+            float maxY = vertex.position.y;
 
             for (int i = 1; i < _vertexStream.Count; i++)
             {
                 vertex = _vertexStream[i];
                 Vector3 position = vertex.position;
-                if (bottomY > position.x)
+                if (minX > position.x)
                 {
-                    bottomY = position.x;
+                    minX = position.x;
                 }
 
-                if (topY > position.y)
+                if (minY > position.y)
                 {
-                    topY = position.y;
+                    minY = position.y;
                 }
 
-                if (leftX < position.x)
+                if (maxX < position.x)
                 {
-                    leftX = position.x;
+                    maxX = position.x;
                 }
 
-                if (rightX < position.y)
+                if (maxY < position.y)
                 {
-                    rightX = position.y;
+                    maxY = position.y;
                 }
             }
 
-            float width = leftX - bottomY;
-            float height = rightX - topY;
+            float width = maxX - minX;
+            float height = maxY - minY;
             for (int i = 0; i < helper.currentVertCount; i++)
             {
                 vertex = new UIVertex();
@@ -81,13 +81,13 @@ namespace Framework.Display
 
                 Color32 originalColor = vertex.color;
 
-                float bottomLerp = (vertex.position.x - bottomY) / width;
-                float leftLerp = (vertex.position.y - topY) / height;
+                float xLerp = (vertex.position.x - minX) / width;
+                float yLerp = (vertex.position.y - minY) / height;
 
-                Color32 topLerpColor = Color32.Lerp(_topLeftColor, _topRightColor, bottomLerp);
-                Color32 bottomLerpColor = Color32.Lerp(_bottomLeftColor, _bottomRightColor, bottomLerp);
+                Color32 topLerpColor = Color32.Lerp(_topLeftColor, _topRightColor, xLerp);
+                Color32 bottomLerpColor = Color32.Lerp(_bottomLeftColor, _bottomRightColor, xLerp);
 
-                Color32 newColor = Color32.Lerp(bottomLerpColor, topLerpColor, leftLerp);
+                Color32 newColor = Color32.Lerp(bottomLerpColor, topLerpColor, yLerp);
 
                 switch (blendMode)
                 {
@@ -120,10 +120,10 @@ namespace Framework.Display
 
         private Color32 ApplyMultiply(Color32 originalColor, Color32 newColor)
         {
-            float originalRedPercent = ((float)originalColor.r) * divisor;
-            float originalGreenPercent = ((float)originalColor.g) * divisor;
-            float originalBluePercent = ((float)originalColor.b) * divisor;
-            float originalAlpha = ((float)originalColor.a) * divisor;
+            float originalRedPercent = originalColor.r * divisor;
+            float originalGreenPercent = originalColor.g * divisor;
+            float originalBluePercent = originalColor.b * divisor;
+            float originalAlpha = originalColor.a * divisor;
 
             return new Color32(
                 (byte)(newColor.r * originalRedPercent),
@@ -138,7 +138,7 @@ namespace Framework.Display
             byte originalRed = originalColor.r;
             byte originalGreen = originalColor.g;
             byte originalBlue = originalColor.b;
-            float originalAlpha = ((float)originalColor.a) * divisor;
+            float originalAlpha = originalColor.a * divisor;
 
             return new Color32(
                 (byte)(Mathf.Min(newColor.r + originalRed, 255)),

@@ -97,7 +97,6 @@ namespace Framework.Popups
                 int last = Model.Popups.Count - 1;
                 if (!Model.Popups[last].DisableDefaultClose)
                 {
-                    last = Model.Popups.Count - 1;
                     SetState(Model.Popups[last], PopupModel.States.Close);
                     SetTrueIfAnyPopupIsReady();
                 }
@@ -155,8 +154,8 @@ namespace Framework.Popups
             }
             else if (Model.Popups.Count > 1)
             {
-                PopupModel.States lasState = Model.Popups[Model.Popups.Count - 1].State;
-                if (lasState == PopupModel.States.Ready || lasState == PopupModel.States.Close)
+                PopupModel.States lastState = Model.Popups[Model.Popups.Count - 1].State;
+                if (lastState == PopupModel.States.Ready || lastState == PopupModel.States.Close)
                 {
                     for (int i = 0; i < Model.Popups.Count; i++)
                     {

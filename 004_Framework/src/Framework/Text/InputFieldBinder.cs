@@ -35,7 +35,7 @@ namespace Framework.Text
 		[SerializeField]
 		private ActionObserver _onChangeText;
 
-		private TMP_InputField _text;
+		private TMP_InputField _inputField;
 
 		private string _selectedString;
 		private Observable<bool> _selected;
@@ -48,31 +48,31 @@ namespace Framework.Text
 
 		private void Start()
 		{
-			_text = GetComponent<TMP_InputField>();
-			if (_text == null || _stringObserver == null)
+			_inputField = GetComponent<TMP_InputField>();
+			if (_inputField == null || _stringObserver == null)
 			{
 				return;
 			}
 
-			_text.onSubmit.AddListener(Submit);
-			_text.onSelect.AddListener(OnSelect);
-			_text.onDeselect.AddListener(OnDeselect);
-			_text.onEndEdit.AddListener(OnEndEdit);
-			_text.onValueChanged.AddListener(OnEdit);
+			_inputField.onSubmit.AddListener(Submit);
+			_inputField.onSelect.AddListener(OnSelect);
+			_inputField.onDeselect.AddListener(OnDeselect);
+			_inputField.onEndEdit.AddListener(OnEndEdit);
+			_inputField.onValueChanged.AddListener(OnEdit);
 			_stringObserver.AddListener<string>(OnChange);
 			_stringObserver.AddListener<int>(OnChange);
 		}
 
 		public void Select()
 		{
-			if (_text == null)
+			if (_inputField == null)
 			{
-				_text = GetComponent<TMP_InputField>();
+				_inputField = GetComponent<TMP_InputField>();
 			}
 
 			_selected.Value = true;
-			_text.Select();
-			_text.ActivateInputField();
+			_inputField.Select();
+			_inputField.ActivateInputField();
 		}
 
 		private void OnChange(string s)
@@ -82,17 +82,17 @@ namespace Framework.Text
 				s = string.Empty;
 			}
 
-			_text.text = s;
+			_inputField.text = s;
 		}
 
 		private void OnChange(int i)
 		{
-			_text.text = i.ToString();
+			_inputField.text = i.ToString();
 		}
 
 		private void OnEdit(string s)
 		{
-			if (_text.wasCanceled)
+			if (_inputField.wasCanceled)
 			{
 				s = _selectedString;
 			}
@@ -109,7 +109,7 @@ namespace Framework.Text
 				}
 			}
 
-			if (_text.isFocused)
+			if (_inputField.isFocused)
 			{
 				_onChangeText.Invoke();
 			}
@@ -130,7 +130,7 @@ namespace Framework.Text
 		{
 			OnEdit(s);
 
-			if (!_text.wasCanceled)
+			if (!_inputField.wasCanceled)
 			{
 				_onEndEdit.Invoke();
 			}
@@ -140,7 +140,7 @@ namespace Framework.Text
 		{
 			OnEdit(s);
 
-			if (!_text.wasCanceled && !Input.GetKey(KeyCode.Space))
+			if (!_inputField.wasCanceled && !Input.GetKey(KeyCode.Space))
 			{
 				_onSubmit.Invoke();
 			}
@@ -167,12 +167,12 @@ namespace Framework.Text
 					{
 						position = ScreenSizeHelper.UICamera.WorldToScreenPoint(selectablesList[i].textComponent.transform.position)
 					};
-					var raysastResult = new List<RaycastResult>();
-					EventSystem.current.RaycastAll(pointerEventData, raysastResult);
+					var raycastResults = new List<RaycastResult>();
+					EventSystem.current.RaycastAll(pointerEventData, raycastResults);
 					//if we found anything, and the first hit isn't the caret, is not a valid hit
-					if (raysastResult.Count > 0)
+					if (raycastResults.Count > 0)
 					{
-						if (raysastResult[0].gameObject.name == "Caret")
+						if (raycastResults[0].gameObject.name == "Caret")
 						{
 							continue;
 						}
@@ -228,9 +228,9 @@ namespace Framework.Text
 				 * If we found it, we select the next element in our list of selectables.
 				 * If it's the last, we go back to the first.
 				 */
-				else if (selectablesList.Count > 1 && _text.isFocused)
+				else if (selectablesList.Count > 1 && _inputField.isFocused)
 				{
-					var i = selectablesList.IndexOf(_text);
+					var i = selectablesList.IndexOf(_inputField);
 					if (i != -1)
 					{
 						TMP_InputField next;

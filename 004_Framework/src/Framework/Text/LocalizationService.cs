@@ -49,9 +49,9 @@ namespace Framework.Text
 			SetLocalization(language, JSONParser.FromJsonString<Dictionary<string, string>>(textAsset.text, false));
 		}
 
-		public void SetLocalization(string language, Dictionary<string, string> d)
+		public void SetLocalization(string language, Dictionary<string, string> dictionary)
 		{
-			_dictionary = d;
+			_dictionary = dictionary;
 			Debug.Log("[Localization] Setting Language to '" + language + "'");
 			Model.Language = language;
 			PlayerPrefsProxy.SetString("language", language);

@@ -132,12 +132,12 @@ namespace Framework.Tweens
         public static TweenerManager BrightnessTo(this TweenerManager tweener, float end)
         {
             ColorMultiplier cm = tweener.Transform.GetOrAddComponent<ColorMultiplier>();
-            Vector3 hsv = cm.hsv;
-            Vector3 hsv1 = cm.hsv;
+            Vector3 beginHsv = cm.hsv;
+            Vector3 currentHsv = cm.hsv;
             tweener.SetUpdateDelegate(() =>
             {
-                hsv1.z = hsv.z + (end - hsv.z) * tweener.Percentage;
-                cm.hsv = hsv1;
+                currentHsv.z = beginHsv.z + (end - beginHsv.z) * tweener.Percentage;
+                cm.hsv = currentHsv;
             }, true);
 
 

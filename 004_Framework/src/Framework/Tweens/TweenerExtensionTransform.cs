@@ -40,24 +40,24 @@ namespace Framework.Tweens
 		/// </summary>
 		internal static object Init()
 		{
-			TweenTypeValue.Types.Add(Move_X,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.MoveToX((float) ttv.GetNumberValue())));
-			TweenTypeValue.Types.Add(Move_Y,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.MoveToY((float) ttv.GetNumberValue()))); 	
-			TweenTypeValue.Types.Add(Move_Z,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.MoveToZ((float) ttv.GetNumberValue())));
+			TweenTypeValue.Types.Add(Move_X,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.MoveToX(ttv.GetNumberValue())));
+			TweenTypeValue.Types.Add(Move_Y,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.MoveToY(ttv.GetNumberValue()))); 	
+			TweenTypeValue.Types.Add(Move_Z,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.MoveToZ(ttv.GetNumberValue())));
 
-			TweenTypeValue.Types.Add(Move_World_X,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.MoveToWorldX((float) ttv.GetNumberValue())));
-			TweenTypeValue.Types.Add(Move_World_Y,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.MoveToWorldY((float) ttv.GetNumberValue()))); 	
-			TweenTypeValue.Types.Add(Move_World_Z,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.MoveToWorldZ((float) ttv.GetNumberValue())));
+			TweenTypeValue.Types.Add(Move_World_X,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.MoveToWorldX(ttv.GetNumberValue())));
+			TweenTypeValue.Types.Add(Move_World_Y,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.MoveToWorldY(ttv.GetNumberValue()))); 	
+			TweenTypeValue.Types.Add(Move_World_Z,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.MoveToWorldZ(ttv.GetNumberValue())));
 
-			TweenTypeValue.Types.Add(Rotate_X,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.RotateToX((float) ttv.GetNumberValue())));
-			TweenTypeValue.Types.Add(Rotate_Y,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.RotateToY((float) ttv.GetNumberValue()))); 	
-			TweenTypeValue.Types.Add(Rotate_Z,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.RotateToZ((float) ttv.GetNumberValue()))); 
-			TweenTypeValue.Types.Add(Rotate_World_Z,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.RotateToWorldZ((float) ttv.GetNumberValue()))); 
+			TweenTypeValue.Types.Add(Rotate_X,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.RotateToX(ttv.GetNumberValue())));
+			TweenTypeValue.Types.Add(Rotate_Y,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.RotateToY(ttv.GetNumberValue()))); 	
+			TweenTypeValue.Types.Add(Rotate_Z,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.RotateToZ(ttv.GetNumberValue()))); 
+			TweenTypeValue.Types.Add(Rotate_World_Z,       new TweenTypeValue.ActionType(typeof(float), (t, ttv) => t.RotateToWorldZ(ttv.GetNumberValue()))); 
 
-			TweenTypeValue.Types.Add(Scale_All,    new TweenTypeValue.ActionType(typeof(float),   (t, ttv) => t.ScaleTo((float) ttv.GetNumberValue()))); 
-			TweenTypeValue.Types.Add(Scale_2D,     new TweenTypeValue.ActionType(typeof(float),   (t, ttv) => t.ScaleTo2D((float) ttv.GetNumberValue()))); 	
-			TweenTypeValue.Types.Add(Scale_X,      new TweenTypeValue.ActionType(typeof(float),   (t, ttv) => t.ScaleToX((float) ttv.GetNumberValue()))); 
-			TweenTypeValue.Types.Add(Scale_Y,      new TweenTypeValue.ActionType(typeof(float),   (t, ttv) => t.ScaleToY((float) ttv.GetNumberValue()))); 
-			TweenTypeValue.Types.Add(Scale_Z,      new TweenTypeValue.ActionType(typeof(float),   (t, ttv) => t.ScaleToZ((float) ttv.GetNumberValue()))); 
+			TweenTypeValue.Types.Add(Scale_All,    new TweenTypeValue.ActionType(typeof(float),   (t, ttv) => t.ScaleTo(ttv.GetNumberValue()))); 
+			TweenTypeValue.Types.Add(Scale_2D,     new TweenTypeValue.ActionType(typeof(float),   (t, ttv) => t.ScaleTo2D(ttv.GetNumberValue()))); 	
+			TweenTypeValue.Types.Add(Scale_X,      new TweenTypeValue.ActionType(typeof(float),   (t, ttv) => t.ScaleToX(ttv.GetNumberValue()))); 
+			TweenTypeValue.Types.Add(Scale_Y,      new TweenTypeValue.ActionType(typeof(float),   (t, ttv) => t.ScaleToY(ttv.GetNumberValue()))); 
+			TweenTypeValue.Types.Add(Scale_Z,      new TweenTypeValue.ActionType(typeof(float),   (t, ttv) => t.ScaleToZ(ttv.GetNumberValue()))); 
 			
 			TweenTypeValue.Types.Add(Transform_Local_All,   new TweenTypeValue.ActionType(typeof(Transform), (t, ttv) => t.TransformToLocal((Transform)ttv.GetObjectValue()))); 
 			TweenTypeValue.Types.Add(Transform_Local_Rotate, new TweenTypeValue.ActionType(typeof(Transform), (t, ttv) => t.TransformRotateToLocal((Transform)ttv.GetObjectValue()))); 

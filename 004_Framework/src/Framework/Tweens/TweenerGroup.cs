@@ -45,15 +45,15 @@ namespace Framework.Tweens
 				_endOnStateChange = properties.EndOnStateChange;
 			}
 			
-			var wasTweeningAtStart = false;
+			var anyTweening = false;
 			
-			foreach (var a in _listTweenerSequences)
+			foreach (var sequenceList in _listTweenerSequences)
 			{
-				a.TweenerManager.StartTweeningSequence();
-				wasTweeningAtStart = wasTweeningAtStart || a.TweenerManager.IsTweening;
+				sequenceList.TweenerManager.StartTweeningSequence();
+				anyTweening = anyTweening || sequenceList.TweenerManager.IsTweening;
 			}
 
-			_isTweening.Value = wasTweeningAtStart;
+			_isTweening.Value = anyTweening;
 		}
 
 		protected override void OnPropertiesNull()
@@ -81,28 +81,28 @@ namespace Framework.Tweens
 
 		private void Update()
 		{
-			var wasTweeningAtStart = false;
+			var anyTweening = false;
 			
-			foreach (var a in _listTweenerSequences)
+			foreach (var sequenceList in _listTweenerSequences)
 			{
-				a.TweenerManager.Update();
-				wasTweeningAtStart = wasTweeningAtStart || a.TweenerManager.IsTweening;
+				sequenceList.TweenerManager.Update();
+				anyTweening = anyTweening || sequenceList.TweenerManager.IsTweening;
 			}
 
-			_isTweening.Value = wasTweeningAtStart;
+			_isTweening.Value = anyTweening;
 		}
 
 		private void StopAllTweens(bool callOnComplete = true)
 		{
-			var wasTweeningAtStart = false;
+			var anyTweening = false;
 			
-			foreach (var a in _listTweenerSequences)
+			foreach (var sequenceList in _listTweenerSequences)
 			{
-				a.TweenerManager.StopTween(callOnComplete);
-				wasTweeningAtStart = wasTweeningAtStart || a.TweenerManager.IsTweening;
+				sequenceList.TweenerManager.StopTween(callOnComplete);
+				anyTweening = anyTweening || sequenceList.TweenerManager.IsTweening;
 			}
 
-			_isTweening.Value = wasTweeningAtStart;
+			_isTweening.Value = anyTweening;
 		}
 
 		[Serializable]

@@ -23,8 +23,7 @@ namespace Framework.Analytics.Providers
             //if key metric is set, add it with a param key
             if (!string.IsNullOrEmpty(e.GetKeyMetric().Key))
             {
-                float metric = e.GetKeyMetric().Value;
-                data[e.GetKeyMetric().Key] = metric;
+                data[e.GetKeyMetric().Key] = e.GetKeyMetric().Value;
             }
 
             UnityEngine.Analytics.Analytics.CustomEvent(eventName, data);

@@ -41,17 +41,17 @@ namespace Framework.Popups.Message
                 return;
             }
             
-            MessagePromptModel mVm = new MessagePromptModel("", message, false, MessagePromptModel.Decisions.Pending, optional, null);
-            mVm.OnYes = () =>
+            MessagePromptModel prompt = new MessagePromptModel("", message, false, MessagePromptModel.Decisions.Pending, optional, null);
+            prompt.OnYes = () =>
             {
-                if (mVm.OptionalCheck)
+                if (prompt.OptionalCheck)
                 {
                     Model.SkipOptionalUniqueIds.AddUnique(uniqueId);
                 }
 
                 onYes.SafeCall();
             };
-            Deliver(mVm);
+            Deliver(prompt);
         }
     }
 }
