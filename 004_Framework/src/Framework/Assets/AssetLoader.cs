@@ -33,11 +33,11 @@ namespace Framework.Assets {
             Callback -= e;
         }
 
-        public void LoadRemote(string basePath, string name, MonoBehaviour coroutine) {
+        public void LoadRemote(string basePath, string name, MonoBehaviour coroutineContainer) {
             IsLoading = true;
             Name = name;
             var url = basePath + name;
-            coroutine.StartCoroutine(LoadRemoteCoroutine(url));
+            coroutineContainer.StartCoroutine(LoadRemoteCoroutine(url));
         }
 
         private IEnumerator LoadRemoteCoroutine(string url) {
@@ -57,11 +57,11 @@ namespace Framework.Assets {
             }
         }
 
-        public void LoadLocal(string basePath, string name, MonoBehaviour coroutine) {
+        public void LoadLocal(string basePath, string name, MonoBehaviour coroutineContainer) {
             IsLoading = true;
             Name = name;
             var url = basePath + name;
-            coroutine.StartCoroutine(LoadLocalCoroutine(url));
+            coroutineContainer.StartCoroutine(LoadLocalCoroutine(url));
         }
 
         private IEnumerator LoadLocalCoroutine(string url) {

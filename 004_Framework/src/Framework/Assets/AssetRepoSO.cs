@@ -6,24 +6,24 @@ using Framework.Utils;
 using UnityEngine;
 
 namespace Framework.Assets {
-    public abstract class AssetRepoSO<T, Ta> : AssetRepoSO where T : IAssetPair<Ta>, new() {
-        [SerializeField] protected T[] _assets;
+    public abstract class AssetRepoSO<TPair, TAsset> : AssetRepoSO where TPair : IAssetPair<TAsset>, new() {
+        [SerializeField] protected TPair[] _assets;
 
-        public T[] Assets => _assets;
+        public TPair[] Assets => _assets;
 
         private Type _assetType = null;
 
-        public void AddAsset(Ta asset) {
-            T toAdd = new T();
+        public void AddAsset(TAsset asset) {
+            TPair toAdd = new TPair();
             toAdd.SetAsset(asset);
             _assets = _assets.AddToArray(toAdd);
         }
 
-        public Ta GetAssetById(int id) {
+        public TAsset GetAssetById(int id) {
             return GetAssetById(id.ToString());
         }
 
-        public Ta GetAssetById(string id) {
+        public TAsset GetAssetById(string id) {
             for (var i = 0; i < _assets.Length; i++) {
                 if (_assets[i].GetId() == id)
                     return _assets[i].GetAsset();
@@ -41,10 +41,10 @@ namespace Framework.Assets {
             return -1;
         }
 
-        public string GetIdByAsset(Ta asset) {
+        public string GetIdByAsset(TAsset asset) {
             for (var i = 0; i < _assets.Length; i++) {
                 var currAsset = _assets[i].GetAsset();
-                if (EqualityComparer<Ta>.Default.Equals(currAsset, asset))
+                if (EqualityComparer<TAsset>.Default.Equals(currAsset, asset))
                     return _assets[i].GetId();
             }
 
@@ -61,15 +61,15 @@ namespace Framework.Assets {
 
         public override Type GetAssetType() {
             if (_assetType == null)
-                _assetType = typeof(T).BaseType.GenericTypeArguments[0];
+                _assetType = typeof(TPair).BaseType.GenericTypeArguments[0];
             return _assetType;
         }
 
-        public bool ContainsAsset(Ta asset) {
+        public bool ContainsAsset(TAsset asset) {
             for (var i = 0; i < _assets.Length; i++) {
                 var currAsset = _assets[i].GetAsset();
 
-                if (EqualityComparer<Ta>.Default.Equals(currAsset, asset))
+                if (EqualityComparer<TAsset>.Default.Equals(currAsset, asset))
                     return true;
             }
 

@@ -9,7 +9,7 @@ namespace Framework.Assets {
 
         object GetAsset();
         void AddEventListener(Action<IAssetLoader> e);
-        void LoadRemote(string basePath, string name, MonoBehaviour coroutine);
-        void LoadLocal(string basePath, string name, MonoBehaviour coroutine);
+        void LoadRemote(string basePath, string name, MonoBehaviour coroutineContainer);
+        void LoadLocal(string basePath, string name, MonoBehaviour coroutineContainer);
     }
 }

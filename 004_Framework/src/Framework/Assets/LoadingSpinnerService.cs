@@ -19,7 +19,7 @@ namespace Framework.Assets
 			for (int i = _disposables.Count - 1; i >= 0; i--)
 			{
 				var disposable = _disposables[i];
-				if ((object)disposable == null || ((Disposable)disposable).IsDisposed)
+				if (disposable == null || ((Disposable)disposable).IsDisposed)
 					_disposables.RemoveAt(i);
 			}
 
@@ -31,7 +31,7 @@ namespace Framework.Assets
 			for (int i = 0; i < _disposables.Count; i++)
 			{
 				var disposable = _disposables[i];
-				if ((object)disposable != null)
+				if (disposable != null)
 					disposable.Dispose();
 			}
 

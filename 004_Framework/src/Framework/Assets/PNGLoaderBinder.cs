@@ -59,7 +59,7 @@ namespace Framework.Assets
 
 		private void GenerateParams()
 		{
-			var bindingParams = true;
+			var allParamsSet = true;
 			if (_paramsObservers != null)
 			{
 				_params = new string[_paramsObservers.Length];
@@ -84,17 +84,17 @@ namespace Framework.Assets
 						}
 					}
 					else
-						bindingParams = false;
+						allParamsSet = false;
 				}
 
 				foreach (var param in _params)
 				{
 					if (string.IsNullOrEmpty(param))
-						bindingParams = false;
+						allParamsSet = false;
 				}
 			}
 
-			if (bindingParams)
+			if (allParamsSet)
 				Load();
 		}
 

@@ -38,10 +38,10 @@ namespace Framework.Assets
         {
             if (mipmaps && texture != null)
             {
-                Texture2D mipMapedTexture = new Texture2D(texture.width, texture.height, TextureFormat.RGBA32, true);
-                mipMapedTexture.SetPixels(texture.GetPixels());
-                mipMapedTexture.Apply(true, nonReadable);
-                texture = mipMapedTexture;
+                Texture2D mipMappedTexture = new Texture2D(texture.width, texture.height, TextureFormat.RGBA32, true);
+                mipMappedTexture.SetPixels(texture.GetPixels());
+                mipMappedTexture.Apply(true, nonReadable);
+                texture = mipMappedTexture;
                 texture.filterMode = FilterMode.Trilinear;
             }
             return texture;

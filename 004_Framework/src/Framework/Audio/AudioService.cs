@@ -67,11 +67,8 @@ namespace Framework.Audio {
                     _soundSource.Stop();
                 }
 
-                using (var enumerator = _delayedSounds.GetEnumerator()) {
-                    while (enumerator.MoveNext()) {
-                        var current = enumerator.Current;
-                        current.Dispose();
-                    }
+                foreach (var delayedSound in _delayedSounds) {
+                    delayedSound.Dispose();
                 }
 
                 _delayedSounds.Clear();
@@ -182,10 +179,10 @@ namespace Framework.Audio {
         }
 
         private void OnMusicVolumeCrossFade() {
-            var v = _musicFadeTimeout.elapsed / _musicFadeTimeout.delayInSeconds * Model.MusicVolume;
+            var volume = _musicFadeTimeout.elapsed / _musicFadeTimeout.delayInSeconds * Model.MusicVolume;
 
             if (!_musicCrossFadeUp) {
-                v = Model.MusicVolume - v;
+                volume = Model.MusicVolume - volume;
 
                 if (_musicFadeTimeout.elapsed >= _musicFadeTimeout.delayInSeconds) {
                     PlayCurrentMusicClip();
@@ -194,7 +191,7 @@ namespace Framework.Audio {
                 }
             }
 
-            _musicSource.volume = v;
+            _musicSource.volume = volume;
         }
 
         #endregion

@@ -11,11 +11,11 @@ namespace Framework.Audio {
         }
 
         protected override void OnServiceInitialized() {
-            SetAction("PlaySound", (AudioClip a) => { S.PlaySound(a); });
+            SetAction("PlaySound", (AudioClip clip) => { S.PlaySound(clip); });
             SetAction("ToggleSounds", () => { S.ToggleSounds(); });
             SetAction("ToggleMusic", () => { S.ToggleMusic(); });
-            SetAction("SetMusicVolume", (float s) => { S.SetMusicVolume(s); });
-            SetAction("SetSoundsVolume", (float s) => { S.SetSoundsVolume(s); });
+            SetAction("SetMusicVolume", (float volume) => { S.SetMusicVolume(volume); });
+            SetAction("SetSoundsVolume", (float volume) => { S.SetSoundsVolume(volume); });
         }
     }
 }

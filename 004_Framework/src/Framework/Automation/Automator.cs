@@ -15,7 +15,6 @@ namespace Framework.Automation
     using Framework.Mvvm;
     using Framework.Touch;
     using Framework.Utils;
-    using Touch;
     using UnityEngine.EventSystems;
     
     public class Automator : ObservableBehaviour
@@ -230,7 +229,7 @@ namespace Framework.Automation
             Debug.Log(step, go);
         }
 
-        private IEnumerator Playback_Coroutine(bool quitOnFinish)
+        private IEnumerator PlaybackCoroutine(bool quitOnFinish)
         {
             RandomUtil.Random.SetSeedAndPosition(RandomSeed, 0);
             var allWaitTimes = 0f;
@@ -381,23 +380,23 @@ namespace Framework.Automation
                                 _automationSteps[_step].action == AutomationStep.ActionState.EndDrag ||
                                 _automationSteps[_step].action == AutomationStep.ActionState.Invalidate))
                             {
-                                var _currentGameObjectInitialPosition = _currentGameObject.transform.position;
+                                var currentGameObjectInitialPosition = _currentGameObject.transform.position;
                                 while (true)
                                 {
                                     allWaitTimes += _automationSteps[_step].wait;
 
-                                    var pTime = _automationSteps[_step].wait / _speed;
-                                    var segments = Mathf.Max(1, pTime/ FPS );
+                                    var stepDuration = _automationSteps[_step].wait / _speed;
+                                    var segments = Mathf.Max(1, stepDuration/ FRAME_DURATION );
                                     var begin = _fakeBaseInput.fakeMousePosition.GetValueOrDefault();
-                                    var end = (Vector2)ScreenSizeHelper.UICamera.WorldToScreenPoint(new Vector2(_currentGameObjectInitialPosition.x + _automationSteps[_step].posX, _currentGameObjectInitialPosition.y + _automationSteps[_step].posY));
-                                    var segmentWait = pTime / segments;
+                                    var end = (Vector2)ScreenSizeHelper.UICamera.WorldToScreenPoint(new Vector2(currentGameObjectInitialPosition.x + _automationSteps[_step].posX, currentGameObjectInitialPosition.y + _automationSteps[_step].posY));
+                                    var segmentWait = stepDuration / segments;
                                     var skipFrames = 0;
-                                    for (var nSearch = 0f; nSearch < segments; nSearch++)
+                                    for (var segment = 0f; segment < segments; segment++)
                                     {
                                         var beginTime = Time.unscaledTime;
                                         Vector2 cur;
-                                        cur.x = begin.x + (end.x - begin.x) * (nSearch / segments);
-                                        cur.y = begin.y + (end.y - begin.y) * (nSearch / segments);
+                                        cur.x = begin.x + (end.x - begin.x) * (segment / segments);
+                                        cur.y = begin.y + (end.y - begin.y) * (segment / segments);
                                         _fakeBaseInput.fakeMousePosition = cur;
                                         var pos = TouchManager.GetTouchPosition();
                                         var delta = pos - _touchIndicator.transform.position.ToVector2();
@@ -536,15 +535,15 @@ namespace Framework.Automation
             }
         }
 
-        private static void OnAutomationsBundleLoaded(IAssetLoader obj)
+        private static void OnAutomationsBundleLoaded(IAssetLoader loader)
         {
-            if (obj != null)
+            if (loader != null)
             {
-                var asset = (object) obj as AssetBundleLoader;
-                var assets = asset.Asset.GetAllAssetNames();
-                foreach (var n in assets)
+                var bundleLoader = loader as AssetBundleLoader;
+                var assets = bundleLoader.Asset.GetAllAssetNames();
+                foreach (var assetPath in assets)
                 {
-                    var name = n.Replace(".json", "").Substring(n.LastIndexOf('/') + 1);
+                    var name = assetPath.Replace(".json", "").Substring(assetPath.LastIndexOf('/') + 1);
                     TestNames.Add(name);
                 }
             }
@@ -573,7 +572,7 @@ namespace Framework.Automation
         public void StartPlayback(bool quitOnFinish)
         {
             StopPlayback();
-            _playbackCoroutine = StartCoroutine(Playback_Coroutine(quitOnFinish));
+            _playbackCoroutine = StartCoroutine(PlaybackCoroutine(quitOnFinish));
         }
 
         [UnityEngine.ContextMenu("Stop Playback")]
@@ -621,7 +620,7 @@ namespace Framework.Automation
         private GameObject _currentGameObject;
         private Observable<AutomationStep.ActionState> _currentActionState;
 
-        private const float FPS = 0.016666668f;
+        private const float FRAME_DURATION = 0.016666668f;
 
         public uint RandomSeed;
         private WaitForSeconds _waitForOneTenthOfSecond = new WaitForSeconds(.1f);

@@ -13,42 +13,42 @@ namespace Framework.Events
         private const string COMPARER_NOT_EQUAL = "!=";
         private Dictionary<string, Func<int>> _evaluationFunctions = new Dictionary<string, Func<int>>();
 
-        public bool Evaluate(string s)
+        public bool Evaluate(string expression)
         {
-            var andEvaluations = s.Split(" && ");
+            var andEvaluations = expression.Split(" && ");
             bool result = false;
             foreach (var evaluation in andEvaluations)
             {
                 var keyComparerValue = evaluation.Split(' ');
-                Func<int> event_;
-                if (_evaluationFunctions.TryGetValue(keyComparerValue[0], out event_))
+                Func<int> evaluationFunction;
+                if (_evaluationFunctions.TryGetValue(keyComparerValue[0], out evaluationFunction))
                 {
                     var numericValue = int.Parse(keyComparerValue[2]);
                     var comparer = keyComparerValue[1];
 
                     if (comparer == COMPARER_LESS)
                     {
-                        result = event_() < numericValue; 
+                        result = evaluationFunction() < numericValue; 
                     }
                     else if (comparer == COMPARER_LESS_OR_EQUAL)
                     {
-                        result = event_() <= numericValue;
+                        result = evaluationFunction() <= numericValue;
                     }
                     else if (comparer == COMPARER_HIGHER)
                     {
-                        result = event_() > numericValue; 
+                        result = evaluationFunction() > numericValue; 
                     }
                     else if (comparer == COMPARER_HIGHER_OR_EQUAL)
                     {
-                        result = event_() >= numericValue;
+                        result = evaluationFunction() >= numericValue;
                     }
                     else if (comparer == COMPARER_EQUAL)
                     {
-                        result = event_() == numericValue; 
+                        result = evaluationFunction() == numericValue; 
                     }
                     else if (comparer == COMPARER_NOT_EQUAL)
                     {
-                        result = event_() != numericValue; 
+                        result = evaluationFunction() != numericValue; 
                     }
                     else
                     {

@@ -87,8 +87,7 @@ namespace Framework.Extensions
                 angle = Mathf.Abs(angle - 360);
             }
             var theta = Mathf.Deg2Rad * angle;
-            var d = radius * theta;
-            return d;
+            return radius * theta;
         }
     }
 }

@@ -15,14 +15,14 @@ namespace Framework.Extensions
 
         public static T PickOne<T>()
         {
-            var ary = System.Enum.GetValues(typeof(T));
-            var index = Random.Int(0, ary.Length);
-            return (T)ary.GetValue(index);
+            var values = System.Enum.GetValues(typeof(T));
+            var index = Random.Int(0, values.Length);
+            return (T)values.GetValue(index);
         }
         public static T PickOne<T>(T[] values)
         {   
             var index = Random.Int(0, values.Length);
-            return (T)values.GetValue(index);
+            return values[index];
         }
 
         public static T PickOne<T>(IList<T> values)

@@ -203,14 +203,14 @@ namespace Framework.Extensions
             return rectTransform.offsetMin.y;
         }
 
-        public static void SetLeftRight(this RectTransform rectTransform, float value)
+        public static void SetLeft(this RectTransform rectTransform, float value)
         {
             var offset = rectTransform.offsetMin;
             offset.x = value;
             rectTransform.offsetMin = offset;
         }
 
-        public static void SetTopBottom(this RectTransform rectTransform, float value)
+        public static void SetTop(this RectTransform rectTransform, float value)
         {
             var offset = rectTransform.offsetMax;
             offset.y = value;

@@ -82,9 +82,9 @@ namespace Framework.Extensions
 
         public static void SetRectTop(this RectTransform rectTransform, float value)
         {
-            var rect = rectTransform.offsetMax;
-            rect.y = -value;
-            rectTransform.offsetMax = rect;
+            var offset = rectTransform.offsetMax;
+            offset.y = -value;
+            rectTransform.offsetMax = offset;
         }
 
         public static float GetRectBottom(this RectTransform rectTransform)
@@ -94,9 +94,9 @@ namespace Framework.Extensions
 
         public static void SetRectBottom(this RectTransform rectTransform, float value)
         {
-            var rect = rectTransform.offsetMin;
-            rect.y = value;
-            rectTransform.offsetMin = rect;
+            var offset = rectTransform.offsetMin;
+            offset.y = value;
+            rectTransform.offsetMin = offset;
         }
 
         public static float GetRectLeft(this RectTransform rectTransform)
@@ -106,9 +106,9 @@ namespace Framework.Extensions
 
         public static void SetRectLeft(this RectTransform rectTransform, float value)
         {
-            var rect = rectTransform.offsetMin;
-            rect.x = value;
-            rectTransform.offsetMin = rect;
+            var offset = rectTransform.offsetMin;
+            offset.x = value;
+            rectTransform.offsetMin = offset;
         }
 
         public static float GetRectRight(this RectTransform rectTransform)
@@ -118,9 +118,9 @@ namespace Framework.Extensions
 
         public static void SetRectRight(this RectTransform rectTransform, float value)
         {
-            var rect = rectTransform.offsetMax;
-            rect.x = -value;
-            rectTransform.offsetMax = rect;
+            var offset = rectTransform.offsetMax;
+            offset.x = -value;
+            rectTransform.offsetMax = offset;
         }
 
         public static float GetAnchorMinX(this RectTransform rectTransform)
@@ -154,9 +154,9 @@ namespace Framework.Extensions
 
         public static void SetAnchorMaxX(this RectTransform rectTransform, float value)
         {
-            var achor = rectTransform.anchorMax;
-            achor.x = value;
-            rectTransform.anchorMax = achor;
+            var anchor = rectTransform.anchorMax;
+            anchor.x = value;
+            rectTransform.anchorMax = anchor;
         }
 
         public static float GetAnchorMaxY(this RectTransform rectTransform)
@@ -195,11 +195,11 @@ namespace Framework.Extensions
             rectTransform.pivot = pivot;
         }
 
-        static private Vector3[] _allocatedVector3_4 = new Vector3[4];
+        static private Vector3[] _cornersBuffer = new Vector3[4];
 
         public static bool Overlaps(this RectTransform rectTransform, RectTransform otherRectTransform)
         {
-            var corners = _allocatedVector3_4;
+            var corners = _cornersBuffer;
 
             rectTransform.GetWorldCorners(corners);
 
@@ -223,7 +223,7 @@ namespace Framework.Extensions
             var offset = new Vector2(rectTransform.rect.width * (rectTransform.pivot.x - .5f),
                 rectTransform.rect.height * (rectTransform.pivot.y - .5f));
 
-            return new Vector3(rectTransform.position.x - offset.x, rectTransform.position.y - offset.y);
+            return new Vector2(rectTransform.position.x - offset.x, rectTransform.position.y - offset.y);
         }
     }
 }

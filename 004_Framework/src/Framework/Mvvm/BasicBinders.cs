@@ -10,9 +10,9 @@ namespace Framework.Mvvm
 {
     public class ListToElementBinder : ObservableBehaviour
     {
-        [UnityEngine.SerializeField, Observes(new Type[] { typeof(System.Collections.IList) })]
+        [SerializeField, Observes(typeof(IList))]
         private Observer _listObserver;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private bool _wrap;
         private Observable<int> _index;
         private ObservableAction<int> _setIndex;
@@ -32,18 +32,18 @@ namespace Framework.Mvvm
         private void Start()
         {
             if (_listObserver != null) {
-                _listObserver.AddListener<System.Collections.IList>(Listener);
+                _listObserver.AddListener<IList>(Listener);
             }
         }
 
-        private void Listener(System.Collections.IList list)
+        private void Listener(IList list)
         {
             SetIndex(_index);
         }
 
         private void SetIndex(int i)
         {
-            var list = _listObserver?.GetValue<System.Collections.IList>();
+            var list = _listObserver?.GetValue<IList>();
             if (list != null) {
                 int count = list.Count;
                 _index.Value = count == 0 ? 0 : _wrap ? MathExtensions.PositiveMod(i, count) : Mathf.Clamp(i, 0, count - 1);
@@ -71,30 +71,29 @@ namespace Framework.Mvvm
 
     public class MaterialPropertyPercentBinder : MonoBehaviour
     {
-        [UnityEngine.SerializeField, Observes(new Type[] { typeof(float) })]
+        [SerializeField, Observes(typeof(float))]
         private Observer _percent;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private bool _invert;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private bool _generateNewMaterial = true;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private UnityEngine.AnimationCurve _curve;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private string _propertyName;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private float _propertyStartValue;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private float _propertyEndValue;
         private Material _material;
 
         private void Start()
         {
-            var imgsIcon = GetComponent<Graphic>();
-            var gt = imgsIcon;
-            if (imgsIcon != null && !(gt is TMP_Text)) {
-                _material = gt.material;
+            var graphic = GetComponent<Graphic>();
+            if (graphic != null && !(graphic is TMP_Text)) {
+                _material = graphic.material;
                 if (_generateNewMaterial) {
-                    _material = gt.material = new Material(_material);
+                    _material = graphic.material = new Material(_material);
                 }
             }  else {
                 var tmp = GetComponent<TMP_Text>();
@@ -104,18 +103,18 @@ namespace Framework.Mvvm
                         _material = tmp.fontMaterial = new Material(_material);
                     }
                 } else {
-                    var spIcon = GetComponent<SpriteRenderer>();
-                    if (spIcon != null) {
-                        _material = spIcon.material;
+                    var spriteRenderer = GetComponent<SpriteRenderer>();
+                    if (spriteRenderer != null) {
+                        _material = spriteRenderer.material;
                         if (_generateNewMaterial) {
-                            _material = spIcon.material = new Material(_material);
+                            _material = spriteRenderer.material = new Material(_material);
                         }
                     } else {
-                        var icon = GetComponent<Renderer>();
-                        if (icon != null) {
-                            _material = icon.material;
+                        var renderer = GetComponent<Renderer>();
+                        if (renderer != null) {
+                            _material = renderer.material;
                             if (_generateNewMaterial) {
-                                _material = icon.material = new Material(_material);
+                                _material = renderer.material = new Material(_material);
                             }
                         }
                     }
@@ -148,9 +147,9 @@ namespace Framework.Mvvm
 
     public class ModuleNumberBinder : ObservableBehaviour
     {
-        [UnityEngine.SerializeField, Observes(new Type[] { typeof(int) })]
+        [SerializeField, Observes(typeof(int))]
         protected Observer _number;
-        [UnityEngine.SerializeField, Observes(new Type[] { typeof(int) })]
+        [SerializeField, Observes(typeof(int))]
         protected Observer _module;
 
         private Observable<int> _int;
@@ -183,13 +182,13 @@ namespace Framework.Mvvm
 
     public class MultiplyAddObservable : ObservableBehaviour
     {
-        [UnityEngine.SerializeField, Observes(new Type[] { typeof(int), typeof(float) })]
+        [SerializeField, Observes(typeof(int), typeof(float))]
         private Observer _number;
 
-        [UnityEngine.SerializeField, UnityEngine.Header("(Number * Multiply) + Add")]
+        [SerializeField, UnityEngine.Header("(Number * Multiply) + Add")]
         private float _multiply = 1;
 
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private float _add;
 
         private Observable<float> _numberFloat;
@@ -228,7 +227,7 @@ namespace Framework.Mvvm
 
     public class NumberToIntBinder : ObservableBehaviour
     {
-        [UnityEngine.SerializeField, Observes(new Type[] { typeof(uint) })]
+        [SerializeField, Observes(typeof(uint))]
         protected Observer _number;
 
         private Observable<int> _int;
@@ -258,9 +257,9 @@ namespace Framework.Mvvm
 
     public abstract class ObservableListModelExtractorBinder<T> : ObservableBehaviour
     {
-        [UnityEngine.SerializeField, Observes(new Type[] { typeof(System.Collections.IList) })]
+        [SerializeField, Observes(typeof(IList))]
         private Observer _listObserver;
-        [UnityEngine.SerializeField, Observes(new Type[] { typeof(int) })]
+        [SerializeField, Observes(typeof(int))]
         private Observer _indexObserver;
 
         protected Observable<T> _model;
@@ -273,7 +272,7 @@ namespace Framework.Mvvm
         private void Start()
         {
             _indexObserver.AddListener<int>(OnIndex);
-            _listObserver.AddListener<System.Collections.IList>(OnList);
+            _listObserver.AddListener<IList>(OnList);
         }
 
         private void OnIndex(int index)
@@ -281,7 +280,7 @@ namespace Framework.Mvvm
             Evaluate();
         }
 
-        private void OnList(System.Collections.IList list)
+        private void OnList(IList list)
         {
             Evaluate();
         }
@@ -290,7 +289,7 @@ namespace Framework.Mvvm
         {
             if (_indexObserver.IsSet() && _listObserver.IsSet()) {
                 int index = _indexObserver.GetValue<int>();
-                var list = _listObserver.GetValue<System.Collections.IList>();
+                var list = _listObserver.GetValue<IList>();
                 if (index > -1 && list != null && list.Count > index) {
                     _model.Value = (T) list[index];
                 }
@@ -306,9 +305,9 @@ namespace Framework.Mvvm
 
     public class OnEnableObservableBehaviour : ObservableBehaviour
     {
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private bool _callActionOnce;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private ActionObserver _action;
 
         private Observable<bool> _isEnabled;
@@ -355,19 +354,19 @@ namespace Framework.Mvvm
 
     public class PlaceholdersListBinder : MonoBehaviour
     {
-        [UnityEngine.SerializeField, Observes(new Type[] { typeof(System.Collections.IList), })]
+        [SerializeField, Observes(typeof(IList))]
         private Observer _listObserver;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private ViewModelBase _template;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private bool _randomizeParents;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private bool _destroyContentOfParents;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private bool _disableActivation;
-        [UnityEngine.SerializeField, UnityEngine.Header("If this list isn't specified, the Transform list is used")]
+        [SerializeField, UnityEngine.Header("If this list isn't specified, the Transform list is used")]
         private UnityEngine.GameObject[] _parents;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         private bool _yieldForEmptyContainer;
 
         private IList _pendingList;
@@ -375,7 +374,7 @@ namespace Framework.Mvvm
         private void Start()
         {
             if (_listObserver != null) {
-                _listObserver.AddListener<System.Collections.IList>(Listener);
+                _listObserver.AddListener<IList>(Listener);
             }
         }
 
@@ -409,7 +408,7 @@ namespace Framework.Mvvm
             }
         }
 
-        private IEnumerator ParseList(System.Collections.IList list, List<int> indexesList)
+        private IEnumerator ParseList(IList list, List<int> indexesList)
         {         
             for (int i = 0; i < indexesList.Count; i++) {
                 int index = indexesList[i];

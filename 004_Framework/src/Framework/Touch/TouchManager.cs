@@ -26,13 +26,13 @@ namespace Framework.Touch
         private static Texture2D _handCursor;
         private static List<TouchManager> _hoveringList;
 
-        protected virtual void SetIsHovering(bool b)
+        protected virtual void SetIsHovering(bool hovering)
         {
             if (!disableHoveringCursor)
             {
                 if (_hoveringList == null) { _hoveringList = new List<TouchManager>(); }
                 
-                if (b)
+                if (hovering)
                 {
                     // hovering in
                     if (_handCursor == null) { _handCursor = Resources.Load<Texture2D>("Textures/HandCursor"); }
@@ -50,7 +50,7 @@ namespace Framework.Touch
                 }
             }
 
-            _isHovering.Value = b;
+            _isHovering.Value = hovering;
             _onTouchHoverDelegate();
             _onTouchDelegate(this);
         }
@@ -355,7 +355,7 @@ namespace Framework.Touch
 
         public void OnPointerUp(PointerEventData eventData)
         {
-            if (!(bool)this || !(bool)gameObject || !(bool)transform)
+            if (!this || !gameObject || !transform)
             {
                 return;
             }
@@ -382,7 +382,7 @@ namespace Framework.Touch
                         lastTimeTouchUp = 0;
                     }
 
-                    if (((Vector3)(lastTouchUpWorldPosition - currentWorldTouchPosition)).magnitude > 30f)
+                    if ((lastTouchUpWorldPosition - currentWorldTouchPosition).magnitude > 30f)
                     {
                         if (isDoubleClick)
                         {

@@ -53,7 +53,7 @@ namespace Framework.Touch
             {
                 _holdPercent.Value = Mathf.Clamp(_touchManager.timeHolding / _holdTime, 0.0f, 1.0f);
 
-                if (_holdPercent.Value >= 0.999f && _repeatAfterFrames >= 0f)
+                if (_holdPercent.Value >= 0.999f && _repeatAfterFrames >= 0)
                 {
                     if (_repeatAfterFramesPassed > _repeatAfterFrames)
                     {

@@ -13,9 +13,7 @@ namespace Framework.Utils
             AddObservable("_isMobile", ref _isMobile, false);
             AddObservable("_platform", ref _platform, Platform.Editor);
 
-            Platform platform = Platform.Windows;
-
-            _platform.Value = platform;
+            _platform.Value = Platform.Windows;
         }
     }
 }
