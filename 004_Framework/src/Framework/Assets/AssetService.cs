@@ -140,17 +140,17 @@ namespace Framework.Assets
 
         public void UnloadAllCachedAssetBundles()
         {
-            List<string> k = new List<string>();
+            List<string> unloadedKeys = new List<string>();
             foreach (KeyValuePair<string, IAssetLoader> pair in CachedAssets)
             {
                 if (pair.Value is AssetBundleLoader bundleLoader)
                 {
                     bundleLoader.Asset.Unload(true);
-                    k.Add(pair.Key);
+                    unloadedKeys.Add(pair.Key);
                 }
             }
 
-            foreach (string key in k)
+            foreach (string key in unloadedKeys)
             {
                 CachedAssets.Remove(key);
             }
@@ -189,26 +189,26 @@ namespace Framework.Assets
             assetCustomName = false;
             if(typeof(GameObject).IsAssignableFrom(typeof(T)))
             {
-                T o = bundle.LoadAsset<T>(assetSource.AssetName);
+                T prefab = bundle.LoadAsset<T>(assetSource.AssetName);
                 if (parent != null)
                 {
-                    asset = Object.Instantiate(o, parent, false);
+                    asset = Object.Instantiate(prefab, parent, false);
                 }
                 else
                 {
-                    asset = o;
+                    asset = prefab;
                 }
             }
             else if (typeof(MonoBehaviour).IsAssignableFrom(typeof(T)))
             {
-                GameObject o = bundle.LoadAsset<GameObject>(assetSource.AssetName);
+                GameObject prefab = bundle.LoadAsset<GameObject>(assetSource.AssetName);
                 if (parent != null)
                 {
-                    asset = Object.Instantiate(o, parent, false).GetComponent<T>();
+                    asset = Object.Instantiate(prefab, parent, false).GetComponent<T>();
                 }
                 else
                 {
-                    asset = o.GetComponent<T>();
+                    asset = prefab.GetComponent<T>();
                 }
             }
             else
@@ -249,13 +249,13 @@ namespace Framework.Assets
             
             if (requiresDownloading == true || IsAssetCached(assetSource.AssetBundleName) == false)
             {
-                AsyncSuccessCallback asc = LoadAssetBundleAndDependencies(assetSource.AssetBundleName);
-                while (asc.IsDone == false)
+                AsyncSuccessCallback bundleLoad = LoadAssetBundleAndDependencies(assetSource.AssetBundleName);
+                while (bundleLoad.IsDone == false)
                 {
                     yield return null;
                 }
 
-                if (asc.IsSuccess == false)
+                if (bundleLoad.IsSuccess == false)
                 {
                     callback.SafeCall(default);
                     yield break;
@@ -393,17 +393,17 @@ namespace Framework.Assets
             name = name.ToLowerInvariant();
             
             //APPEND or ADD LOADER DELEGATE INTO _DOWNLOADING
-            T assetLoader2;
+            T pendingLoader;
             if (_downloading.ContainsKey(name))
             {
-                assetLoader2 = (T) _downloading[name];
+                pendingLoader = (T) _downloading[name];
             }
             else
             {
-                assetLoader2 = new T();
+                pendingLoader = new T();
                 if (typeof(Texture2DLoader).IsAssignableFrom(typeof(T)))
                 {
-                    Texture2DLoader textureLoader = assetLoader2 as Texture2DLoader;
+                    Texture2DLoader textureLoader = pendingLoader as Texture2DLoader;
                     if (textureLoader != null)
                     {
                         textureLoader.nonReadable = args[0];
@@ -411,26 +411,26 @@ namespace Framework.Assets
                     }   
                 }
 
-                _downloading.Add(name, assetLoader2);
+                _downloading.Add(name, pendingLoader);
 
-                assetLoader2.AddEventListener(loader =>
+                pendingLoader.AddEventListener(loader =>
                 {
                     _downloading.Remove(name);
                     
                     if (loader.Loaded)
                     {
-                        CachedAssets.Add(name, assetLoader2);   
+                        CachedAssets.Add(name, pendingLoader);   
                     }
                 });
             }
-            assetLoader2.AddEventListener(onComplete);
+            pendingLoader.AddEventListener(onComplete);
 
 
             //LOAD THE LOADER
-            if (assetLoader2.IsLoading == false)
+            if (pendingLoader.IsLoading == false)
             {
                 //CHECK IF ASSETLOADER IS AN ASSETBUNDLELOADER & MANIFEST HAS BEEN LOADED
-                AssetBundleLoader bundleLoader = assetLoader2 as AssetBundleLoader;
+                AssetBundleLoader bundleLoader = pendingLoader as AssetBundleLoader;
                 bool isAssetBundle = bundleLoader != null;
                 
                 //SEE IF VARIANT PATH OR NON VARIANT
@@ -453,16 +453,16 @@ namespace Framework.Assets
                 //LOAD LOCAL
                 if (isAssetBundle && (_allInStreamingAssets || (_assetBundlesInStreamingAssets != null && _assetBundlesInStreamingAssets.Contains(name))))
                 {
-                    assetLoader2.LoadLocal(GetStreamingAssetsPath(true), assetBundleName, _coroutineContainer);   
+                    pendingLoader.LoadLocal(GetStreamingAssetsPath(true), assetBundleName, _coroutineContainer);   
                 }
                 //LOAD REMOTE
                 else
                 {
-                    assetLoader2.LoadRemote(GetRemoteAssetsPath(isAssetBundle), isAssetBundle ? assetBundleName : name, _coroutineContainer);
+                    pendingLoader.LoadRemote(GetRemoteAssetsPath(isAssetBundle), isAssetBundle ? assetBundleName : name, _coroutineContainer);
                 }
             }
             
-            return assetLoader2;
+            return pendingLoader;
         }
 
         
@@ -526,15 +526,15 @@ namespace Framework.Assets
                                     if (dependencies != null && dependencies.Length > 0)
                                     {
                                         dlcDependenciesLoading = true;
-                                        string[] array = new string[dependencies.Length];
+                                        string[] dependencyNames = new string[dependencies.Length];
                                         for (int j = 0; j < dependencies.Length; j++)
                                         {
-                                            array[j] = dependencies[j].AssetBundleName.ToLowerInvariant();
+                                            dependencyNames[j] = dependencies[j].AssetBundleName.ToLowerInvariant();
                                         }
-                                        LoadList<AssetBundleLoader>(array, b =>
+                                        LoadList<AssetBundleLoader>(dependencyNames, success =>
                                         {
-                                            operation.Success(b);
-                                            onComplete.SafeCall(b);
+                                            operation.Success(success);
+                                            onComplete.SafeCall(success);
                                         });
                                     }
                                 }
@@ -564,17 +564,17 @@ namespace Framework.Assets
         
         public AsyncSuccessCallback LoadAssetBundleAndDependencies(string name, Action<bool> callback = null)
         {
-            string[] array;
+            string[] bundleNames;
             if (_manifest)
             {
-                array = _manifest.GetAllDependencies(name).AddToArray(name);
+                bundleNames = _manifest.GetAllDependencies(name).AddToArray(name);
             }
             else
             {
-                array = new string[] {name};
+                bundleNames = new string[] {name};
             }
             
-            return LoadList<AssetBundleLoader>(array, callback);
+            return LoadList<AssetBundleLoader>(bundleNames, callback);
         }
         
         // This is only called if the assets are downloaded, they need to be cached to get loaded
@@ -604,8 +604,7 @@ namespace Framework.Assets
         
         private string GetStreamingAssetsPath(bool isAssetBundle)
         {
-            string prepath = "";
-            prepath = Application.streamingAssetsPath + "/";
+            string prepath = Application.streamingAssetsPath + "/";
             if (isAssetBundle)
             {
                 prepath += $"AssetBundles/{MiscUtils.GetPlatformName()}/";

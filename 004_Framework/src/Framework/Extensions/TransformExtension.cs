@@ -555,14 +555,14 @@ namespace Framework.Extensions
         /// </summary>
         public static void FitWithinSizes(this Transform from, float width, float height)
         {
-            var temp = from.GetBounds();
+            var bounds = from.GetBounds();
 
-            float wFactor = width / temp.width;
-            float hFactor = height / temp.height;
+            float wFactor = width / bounds.width;
+            float hFactor = height / bounds.height;
             float factor = Mathf.Min(wFactor, hFactor);
 
             from.localScale = new Vector3(factor, factor, factor);
-            from.localPosition = new Vector2(-factor * temp.center.x, -factor * temp.center.y);
+            from.localPosition = new Vector2(-factor * bounds.center.x, -factor * bounds.center.y);
         }
 
         /// <summary>
@@ -582,14 +582,12 @@ namespace Framework.Extensions
             Vector2 topLeft = m.MultiplyPoint(new Vector2(rect.xMin, rect.yMax));
             Vector2 topRight = m.MultiplyPoint(new Vector2(rect.xMax, rect.yMax));
 
-            var result = new Rect {
+            return new Rect {
                 xMin = Mathf.Min(bottomLeft.x, bottomRight.x, topLeft.x, topRight.x),
                 yMin = Mathf.Min(bottomLeft.y, bottomRight.y, topLeft.y, topRight.y),
                 xMax = Mathf.Max(bottomLeft.x, bottomRight.x, topLeft.x, topRight.x),
                 yMax = Mathf.Max(bottomLeft.y, bottomRight.y, topLeft.y, topRight.y)
             };
-
-            return result;
         }
 
         /// <summary>

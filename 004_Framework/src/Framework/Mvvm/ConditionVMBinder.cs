@@ -38,9 +38,7 @@ namespace Framework.Mvvm
 		{
 			if (_requestModel.IsSet())
 			{
-				System.Object requestObject = _requestModel.GetValue<System.Object>();
-
-				Model = requestObject as ConditionModel;
+				Model = _requestModel.GetValue<System.Object>() as ConditionModel;
 			}
 			else
 			{

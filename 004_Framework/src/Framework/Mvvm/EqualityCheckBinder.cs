@@ -69,9 +69,9 @@ namespace Framework.Mvvm
 			}
 			else
 			{
-				System.Object aEqualsObj = _observingA.GetValue<System.Object>();
+				System.Object valueA = _observingA.GetValue<System.Object>();
 
-				_equal.Value = aEqualsObj != null && aEqualsObj.Equals(_observingB.GetValue<System.Object>());
+				_equal.Value = valueA != null && valueA.Equals(_observingB.GetValue<System.Object>());
 			}
 		}
 

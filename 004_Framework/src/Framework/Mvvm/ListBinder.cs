@@ -40,14 +40,14 @@ namespace Framework.Mvvm
 
 		private void Listener(Int32 count)
 		{
-			Int32[] ints = new Int32[count];
+			Int32[] indices = new Int32[count];
 
 			for (Int32 i = 0; i < count; i++)
 			{
-				ints[i] = i;
+				indices[i] = i;
 			}
 
-			Listener(ints);
+			Listener(indices);
 		}
 
 

@@ -122,12 +122,12 @@ namespace Framework.Mvvm
 
         void OnListChange(int count)
         {
-            int[] array = new int[count];
+            int[] indices = new int[count];
             for (int i = 0; i < count; i++)
             {
-                array[i] = i;
+                indices[i] = i;
             }
-            OnListChange(array);
+            OnListChange(indices);
         }
 
         void OnListChange(IList list)
@@ -361,7 +361,7 @@ namespace Framework.Mvvm
             _rectTransform.sizeDelta = sizeDelta;
         }
 
-        private void OnValueChange(Vector2 arg0)
+        private void OnValueChange(Vector2 scrollPosition)
         {
             if (_placeholders == null)
                 return;
@@ -497,12 +497,12 @@ namespace Framework.Mvvm
                     }
                         
                     // set vm size
-                    var rt = (RectTransform)vm.transform;
+                    var vmRectTransform = (RectTransform)vm.transform;
                     if (_scrollRect.vertical)
                     {
-                        if (rt.anchorMin.x == 0 && rt.anchorMax.x == 1)
+                        if (vmRectTransform.anchorMin.x == 0 && vmRectTransform.anchorMax.x == 1)
                         {
-                            placeholder.Rect.width = rt.rect.width;
+                            placeholder.Rect.width = vmRectTransform.rect.width;
                         }
                     }
 
@@ -524,7 +524,7 @@ namespace Framework.Mvvm
         {
             var vm = Instantiate(_templatesDictionary[placeholder.TemplateId], transform, false);
             vm.name = string.Format("{0} ({1})", _templatesDictionary[placeholder.TemplateId], _countAllInstantiated);
-            return vm as ViewModelBase;
+            return vm;
         }
 
         protected class Placeholder
@@ -562,9 +562,9 @@ namespace Framework.Mvvm
             return result;
         }
 
-        protected virtual void CalculateCenterDifference(Placeholder p, RectTransform content, RectTransform viewport)
+        protected virtual void CalculateCenterDifference(Placeholder placeholder, RectTransform content, RectTransform viewport)
         {
-            p.CenterDifference = Vector2.zero;
+            placeholder.CenterDifference = Vector2.zero;
         }
 
         private void OnDestroy()

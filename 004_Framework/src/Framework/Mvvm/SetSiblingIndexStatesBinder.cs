@@ -6,18 +6,18 @@ namespace Framework.Mvvm
     {
         protected override void OnProperties(Properties properties)
         {
-            Transform t = transform;
+            Transform target = transform;
             if (ExposedProperties.Contains(nameof(properties.AffectParent)))
             {
-                if (properties.AffectParent) t = transform.parent;
+                if (properties.AffectParent) target = transform.parent;
             }
             if (ExposedProperties.Contains(nameof(properties.SetAsLastSibling)))
             {
-                if (properties.SetAsLastSibling) t.SetAsLastSibling();
+                if (properties.SetAsLastSibling) target.SetAsLastSibling();
             }
             if (ExposedProperties.Contains(nameof(properties.SetAsFirstSibling)))
             {
-                if (properties.SetAsFirstSibling) t.SetAsFirstSibling();
+                if (properties.SetAsFirstSibling) target.SetAsFirstSibling();
             }
         }
         

@@ -76,20 +76,20 @@ namespace Framework.Mvvm
                 // Evaluator counts
                 for (int j = 0; j < properties.Evaluators.Length; j++)
                 {
-                    var eval = properties.Evaluators[j];
-                    if (eval.Comparer != Comparer.Ignore)
+                    var evaluator = properties.Evaluators[j];
+                    if (evaluator.Comparer != Comparer.Ignore)
                     {
-                        var isNotEqual = eval.Comparer == Comparer.NotEqual;
+                        var isNotEqual = evaluator.Comparer == Comparer.NotEqual;
                         
-                        eval.CurrentState = isNotEqual;
-                        for (var k = 0; k < eval.States.Length; k++)
+                        evaluator.CurrentState = isNotEqual;
+                        for (var k = 0; k < evaluator.States.Length; k++)
                         {
                             var intState = _observers[j].GetValueType() == typeof(bool)
                                 ? (_observers[j].GetValue<bool>() ? 1 : 0)
                                 : _observers[j].GetValue<int>();
-                            if (CompareStates(eval.Comparer, intState, eval.States[k]) != isNotEqual)
+                            if (CompareStates(evaluator.Comparer, intState, evaluator.States[k]) != isNotEqual)
                             {
-                                eval.CurrentState = !isNotEqual;
+                                evaluator.CurrentState = !isNotEqual;
                                 break;
                             }
                         }
@@ -101,17 +101,17 @@ namespace Framework.Mvvm
                 // Evaluator path
                 for (var j = 0; j < properties.Evaluators.Length; j++)
                 {
-                    var eval = properties.Evaluators[j];
-                    if (eval.Comparer != Comparer.Ignore)
+                    var evaluator = properties.Evaluators[j];
+                    if (evaluator.Comparer != Comparer.Ignore)
                     {
                         if (properties.Logic == Logic.AND)
                         {
-                            if (eval.CurrentState) continue;
+                            if (evaluator.CurrentState) continue;
                             isTruePath = false;
                             break;
                         }
 
-                        if (properties.Logic == Logic.OR && eval.CurrentState)
+                        if (properties.Logic == Logic.OR && evaluator.CurrentState)
                         {
                             isTruePath = true;
                             break;

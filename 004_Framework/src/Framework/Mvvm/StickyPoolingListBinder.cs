@@ -33,17 +33,17 @@ namespace Framework.Mvvm
             return vm;
         }
 
-        protected override void CalculateCenterDifference(Placeholder p, RectTransform content, RectTransform viewport)
+        protected override void CalculateCenterDifference(Placeholder placeholder, RectTransform content, RectTransform viewport)
         {
-            if (((StickyPlaceholder)p).IsSticky)
+            if (((StickyPlaceholder)placeholder).IsSticky)
             {
-                p.CenterDifference =
-                    new Vector2(0, Mathf.Clamp(p.Rect.y + content.GetY(), -viewport.rect.height, -p.Rect.height) -
-                                   content.GetY() - p.Rect.y);
+                placeholder.CenterDifference =
+                    new Vector2(0, Mathf.Clamp(placeholder.Rect.y + content.GetY(), -viewport.rect.height, -placeholder.Rect.height) -
+                                   content.GetY() - placeholder.Rect.y);
             }
             else
             {
-                p.CenterDifference = Vector2.zero;
+                placeholder.CenterDifference = Vector2.zero;
             }
         }   
 

@@ -20,7 +20,7 @@ namespace Framework.Popups
         [SerializeField]
         private RawImage _rawImage;
         
-        private RenderTexture _rt;
+        private RenderTexture _renderTexture;
         private RenderTexture _tempBuffer;
         
         private RectTransform _rectTransform;
@@ -61,12 +61,12 @@ namespace Framework.Popups
 
         private void CreateTexture()
         {
-            if (_rt == null)
+            if (_renderTexture == null)
             {
                 float size = 128;
-                _rt = new RenderTexture((int) Mathf.Ceil(ScreenSizeHelper.AspectRatio * size), (int)size, 0);
-                _tempBuffer = new RenderTexture(_rt.width, _rt.height, 0);
-                _rawImage.texture = _rt;
+                _renderTexture = new RenderTexture((int) Mathf.Ceil(ScreenSizeHelper.AspectRatio * size), (int)size, 0);
+                _tempBuffer = new RenderTexture(_renderTexture.width, _renderTexture.height, 0);
+                _rawImage.texture = _renderTexture;
             }
             
             var cameras = Camera.allCameras;
@@ -74,7 +74,7 @@ namespace Framework.Popups
             {
                 if (cameras[i].enabled)
                 {
-                    cameras[i].targetTexture = _rt;
+                    cameras[i].targetTexture = _renderTexture;
                     cameras[i].Render();
                     cameras[i].targetTexture = null;
                 }
@@ -85,8 +85,8 @@ namespace Framework.Popups
                 float blur = 0.012f;
                 _blitMaterial.SetFloat(_blurAmountX, blur);
                 _blitMaterial.SetFloat(_blurAmountY, blur * 0.9f);
-                Graphics.Blit(_rt, _tempBuffer, _blitMaterial, -1);
-                Graphics.Blit(_tempBuffer, _rt, _blitMaterial, -1);
+                Graphics.Blit(_renderTexture, _tempBuffer, _blitMaterial, -1);
+                Graphics.Blit(_tempBuffer, _renderTexture, _blitMaterial, -1);
             }
         }
 
@@ -94,10 +94,10 @@ namespace Framework.Popups
         {
             ScreenSizeHelper.SetResizeDelegate(OnResize, false);
 
-            if (_rt != null)
+            if (_renderTexture != null)
             {
-                _rt.DiscardContents();
-                Destroy(_rt);
+                _renderTexture.DiscardContents();
+                Destroy(_renderTexture);
                 Destroy(_tempBuffer);
             }
             

@@ -26,10 +26,10 @@ namespace Framework.Touch
             var rectTransform = (RectTransform)transform;
 
             RectTransformUtility.ScreenPointToLocalPointInRectangle(transform as RectTransform, sp, eventCamera,
-                out Vector2 p);
+                out Vector2 localPoint);
 
-            var pivotedPos = new Vector2(p.x + rectTransform.pivot.x * rectTransform.rect.width,
-                p.y + rectTransform.pivot.y * rectTransform.rect.height);
+            var pivotedPos = new Vector2(localPoint.x + rectTransform.pivot.x * rectTransform.rect.width,
+                localPoint.y + rectTransform.pivot.y * rectTransform.rect.height);
 
             var x = pivotedPos.x / rectTransform.rect.width;
             var y = pivotedPos.y / rectTransform.rect.height;

@@ -18,8 +18,8 @@ namespace Framework.Analytics.Providers
         private readonly string BASE_URL = "https://api.gameanalytics.com/v2/";
         private string _gameKey;
         private string _secretKey;
-        private string _session_id;
-        private int _session_num;
+        private string _sessionId;
+        private int _sessionNum;
         private string _userId;
 
         private const int MAX_PARTS = 5;
@@ -41,8 +41,8 @@ namespace Framework.Analytics.Providers
         {
             AddConsoleCallback();
 
-            _session_id = Guid.NewGuid().ToString();
-            _session_num = PlayerPrefsProxy.GetInt("session_num", 0) + 1;
+            _sessionId = Guid.NewGuid().ToString();
+            _sessionNum = PlayerPrefsProxy.GetInt("session_num", 0) + 1;
             SendData(GenerateDefaultAnnotations<GADefaultAnnotations>(), "init");
 
             //need to send this through api
@@ -230,13 +230,13 @@ namespace Framework.Analytics.Providers
                 Debug.LogError($"[GameAnalytics] SendData FAILED _enabled:{_enabled} endpoint:{endpoint}");
         }
 
-        private void OnComplete(GAResponse obj)
+        private void OnComplete(GAResponse response)
         {
-            Debug.Log("[GameAnalytics] Response " + obj);
-            if (obj != null && !_isInit && obj.enabled)
+            Debug.Log("[GameAnalytics] Response " + response);
+            if (response != null && !_isInit && response.enabled)
             {
                 _isInit = true;
-                _offsetTime = obj.server_ts - (uint) Time.time;
+                _offsetTime = response.server_ts - (uint) Time.time;
 
                 for (int i = 0; i < _queuePreEnabled.Count; i++)
                 {
@@ -253,9 +253,8 @@ namespace Framework.Analytics.Providers
             T obj = new T();
             obj.user_id = _userId;
             obj.client_ts = (uint) Time.time + _offsetTime;
-            obj.session_id = _session_id;
-            obj.session_num = _session_num;
-            string operatingSystem = SystemInfo.operatingSystem.ToLowerInvariant();
+            obj.session_id = _sessionId;
+            obj.session_num = _sessionNum;
 
             return obj;
         }

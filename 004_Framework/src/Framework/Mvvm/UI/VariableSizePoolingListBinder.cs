@@ -32,23 +32,23 @@ namespace Framework.Mvvm
         {
             if (_isDirty)
             {
-                bool isDirty = false;
+                bool heightChanged = false;
                 for (int i = 0; i < _placeholders.Count; i++)
                 {
                     if (_placeholders[i].ViewModel)
                     {
                         RectTransform rectTransform = _placeholders[i].ViewModel.transform as RectTransform;
-                        Rect r = _placeholders[i].Rect;
-                        if (Math.Abs(r.height - rectTransform.rect.height) > 1)
+                        Rect placeholderRect = _placeholders[i].Rect;
+                        if (Math.Abs(placeholderRect.height - rectTransform.rect.height) > 1)
                         {
-                            r.height = rectTransform.rect.height;
-                            _placeholders[i].Rect = r;
-                            isDirty = true;
+                            placeholderRect.height = rectTransform.rect.height;
+                            _placeholders[i].Rect = placeholderRect;
+                            heightChanged = true;
                         }
                     }
                 }
 
-                if (isDirty)
+                if (heightChanged)
                 {
                     SortPlaceholders();
                     ForceUpdate();

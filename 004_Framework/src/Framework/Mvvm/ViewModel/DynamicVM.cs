@@ -42,16 +42,16 @@ namespace Framework.Mvvm
 
         private void SetValues( List<TypeStringObject> values)
         {
-            foreach (var keyValuePair in values)
+            foreach (var entry in values)
             {
-                var name = keyValuePair.Name;
+                var name = entry.Name;
                 if (string.IsNullOrEmpty(name))
                     continue;
 
-                if (keyValuePair.Type == TypeStringObject.TypeEnum.Bool)
+                if (entry.Type == TypeStringObject.TypeEnum.Bool)
                 {
-                    Set(name, bool.TrueString.Equals(keyValuePair.Value, StringComparison.OrdinalIgnoreCase));
-                    if (keyValuePair.HasSet)
+                    Set(name, bool.TrueString.Equals(entry.Value, StringComparison.OrdinalIgnoreCase));
+                    if (entry.HasSet)
                     {
                         SetAction<bool>("Set" + name, (v) =>
                         {
@@ -64,15 +64,15 @@ namespace Framework.Mvvm
                         });
                     }
                 }
-                else if (keyValuePair.Type == TypeStringObject.TypeEnum.Float)
+                else if (entry.Type == TypeStringObject.TypeEnum.Float)
                 {
-                    if (!float.TryParse(keyValuePair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var integer))
+                    if (!float.TryParse(entry.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var floatValue))
                     {
-                        integer = 0;
+                        floatValue = 0;
                     }
 
-                    Set(name, integer);
-                    if (keyValuePair.HasSet)
+                    Set(name, floatValue);
+                    if (entry.HasSet)
                     {
                         SetAction<float>("Set" + name, (v) =>
                         {
@@ -80,15 +80,15 @@ namespace Framework.Mvvm
                         });
                     }
                 }
-                else if (keyValuePair.Type == TypeStringObject.TypeEnum.Int)
+                else if (entry.Type == TypeStringObject.TypeEnum.Int)
                 {
-                    if (!int.TryParse(keyValuePair.Value, out var integer))
+                    if (!int.TryParse(entry.Value, out var integer))
                     {
                         integer = 0;
                     }
 
                     Set(name, integer);
-                    if (keyValuePair.HasSet)
+                    if (entry.HasSet)
                     {
                         SetAction<int>("Set" + name, (v) =>
                         {
@@ -98,8 +98,8 @@ namespace Framework.Mvvm
                 }
                 else
                 {
-                    Set(name, keyValuePair.Value);
-                    if (keyValuePair.HasSet)
+                    Set(name, entry.Value);
+                    if (entry.HasSet)
                     {
                         SetAction<string>("Set" + name, (v) =>
                         {

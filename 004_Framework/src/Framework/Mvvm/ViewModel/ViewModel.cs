@@ -81,9 +81,9 @@ namespace Framework.Mvvm
         {
             if (model != null)
             {
-                if (model is ITemplatized materialized)
+                if (model is ITemplatized templatized)
                 {
-                    TemplateId = materialized.GetTemplateId();
+                    TemplateId = templatized.GetTemplateId();
                 }
                 OnModelChange();
             }

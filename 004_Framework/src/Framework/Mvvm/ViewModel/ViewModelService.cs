@@ -31,9 +31,9 @@ namespace Framework.Mvvm
 
         protected override void LocateServiceModel()
         {
-            if (S is IModelService<Mo> ms)
+            if (S is IModelService<Mo> modelService)
             {
-                Model = ms.Model;
+                Model = modelService.Model;
             }
         }
     }

@@ -8,8 +8,8 @@ namespace Framework.Mvvm
         Type GetValueType();
         object GetValueObject();
         void SetValueObject(object obj);
-        void AddListener(Delegate a);
-        void RemoveListener(Delegate a);
+        void AddListener(Delegate listener);
+        void RemoveListener(Delegate listener);
         void Invoke();
         void Dispose();
     }

@@ -75,7 +75,7 @@ namespace Framework.Mvvm
             AddListener(listener);
         }
 
-        public void AddListener(Delegate a)
+        public void AddListener(Delegate listener)
         {
             if (!typeof(T).IsValueType && typeof(T) != typeof(string) && !typeof(IObservableModel).IsAssignableFrom(typeof(T)))
             {
@@ -84,28 +84,28 @@ namespace Framework.Mvvm
 
             if (typeof(T).IsEnum)
             {
-                if (a is Action<System.Enum> da)
+                if (listener is Action<System.Enum> enumListener)
                 {
                     if (_listenerEnum == null)
                     {
                         _listenerEnum = _ => { };
                     }
 
-                    _listenerEnum += da;
-                    da(_value as Enum);
+                    _listenerEnum += enumListener;
+                    enumListener(_value as Enum);
                     return;
                 }
             }
 
-            if (a is Action<T> ga)
+            if (listener is Action<T> typedListener)
             {
-                if (ga.GetType() == typeof(Action<object>))
+                if (typedListener.GetType() == typeof(Action<object>))
                 {
                     if (_listenerObject == null)
                     {
                         _listenerObject = _ => { };
                     }
-                    _listenerObject += ga as Action<object>;
+                    _listenerObject += typedListener as Action<object>;
                 }
                 else
                 {
@@ -113,12 +113,12 @@ namespace Framework.Mvvm
                     {
                         _listener = _ => { };
                     }
-                    _listener += ga;
+                    _listener += typedListener;
                 }
 
                 if (this is ObservableTrigger)
                     return;
-                ga(_value);
+                typedListener(_value);
             }
             else
                 Debug.LogError("Something went wrong when add a listener!");
@@ -130,7 +130,7 @@ namespace Framework.Mvvm
             RemoveListener(listener);
         }
 
-        public void RemoveListener(Delegate a)
+        public void RemoveListener(Delegate listener)
         {
             if (!typeof(T).IsValueType && typeof(T) != typeof(string) && !typeof(IObservableModel).IsAssignableFrom(typeof(T)))
             {
@@ -139,17 +139,17 @@ namespace Framework.Mvvm
 
             if (_listenerEnum != null)
             {
-                _listenerEnum -= a as Action<System.Enum>;
+                _listenerEnum -= listener as Action<System.Enum>;
             }
 
-            if (_listener != null && a.GetType() != typeof(Action<object>))
+            if (_listener != null && listener.GetType() != typeof(Action<object>))
             {
-                _listener -= a as Action<T>;
+                _listener -= listener as Action<T>;
             }
 
             if (_listenerObject != null)
             {
-                _listenerObject -= a as Action<object>;
+                _listenerObject -= listener as Action<object>;
             }
         }
 

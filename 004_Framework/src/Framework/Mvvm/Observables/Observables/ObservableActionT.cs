@@ -48,11 +48,11 @@ namespace Framework.Mvvm
             }
         }
 
-        public void AddListener(Delegate a)
+        public void AddListener(Delegate listener)
         {
         }
 
-        public void RemoveListener(Delegate a)
+        public void RemoveListener(Delegate listener)
         {
         }
 

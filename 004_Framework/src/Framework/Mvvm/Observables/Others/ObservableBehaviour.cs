@@ -74,15 +74,15 @@ namespace Framework.Mvvm
             {
                 if (typeof(IObservable).IsAssignableFrom(fieldInfo.FieldType))
                 {
-                    object vobservable = fieldInfo.GetValue(this);
+                    object observable = fieldInfo.GetValue(this);
 
-                    if (vobservable == null)
+                    if (observable == null)
                     {
-                        vobservable = Activator.CreateInstance(fieldInfo.FieldType);
-                        fieldInfo.SetValue(this, vobservable);
+                        observable = Activator.CreateInstance(fieldInfo.FieldType);
+                        fieldInfo.SetValue(this, observable);
                     }
 
-                    Observables[fieldInfo.Name] = vobservable as IObservable;
+                    Observables[fieldInfo.Name] = observable as IObservable;
                 }
             }
         }
@@ -93,102 +93,102 @@ namespace Framework.Mvvm
         /// Sets an action. If the observable doesn't exist it will create one.
         /// </summary>
         // Example: component.SetAction("NextLevel", NextLevel);
-        public void SetAction(string n, Action a)
+        public void SetAction(string observableName, Action a)
         {
-            if (!Observables.TryGetValue(n, out IObservable temp))
+            if (!Observables.TryGetValue(observableName, out IObservable observable))
             {
-                temp = new ObservableAction();
-                Observables[n] = temp;
+                observable = new ObservableAction();
+                Observables[observableName] = observable;
             }
 
-            (temp as ObservableAction)?.Set(a);
+            (observable as ObservableAction)?.Set(a);
         }
 
         /// <summary>
         /// Sets an action. If the observable doesn't exist it will create one.
         /// </summary>
         // Example: component.SetAction<int>("SetLife", SetLife);
-        public void SetAction<T>(string n, Action<T> a)
+        public void SetAction<T>(string observableName, Action<T> a)
         {
-            if (!Observables.TryGetValue(n, out IObservable temp))
+            if (!Observables.TryGetValue(observableName, out IObservable observable))
             {
-                temp = new ObservableAction<T>();
-                Observables[n] = temp;
+                observable = new ObservableAction<T>();
+                Observables[observableName] = observable;
             }
 
-            (temp as ObservableAction<T>)?.Set(a);
+            (observable as ObservableAction<T>)?.Set(a);
         }
 
-        public T Get<T>(string s)
+        public T Get<T>(string observableName)
         {
-            return (T)Observables[s].GetValueObject();
+            return (T)Observables[observableName].GetValueObject();
         }
 
         /// <summary>
         /// Sets an observable. If the observable doesn't exist it will create one.
         /// </summary>
         // Example: component.Set<int>("Level", 1);
-        public void Set<T>(string n, T? v)
+        public void Set<T>(string observableName, T? value)
             where T : struct
         {
-            if (!Observables.TryGetValue(n, out IObservable temp))
+            if (!Observables.TryGetValue(observableName, out IObservable observable))
             {
-                temp = new Observable<T>();
-                Observables[n] = temp;
+                observable = new Observable<T>();
+                Observables[observableName] = observable;
             }
 
-            if (v.HasValue)
+            if (value.HasValue)
             {
-                (temp as Observable<T>).Set(v.Value);
+                (observable as Observable<T>).Set(value.Value);
             }
         }
 
-        public void Set<T>(string n, T v)
+        public void Set<T>(string observableName, T value)
         {
-            if (!Observables.TryGetValue(n, out IObservable temp))
+            if (!Observables.TryGetValue(observableName, out IObservable observable))
             {
-                temp = new Observable<T>();
-                Observables[n] = temp;
+                observable = new Observable<T>();
+                Observables[observableName] = observable;
             }
 
-            (temp as Observable<T>).Set(v);
+            (observable as Observable<T>).Set(value);
         }
 
-        public void SetList<T>(string n, IList<T> l, bool forceSet = false)
+        public void SetList<T>(string observableName, IList<T> list, bool forceSet = false)
         {
-            if (!Observables.TryGetValue(n, out IObservable temp))
+            if (!Observables.TryGetValue(observableName, out IObservable observable))
             {
-                temp = new ObservableList<T>();
-                Observables[n] = temp;
+                observable = new ObservableList<T>();
+                Observables[observableName] = observable;
             }
 
-            (temp as ObservableList<T>).Set(l as IList, forceSet);
+            (observable as ObservableList<T>).Set(list as IList, forceSet);
 
-            string keyCount = n + "Count";
-            if (!Observables.TryGetValue(keyCount, out IObservable temp2))
+            string keyCount = observableName + "Count";
+            if (!Observables.TryGetValue(keyCount, out IObservable countObservable))
             {
-                temp2 = new Observable<int>();
-                Observables[keyCount] = temp2;
+                countObservable = new Observable<int>();
+                Observables[keyCount] = countObservable;
             }
 
-            (temp2 as Observable<int>).Set(l == null ? 0 : l.Count, forceSet);
+            (countObservable as Observable<int>).Set(list == null ? 0 : list.Count, forceSet);
         }
 
         /// <summary>
         /// Sets an observable trigger.
         /// </summary>
         // Example: component.SetTrigger("NextLevel", true);
-        public void SetTrigger(string n, bool? invoke)
+        public void SetTrigger(string observableName, bool? invoke)
         {
-            if (!Observables.TryGetValue(n, out IObservable temp))
+            if (!Observables.TryGetValue(observableName, out IObservable observable))
             {
-                temp = new ObservableTrigger();
-                Observables[n] = temp;
+                observable = new ObservableTrigger();
+                Observables[observableName] = observable;
             }
 
             if (invoke != null)
             {
-                (temp as ObservableTrigger).Invoke(invoke.Value);
+                (observable as ObservableTrigger).Invoke(invoke.Value);
             }
         }
 

@@ -8,7 +8,7 @@ namespace Framework.Mvvm
 {
     public static class ObservableRegistry
     {
-        static Dictionary<Type, List<IObservable>> _container = new Dictionary<Type, List<IObservable>>();
+        static Dictionary<Type, List<IObservable>> _observablesByType = new Dictionary<Type, List<IObservable>>();
 
 
         public static void TryAdd(IObservable o)
@@ -16,20 +16,20 @@ namespace Framework.Mvvm
             var type = o.GetValueType();
             if (!type.IsValueType && type != typeof(string) && !typeof(IObservableModel).IsAssignableFrom(type))
             {
-                if (!_container.ContainsKey(type))
+                if (!_observablesByType.ContainsKey(type))
                 {
-                    _container[type] = new List<IObservable>();
+                    _observablesByType[type] = new List<IObservable>();
                 }
-                _container[type].AddUnique(o);
+                _observablesByType[type].AddUnique(o);
             }
         }
 
         public static void Remove(IObservable o)
         {
             var type = o.GetValueType();
-            if (_container.ContainsKey(type))
+            if (_observablesByType.ContainsKey(type))
             {
-                _container[type].Remove(o);
+                _observablesByType[type].Remove(o);
             }
         }
 
@@ -41,9 +41,9 @@ namespace Framework.Mvvm
                 type = typeof(T);
             }
 
-            if (_container.ContainsKey(type) && _container[type].Count > 0)
+            if (_observablesByType.ContainsKey(type) && _observablesByType[type].Count > 0)
             {
-                foreach (var observable in _container[type])
+                foreach (var observable in _observablesByType[type])
                 {
                     if (model == observable.GetValueObject())
                     {
