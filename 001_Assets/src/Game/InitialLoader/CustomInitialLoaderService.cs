@@ -24,7 +24,7 @@ namespace Game.InitialLoader
 
         public CustomInitialLoaderService()
         {
-            _autoLogin = PlayerPrefsProxy.GetInt("autoLogin", 0) == 1;
+            _autoLogin = PlayerPrefsProxy.GetInt(LocalConstants.AUTO_LOGIN, 0) == 1;
             _dataService = Locator.Get<IDataService>();
         }
 
@@ -68,12 +68,12 @@ namespace Game.InitialLoader
             SetStepId(3);
 
             bool blocked = false;
-            InitialMessageDataModel iMes = JSONParser.FromJsonString<InitialMessageDataModel>(_dataService.GameData.game_configs.initial_message, false);
-            if (iMes != null && iMes.active == 1)
+            InitialMessageDataModel initialMessage = JSONParser.FromJsonString<InitialMessageDataModel>(_dataService.GameData.game_configs.initial_message, false);
+            if (initialMessage != null && initialMessage.active == 1)
             {
-                MessagePromptModel model = new MessagePromptModel(iMes.title, iMes.message, iMes.block == 1);
+                MessagePromptModel model = new MessagePromptModel(initialMessage.title, initialMessage.message, initialMessage.block == 1);
                 Locator.Get<MessagePromptDeliveryService>().Deliver(model);
-                blocked = iMes.block == 1;
+                blocked = initialMessage.block == 1;
             }
 
             if (System.Convert.ToInt32(_dataService.GameData.game_configs.version_code_deprecated) >= Locator.Get<Framework.Settings>().Version.VersionCode)
@@ -134,7 +134,7 @@ namespace Game.InitialLoader
             else if (service.Model.DidError)
             {
                 UnityEngine.Debug.LogWarning("OnSignIn Error!");
-                PlayerPrefsProxy.SetInt("autoLogin", 0);
+                PlayerPrefsProxy.SetInt(LocalConstants.AUTO_LOGIN, 0);
                 _autoLogin = false;
                 LoadLoginPage();
             }

@@ -6,6 +6,7 @@ using Framework.Common;
 using Framework.Common.Mvvm;
 using Framework.Mvvm;
 using Framework.Popups.Message;
+using Game.Common.Multiplayer;
 using Game.Multiplayer;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
@@ -17,7 +18,7 @@ namespace Game.Lobby
 	{
 		public void RefreshRooms()
 		{
-			Locator.Get<IMultiplayerServerService>().ListRooms("UB2_v10", OnListSuccessCallback, OnListErrorCallback);
+			Locator.Get<IMultiplayerServerService>().ListRooms(RoomDataTypes.RoomType, OnListSuccessCallback, OnListErrorCallback);
 		}
 
 		void OnListSuccessCallback(PlayerIOClient.RoomInfo[] rooms)
@@ -30,18 +31,18 @@ namespace Game.Lobby
 
 		int RoomsSorter(PlayerIOClient.RoomInfo x, PlayerIOClient.RoomInfo y)
 		{
-			if (x?.RoomData != null && x.RoomData.ContainsKey("date"))
+			if (x?.RoomData != null && x.RoomData.ContainsKey(RoomDataTypes.Date))
 			{
-				if (y?.RoomData != null && y.RoomData.ContainsKey("date"))
+				if (y?.RoomData != null && y.RoomData.ContainsKey(RoomDataTypes.Date))
 				{
 					string dateFormat = "MMMM dd, yyyy - H:mm:ss";
-					var date1 = DateTime.ParseExact(x.RoomData["date"], dateFormat, CultureInfo.InvariantCulture);
-					var date2 = DateTime.ParseExact(y.RoomData["date"], dateFormat, CultureInfo.InvariantCulture);
+					var date1 = DateTime.ParseExact(x.RoomData[RoomDataTypes.Date], dateFormat, CultureInfo.InvariantCulture);
+					var date2 = DateTime.ParseExact(y.RoomData[RoomDataTypes.Date], dateFormat, CultureInfo.InvariantCulture);
 					return date2.CompareTo(date1);
 				}
 			}
 
-			return (y?.RoomData != null && y.RoomData.ContainsKey("date") ? 1 : 0) - (x?.RoomData != null && x.RoomData.ContainsKey("date") ? 1 : 0);
+			return (y?.RoomData != null && y.RoomData.ContainsKey(RoomDataTypes.Date) ? 1 : 0) - (x?.RoomData != null && x.RoomData.ContainsKey(RoomDataTypes.Date) ? 1 : 0);
 		}
 
 		void OnListErrorCallback(PlayerIOClient.PlayerIOError error)
@@ -55,15 +56,15 @@ namespace Game.Lobby
 			if (Model.UnfilteredRooms != null)
 			{
 				Model.Filter = Model.Filter ?? "";
-				string auxFilter = Model.Filter.ToLowerInvariant().Trim();
+				string filter = Model.Filter.ToLowerInvariant().Trim();
 				List<PlayerIOClient.RoomInfo> rooms = new List<PlayerIOClient.RoomInfo>();
 				foreach (PlayerIOClient.RoomInfo room in Model.UnfilteredRooms)
 				{
 					if (room.Id != "LobbyUB2_v10")
 					{
-						if (room.RoomData.ContainsKey("playersNames") && room.RoomData["playersNames"] != null && room.RoomData["name"] != null)
+						if (room.RoomData.ContainsKey(RoomDataTypes.PlayersNames) && room.RoomData[RoomDataTypes.PlayersNames] != null && room.RoomData[RoomDataTypes.Name] != null)
 						{
-							if (room.RoomData["name"].ToLowerInvariant().Contains(auxFilter) || room.RoomData["playersNames"].ToLowerInvariant().Contains(auxFilter))
+							if (room.RoomData[RoomDataTypes.Name].ToLowerInvariant().Contains(filter) || room.RoomData[RoomDataTypes.PlayersNames].ToLowerInvariant().Contains(filter))
 							{
 								rooms.Add(room);
 							}

@@ -17,11 +17,11 @@ namespace Game.Lobby
 			Locator.Get<Framework.Data.IRemoteCaller>().Call<ModelDataModel[]>(EndPoints.Model, parameters, OnLoadLatestModels);
 		}
 
-		void OnLoadLatestModels(ModelDataModel[] obj)
+		void OnLoadLatestModels(ModelDataModel[] models)
 		{
-			if (obj != null)
+			if (models != null)
 			{
-				Model.Models = obj;
+				Model.Models = models;
 				Model.RaiseChange();
 			}
 		}

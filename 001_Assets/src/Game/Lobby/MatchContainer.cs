@@ -3,6 +3,7 @@ using Framework.Assets;
 using Framework.Common;
 using Framework.Mvvm;
 using Framework.Popups;
+using Game.Common.Multiplayer;
 using Game.Multiplayer;
 using Game.Popups;
 
@@ -35,16 +36,16 @@ namespace Game.Lobby
 		{
 			_roomId = M.Id;
 			
-			_name.Value = M.RoomData["name"];
-			_date.Value = M.RoomData["date"];
-			_playersNames.Value = ParsePlayersNames(M.RoomData["playersNames"]);
-			_password = M.RoomData["password"];
+			_name.Value = M.RoomData[RoomDataTypes.Name];
+			_date.Value = M.RoomData[RoomDataTypes.Date];
+			_playersNames.Value = ParsePlayersNames(M.RoomData[RoomDataTypes.PlayersNames]);
+			_password = M.RoomData[RoomDataTypes.Password];
 			_hasPassword.Value = !string.IsNullOrEmpty(_password);
 		}
 
-		string ParsePlayersNames(string s)
+		string ParsePlayersNames(string playersNames)
 		{
-			string[] parts = s.Split(',');
+			string[] parts = playersNames.Split(',');
 			Array.Sort(parts, (x, y) =>
 			{
 				if (x.Contains("!"))
@@ -65,27 +66,27 @@ namespace Game.Lobby
 				return 0;
 			});
 
-			string p = "";
+			string text = "";
 			foreach (string part in parts)
 			{
 				string name = part.Replace("!", "").Replace("$0", "").Replace("$1", "").Replace("$2", "").Replace("$3", "");
-				if (!string.IsNullOrEmpty(p))
+				if (!string.IsNullOrEmpty(text))
 				{
-					p += "\n";
+					text += "\n";
 				}
 
 				if (part.Contains("!"))
 				{
-					p += "<sprite index=0>";
-					p += $"<color=yellow>{name}</color>";
+					text += "<sprite index=0>";
+					text += $"<color=yellow>{name}</color>";
 				}
 				else
 				{
-					p += $"{name}";
+					text += $"{name}";
 				}
 			}
 
-			return p;
+			return text;
 		}
 
 		void Join()
@@ -105,9 +106,9 @@ namespace Game.Lobby
 			PlayerIOHelper.JoinRoom(_roomId, _name.Value, _password, OnJoined);
 		}
 
-		void OnJoined(bool b)
+		void OnJoined(bool success)
 		{
-			if (b)
+			if (success)
 			{
 				Locator.Get<LobbyService>().GoToTable();
 			}

@@ -70,18 +70,18 @@ namespace Game.Login
             }
         }
         
-        void OnRegisterDataResponse(Dictionary<string, string> obj)
+        void OnRegisterDataResponse(Dictionary<string, string> response)
         {
-            if (obj != null)
+            if (response != null)
             {
-                if (obj.ContainsKey("error_code"))
+                if (response.ContainsKey("error_code"))
                 {
-                    if (obj["error_code"] == "username_already_used")
+                    if (response["error_code"] == "username_already_used")
                     {
                         var model = new MessagePromptModel(Words.error.Localize(), Words.usernameAlreadyUsed.Localize());
                         Locator.Get<MessagePromptDeliveryService>().Deliver(model);
                     }
-                    else if (obj["error_code"] == "email_already_used")
+                    else if (response["error_code"] == "email_already_used")
                     {
                         var model = new MessagePromptModel(Words.error.Localize(), Words.emailAlreadyUsed.Localize());
                         Locator.Get<MessagePromptDeliveryService>().Deliver(model);

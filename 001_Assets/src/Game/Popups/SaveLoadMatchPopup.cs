@@ -62,9 +62,9 @@ namespace Game.Popups
             _saveLoadFile.Value = SaveLoadFile;
             _toggleStripUserId.Value = ToggleStripUserId;
             SetCategory(Category.Save);
-            Dictionary<string, object> get = EndPoints.GetRequestBase("event", "loadDates");
+            Dictionary<string, object> request = EndPoints.GetRequestBase("event", "loadDates");
             _loading.Value = true;
-            Locator.Get<IRemoteCaller>().Call<RawDBMatchDataModel[]>(EndPoints.Match, get, OnMatches);
+            Locator.Get<IRemoteCaller>().Call<RawDBMatchDataModel[]>(EndPoints.Match, request, OnMatches);
         }
 
         private void ToggleStripUserId()
@@ -108,8 +108,8 @@ namespace Game.Popups
         {
             MatchDataModel matchDataModel = new MatchDataModel();
             matchDataModel.groundId = Locator.Get<TableMapService>().Model.GroundId;
-            matchDataModel.groundWidth = (int)Mathf.Round(_tc.Ground.transform.GetWidth() / 25.4f);
-            matchDataModel.groundHeight = (int)Mathf.Round(_tc.Ground.transform.GetHeight() / 25.4f);
+            matchDataModel.groundWidth = (int)Mathf.Round(_tc.Ground.transform.GetWidth() / LocalConstants.INCH_TO_PIXEL);
+            matchDataModel.groundHeight = (int)Mathf.Round(_tc.Ground.transform.GetHeight() / LocalConstants.INCH_TO_PIXEL);
             matchDataModel.elements = new List<ElementOnTableDataModel>();
             // SCENIC
             for (int i = 0; i < _tc.Scenics.Elements.Count; i++)
@@ -225,18 +225,18 @@ namespace Game.Popups
 
         private void Load(int slotId)
         {
-            Dictionary<string, object> save = EndPoints.GetRequestBase("event", "loadFull");
-            save.Add("id", slotId);
-            IRemoteCall remoteCall = Locator.Get<IRemoteCaller>().Call<RawDBMatchDataModel>(EndPoints.Match, save, OnLoadFullResponse);
+            Dictionary<string, object> request = EndPoints.GetRequestBase("event", "loadFull");
+            request.Add("id", slotId);
+            IRemoteCall remoteCall = Locator.Get<IRemoteCaller>().Call<RawDBMatchDataModel>(EndPoints.Match, request, OnLoadFullResponse);
             Locator.Get<LoadingSpinnerService>().Add(remoteCall);
         }
 
 
         private void Delete(int id)
         {
-            Dictionary<string, object> save = EndPoints.GetRequestBase("event", "delete");
-            save.Add("id", id);
-            Locator.Get<IRemoteCaller>().Call<RawDBMatchDataModel>(EndPoints.Match, save, null);
+            Dictionary<string, object> request = EndPoints.GetRequestBase("event", "delete");
+            request.Add("id", id);
+            Locator.Get<IRemoteCaller>().Call<RawDBMatchDataModel>(EndPoints.Match, request, null);
 
             if (_matches.Value != null)
             {
@@ -336,41 +336,41 @@ namespace Game.Popups
                 modelDataModelsDictionary.Add(modelDataModels[i].id, modelDataModels[i]);
             }
 
-            ElementsListBinaryData meta = new ElementsListBinaryData();
-            meta.elements = new List<ElementBinaryData>();
+            ElementsListBinaryData elementsList = new ElementsListBinaryData();
+            elementsList.elements = new List<ElementBinaryData>();
 
-            foreach (ElementOnTableDataModel e in _matchDataModel.elements)
+            foreach (ElementOnTableDataModel savedElement in _matchDataModel.elements)
             {
                 ElementBinaryData data = new ElementBinaryData();
-                meta.elements.Add(data);
-                data.userId = _stripUserId.Value ? 0 : e.userId;
-                data.modelId = e.id;
-                data.elementType = (byte)e.t;
-                data.x = e.x;
-                data.y = e.y;
-                data.rotation = e.r;
-                data.name = e.name;
-                data.info = e.info;
-                data.extra = e.extra;
-                data.hidden = e.hidden;
-                data.activated = e.activated;
+                elementsList.elements.Add(data);
+                data.userId = _stripUserId.Value ? 0 : savedElement.userId;
+                data.modelId = savedElement.id;
+                data.elementType = (byte)savedElement.t;
+                data.x = savedElement.x;
+                data.y = savedElement.y;
+                data.rotation = savedElement.r;
+                data.name = savedElement.name;
+                data.info = savedElement.info;
+                data.extra = savedElement.extra;
+                data.hidden = savedElement.hidden;
+                data.activated = savedElement.activated;
 
                 if (data.ElementType == ElementType.Container)
                 {
-                    data.uniqueId = e.id;
-                    data.width = e.cW;
-                    data.length = e.cH;
-                    data.containerColumns = e.cC;
-                    data.containerRows = e.cR;
-                    data.containerFormationSpace = e.cFS;
+                    data.uniqueId = savedElement.id;
+                    data.width = savedElement.cW;
+                    data.length = savedElement.cH;
+                    data.containerColumns = savedElement.cC;
+                    data.containerRows = savedElement.cR;
+                    data.containerFormationSpace = savedElement.cFS;
 
                     // This is a fix because previous version didn't have columns and rows saved for container
                     if (data.containerColumns == 0 || data.containerRows == 0)
                     {
                         // Find a model with this id
-                        foreach (ElementOnTableDataModel c in _matchDataModel.elements)
+                        foreach (ElementOnTableDataModel otherElement in _matchDataModel.elements)
                         {
-                            if (c.cId == e.id && modelDataModelsDictionary.TryGetValue(c.id, out ModelDataModel modelDataModel))
+                            if (otherElement.cId == savedElement.id && modelDataModelsDictionary.TryGetValue(otherElement.id, out ModelDataModel modelDataModel))
                             {
                                 data.containerColumns = Mathf.RoundToInt(data.width / modelDataModel.width);
                                 data.containerRows = Mathf.RoundToInt(data.length / modelDataModel.length);
@@ -384,9 +384,9 @@ namespace Game.Popups
                 {
                     data.uniqueId = 0;
 
-                    if (modelDataModelsDictionary.ContainsKey(e.id))
+                    if (modelDataModelsDictionary.ContainsKey(savedElement.id))
                     {
-                        ModelDataModel modelDataModel = modelDataModelsDictionary[e.id];
+                        ModelDataModel modelDataModel = modelDataModelsDictionary[savedElement.id];
 
                         if (string.IsNullOrEmpty(data.name))
                         {
@@ -404,7 +404,7 @@ namespace Game.Popups
                     }
                     else
                     {
-                        Debug.LogWarning(string.Format("Missing Element ID: {0}", e.id));
+                        Debug.LogWarning(string.Format("Missing Element ID: {0}", savedElement.id));
                         data.name = "Model";
                         data.width = 25f;
                         data.length = 25f;
@@ -416,12 +416,12 @@ namespace Game.Popups
                     }
 
 
-                    data.containerUniqueId = e.cId;
-                    data.wounds = e.w;
+                    data.containerUniqueId = savedElement.cId;
+                    data.wounds = savedElement.w;
                 }
             }
 
-            Locator.Get<IMultiplayerServerService>().SendMessage("AddElementsList", meta.GetBinaryData());
+            Locator.Get<IMultiplayerServerService>().SendMessage("AddElementsList", elementsList.GetBinaryData());
             _saveLoadCompleteTrigger.Invoke();
         }
 

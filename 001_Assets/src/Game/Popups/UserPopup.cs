@@ -17,9 +17,9 @@ namespace Game.Popups
 
         private void DeleteAccount()
         {
-            PlayerPrefsProxy.SetInt("autoLogin", 0);
-            PlayerPrefsProxy.SetString("username", "");
-            PlayerPrefsProxy.SetString("password", "");
+            PlayerPrefsProxy.SetInt(LocalConstants.AUTO_LOGIN, 0);
+            PlayerPrefsProxy.SetString(LocalConstants.USERNAME, "");
+            PlayerPrefsProxy.SetString(LocalConstants.PASSWORD, "");
             Locator.Get<LoginService>().Model.Username = "";
             Locator.Get<LoginService>().Model.Password = "";
 

@@ -74,7 +74,7 @@ namespace Game.Table
                     usernamesFromPlayerId[player.id] = player.username;
                 }
 
-                Dictionary<int, PlayerRollerData > userRollDices = new Dictionary<int, PlayerRollerData>();
+                Dictionary<int, PlayerRollerData > rollsByUserId = new Dictionary<int, PlayerRollerData>();
                 
                 foreach (DiceRollData diceRollData in diceRolls.diceRolls)
                 {
@@ -84,33 +84,33 @@ namespace Game.Table
                         username = usernamesFromPlayerId[diceRollData.userId];
                     }
 
-                    if (!userRollDices.ContainsKey(diceRollData.userId))
+                    if (!rollsByUserId.ContainsKey(diceRollData.userId))
                     {
-                        userRollDices[diceRollData.userId] = new PlayerRollerData
+                        rollsByUserId[diceRollData.userId] = new PlayerRollerData
                         {
                             username = username, 
                             diceRollOccurrences = new Dictionary<int, DiceRollOccurrencesData>()
                         };
                     }
 
-                    if (!userRollDices[diceRollData.userId].diceRollOccurrences.ContainsKey(diceRollData.faces))
+                    if (!rollsByUserId[diceRollData.userId].diceRollOccurrences.ContainsKey(diceRollData.faces))
                     {
-                        userRollDices[diceRollData.userId].diceRollOccurrences[diceRollData.faces] = new DiceRollOccurrencesData
+                        rollsByUserId[diceRollData.userId].diceRollOccurrences[diceRollData.faces] = new DiceRollOccurrencesData
                         {
                             faces = diceRollData.faces,
                             occurrences = new List<int>(new int[diceRollData.faces])
                         };
                     }
 
-                    userRollDices[diceRollData.userId].diceRollOccurrences[diceRollData.faces].amount += diceRollData.results.Count;
+                    rollsByUserId[diceRollData.userId].diceRollOccurrences[diceRollData.faces].amount += diceRollData.results.Count;
                     foreach (int result in diceRollData.results)
                     {
-                        userRollDices[diceRollData.userId].diceRollOccurrences[diceRollData.faces].occurrences[result - 1]++;
+                        rollsByUserId[diceRollData.userId].diceRollOccurrences[diceRollData.faces].occurrences[result - 1]++;
                     }
                 }
                 
                 List<PlayerRollerData > rolls = new List<PlayerRollerData>();
-                foreach (KeyValuePair<int,PlayerRollerData> roll in userRollDices) {
+                foreach (KeyValuePair<int,PlayerRollerData> roll in rollsByUserId) {
                     rolls.Add(roll.Value);
                 }
 

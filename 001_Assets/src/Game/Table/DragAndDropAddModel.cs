@@ -74,8 +74,8 @@ namespace Game.Table
                 if (Input.GetMouseButton(0) ||
                     (Input.touchCount > 0 && Input.touches[0].phase != TouchPhase.Canceled))
                 {
-                    PointerEventData data = ExtendedStandaloneInputModule.Instance.GetPointerEventData(-1);
-                    _lastPointerEnter = data.pointerEnter;
+                    PointerEventData pointerEventData = ExtendedStandaloneInputModule.Instance.GetPointerEventData(-1);
+                    _lastPointerEnter = pointerEventData.pointerEnter;
                 }
 
                 if ((_lastPointerEnter != null && !_lastPointerEnter.transform.IsChildOf(_scrollRect.transform)))

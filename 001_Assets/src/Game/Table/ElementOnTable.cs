@@ -43,8 +43,8 @@ namespace Game.Table
             if (SimpleLinesOfSight.HasCircle || SimpleLinesOfSight.HasCorners || SimpleLinesOfSight.HasWheels)
             {
                 SimpleLinesOfSight.IsRoundBase = Model.base_shape == 2;
-                float width = Model.width / 25.4f;
-                float height = Model.length / 25.4f;
+                float width = Model.width / LocalConstants.INCH_TO_PIXEL;
+                float height = Model.length / LocalConstants.INCH_TO_PIXEL;
                 if (SimpleLinesOfSight.Width != width || SimpleLinesOfSight.Height != height)
                 {
                     SimpleLinesOfSight.Width = width;

@@ -62,7 +62,7 @@ namespace Game.Table
                 var innerBlockText = match.Groups[1].Value;
                 var lines = innerBlockText.Trim().Split(new[] { "\r\n", "\r", "\n" }, System.StringSplitOptions.None);
 
-                int[] stats = null;
+                int[] woundValues = null;
                 foreach (var line in lines)
                 {
                     // 1 display type
@@ -74,47 +74,47 @@ namespace Game.Table
                     // 2 wound limit
                     else if (line.StartsWith("w="))
                     {
-                        var parsedWidthTypes = line.Substring("w=".Length).Split(',');
+                        var woundValueTexts = line.Substring("w=".Length).Split(',');
 
-                        stats = new int[parsedWidthTypes.Length];
+                        woundValues = new int[woundValueTexts.Length];
 
                         int i = 0;
 
-                        foreach (var parsedWidthType in parsedWidthTypes)
+                        foreach (var woundValueText in woundValueTexts)
                         {
-                            if (!int.TryParse(parsedWidthType.Trim(), out stats[i])) continue;
-                            _woundsString[stats[i]] = new List<string>();
+                            if (!int.TryParse(woundValueText.Trim(), out woundValues[i])) continue;
+                            _woundsString[woundValues[i]] = new List<string>();
                             i++;
                         }
-                        System.Array.Resize(ref stats, i);
+                        System.Array.Resize(ref woundValues, i);
                     }
                     // 3 wounds values
                     else if (!string.IsNullOrWhiteSpace(line))
                     {
-                        var mainLine = line.Split('|');
+                        var parts = line.Split('|');
                         var color = "#CCCCCC";
-                        if (mainLine.Length == 3)
+                        if (parts.Length == 3)
                         {
-                            color = mainLine[2];
+                            color = parts[2];
                         }
 
                         var icon = "";
-                        if (mainLine[0] == "ci" ||
-                            mainLine[0] == "sq" ||
-                            mainLine[0] == "sw" ||
-                            mainLine[0] == "tr" ||
-                            mainLine[0] == "pe" ||
-                            mainLine[0] == "sh" ||
-                            mainLine[0] == "st" ||
-                            mainLine[0] == "he")
+                        if (parts[0] == "ci" ||
+                            parts[0] == "sq" ||
+                            parts[0] == "sw" ||
+                            parts[0] == "tr" ||
+                            parts[0] == "pe" ||
+                            parts[0] == "sh" ||
+                            parts[0] == "st" ||
+                            parts[0] == "he")
                         {
-                            icon = $"<sprite name=\"{mainLine[0]}\" color={DisplayUtils.ConvertFrom3To6CharacterColorCode(color)}>";
+                            icon = $"<sprite name=\"{parts[0]}\" color={DisplayUtils.ConvertFrom3To6CharacterColorCode(color)}>";
                         }
-                        var text = mainLine.Length == 1 ? mainLine[0] : mainLine[1];
+                        var text = parts.Length == 1 ? parts[0] : parts[1];
 
                         var displayString = $"<color={DisplayUtils.ConvertFrom3To6CharacterColorCode(color)}>{icon}{text}</color>";
 
-                        if (stats == null)
+                        if (woundValues == null)
                         {
                             if (_woundsString.TryGetValue(-1, out var value))
                             {
@@ -132,7 +132,7 @@ namespace Game.Table
                         }
                         else
                         {
-                            foreach (var stat in stats)
+                            foreach (var stat in woundValues)
                             {
                                 _woundsString[stat].Add(displayString);
                             }

@@ -70,10 +70,10 @@ namespace Game.Table
             Model.RaiseChange();
         }
 
-        public void Selected(bool b)
+        public void Selected(bool selected)
         {
-            _isSelected = b;
-            _tongueBase.transform.SetScale(b ? 2 : 1);
+            _isSelected = selected;
+            _tongueBase.transform.SetScale(selected ? 2 : 1);
         }
 
         public void AddLastModel()
@@ -81,7 +81,7 @@ namespace Game.Table
             ModelOnTable lastMainModel = GetLastMainModel();
             if (lastMainModel)
             {
-                var rot = Model.rotation;
+                var rotation = Model.rotation;
                 Vector2Int modelColumnRow = GetModelColumnRowInBase(lastMainModel.Model.x, lastMainModel.Model.y, lastMainModel.Model);
                 if (modelColumnRow.x < Columns - 1)
                 {
@@ -99,7 +99,7 @@ namespace Game.Table
                 {
                     Locator.Get<IMultiplayerServerService>().SendMessage("AddNewModelToBase", UniqueId, lastMainModel.Model.GetBinaryData()
                         ,
-                        position.x, position.y, rot);
+                        position.x, position.y, rotation);
                 }
             }
         }
@@ -109,8 +109,8 @@ namespace Game.Table
             ModelOnTable lastMainModel = GetLastMainModel();
             if (lastMainModel != null)
             {
-                var elementBinaryDatas = new List<ElementBinaryData>() { lastMainModel.Model };
-                Locator.Get<TableComponents>().TableCommandsUndoRedo.ExecuteCommand(new UndoCommands.DeleteElementsCommand(elementBinaryDatas));
+                var elements = new List<ElementBinaryData>() { lastMainModel.Model };
+                Locator.Get<TableComponents>().TableCommandsUndoRedo.ExecuteCommand(new UndoCommands.DeleteElementsCommand(elements));
             }
         }
 
@@ -200,10 +200,10 @@ namespace Game.Table
             y -= Model.y + diff.y;
 
             var angle = -Model.rotation * Mathf.Deg2Rad;
-            var aux_x = x;
-            var aux_y = y;
-            x = Mathf.Cos(angle) * aux_x - Mathf.Sin(angle) * aux_y;
-            y = Mathf.Cos(angle) * aux_y + Mathf.Sin(angle) * aux_x;
+            var offsetX = x;
+            var offsetY = y;
+            x = Mathf.Cos(angle) * offsetX - Mathf.Sin(angle) * offsetY;
+            y = Mathf.Cos(angle) * offsetY + Mathf.Sin(angle) * offsetX;
 
             int column = Mathf.RoundToInt((FormationSpace + (mainModelSize.x + FormationSpace) * Columns * 0.5f - mainModelSize.x / 2f -
                                            FormationSpace / 2f + x) / (mainModelSize.x + FormationSpace));

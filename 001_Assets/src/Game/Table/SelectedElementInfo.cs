@@ -49,15 +49,15 @@ namespace Game.Table
 
         private void OnChange(ElementBinaryData element)
         {
-            if (element != null && element.modelId != 27 && element.modelId != 29)
+            if (element != null && element.modelId != LocalConstants.SPECIAL_METER_ID && element.modelId != LocalConstants.TIMER_ON_TABLE_ID)
             {
                 _selectedModelInfo.Value = element.Info;
 
-                var gameSelectedModelInfo = InfoStats.GetInfoBlock(element);
-                var parsed = gameSelectedModelInfo.ParseBlock(element.Info);
-                _selectedModelInfoParsed.Value = parsed?.Replace("[s][/s]", gameSelectedModelInfo.Show == InfoStats.ShowType.Label
+                var infoStats = InfoStats.GetInfoBlock(element);
+                var parsed = infoStats.ParseBlock(element.Info);
+                _selectedModelInfoParsed.Value = parsed?.Replace("[s][/s]", infoStats.Show == InfoStats.ShowType.Label
                     ? ""
-                    : ((parsed.StartsWith("[s]") ? "" : "\n") + gameSelectedModelInfo.GetTextByWounds(element.wounds)));
+                    : ((parsed.StartsWith("[s]") ? "" : "\n") + infoStats.GetTextByWounds(element.wounds)));
                 _selectedModelName.Value = element.Name;
                 _selectedModelRotation.Value = (int)element.rotation;
                 _isInfoEditable.Value = element.IsEditableByPlayer(Locator.Get<IDataService>().PlayerBasicData);

@@ -57,7 +57,7 @@ namespace Game.Table
                 {
                     if (_moveCommand == null)
                     {
-                        _moveCommand = new MoveSpecialMeterCirclesCommand(Model.uniqueId, GetParsedString());
+                        _moveCommand = new MoveSpecialMeterCirclesCommand(Model.uniqueId, GetCirclesPositionString());
                     }
                     var movements = (touchManager.deltaMovementPosition / transform.parent.parent.transform.GetScale());
                     if (Locator.Get<TableMapService>().Model.Rotated)
@@ -72,7 +72,7 @@ namespace Game.Table
                 }
                 else if (touchManager.State == TouchManager.States.Up && _moveCommand != null)
                 {
-                    Model.info = _positionsInfo = GetParsedString();
+                    Model.info = _positionsInfo = GetCirclesPositionString();
                     _moveCommand.SetPositionInfo(_positionsInfo);
                     Locator.Get<TableComponents>().TableCommandsUndoRedo.ExecuteCommand(_moveCommand);
                     _moveCommand = null;
@@ -80,7 +80,7 @@ namespace Game.Table
             }
         }
 
-        private string GetParsedString()
+        private string GetCirclesPositionString()
         {
             return _circle1.transform.GetX().ToString(culture) + "_" + _circle1.transform.GetY().ToString(culture) + "_" + _circle2.transform.GetX().ToString(culture) + "_" + _circle2.transform.GetY().ToString(culture);
         }
@@ -102,8 +102,7 @@ namespace Game.Table
                     }
                     catch (Exception e)
                     {
-                        var error = "Special Meter Error: " + e;
-                        Debug.LogError(Info + " " + error);
+                        Debug.LogError(Info + " " + "Special Meter Error: " + e);
                     }
 
                     if (tween)
@@ -139,14 +138,14 @@ namespace Game.Table
             _bar.transform.SetX(_circle1.transform.localPosition.x + (_circle2.transform.localPosition.x - _circle1.transform.localPosition.x) * 0.5f, false);
             _bar.transform.SetY(_circle1.transform.localPosition.y + (_circle2.transform.localPosition.y - _circle1.transform.localPosition.y) * 0.5f, false);
 
-            _barSpriteRenderer.size = _barBoxCollider2d.size = new Vector2(25.4f, distance);
+            _barSpriteRenderer.size = _barBoxCollider2d.size = new Vector2(LocalConstants.INCH_TO_PIXEL, distance);
             _bar.transform.SetRotation2D(rotation * Mathf.Rad2Deg, false);
             _circle1.transform.SetRotation2D(rotation * Mathf.Rad2Deg, false);
             _circle2.transform.SetRotation2D(rotation * Mathf.Rad2Deg, false);
             _text.transform.SetRotation2D(-_circle1.transform.GetRotation2D(), false);
 
-            _text.text = Math.Round(distance / 25.4f, 1) + "''";
-            if (PlayerPrefsProxy.GetInt("useCentimeters", 0) == 1)
+            _text.text = Math.Round(distance / LocalConstants.INCH_TO_PIXEL, 1) + "''";
+            if (PlayerPrefsProxy.GetInt(LocalConstants.USE_CENTIMETERS, 0) == 1)
             {
                 _text.text += "\n" + Math.Round(distance / 10f, 1) + "cm";
             }

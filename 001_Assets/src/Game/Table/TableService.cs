@@ -40,11 +40,11 @@ namespace Game.Table
             return Model.IsSpectator;
         }
 
-        private void PlayerJoined(PlayerBasicData p)
+        private void PlayerJoined(PlayerBasicData player)
         {
-            if (p.isSpectator)
+            if (player.isSpectator)
                 return;
-            if (p.id != _dataService.UserData.id)
+            if (player.id != _dataService.UserData.id)
                 return;
 
             Model.IsSpectator = false;
@@ -73,8 +73,8 @@ namespace Game.Table
         {
             if (message.Type == "PlayerJoined")
             {
-                var p = message.GetByteArray(0).GetObject<PlayerBasicData>();
-                PlayerJoined(p);
+                var player = message.GetByteArray(0).GetObject<PlayerBasicData>();
+                PlayerJoined(player);
             }
             else if (message.Type == "GrantPermissionToPlay")
             {
@@ -97,50 +97,50 @@ namespace Game.Table
             else if (message.Type == "LinkModel")
             {
                 var uniqueId = message.GetInt(0);
-                var definitiveId = message.GetInt(1);
-                var hidden = message.GetBoolean(2);
+                var baseUniqueId = message.GetInt(1);
+                var link = message.GetBoolean(2);
 
-                _tc.TableContent.LinkModel(uniqueId, definitiveId, hidden);
+                _tc.TableContent.LinkModel(uniqueId, baseUniqueId, link);
             }
             else if (message.Type == "MoveElements")
             {
                 var fromUserId = message.GetInt(0);
                 var positions = message.GetByteArray(1).GetObject<ElementsPositionsListBinaryData>();
-                var deltaX = message.GetFloat(2);
-                var deltaY = message.GetFloat(3);
+                var distance = message.GetFloat(2);
+                var rotation = message.GetFloat(3);
 
-                _tc.TableContent.MoveElements(fromUserId, positions, deltaX, deltaY);
+                _tc.TableContent.MoveElements(fromUserId, positions, distance, rotation);
                 _tc.TableContent.PositionAroundModelModifiers();
             }
             else if (message.Type == "AddElementsList")
             {
-                var listBD = message.GetByteArray(0).GetObject<ElementsListBinaryData>();
+                var elementsList = message.GetByteArray(0).GetObject<ElementsListBinaryData>();
                 var fromUserId = message.GetInt(1);
 
-                _tc.TableContent.AddElementsFromUser(listBD.elements, fromUserId);
+                _tc.TableContent.AddElementsFromUser(elementsList.elements, fromUserId);
             }
             else if (message.Type == "AddElementsListUndo")
             {
-                var listBD = message.GetByteArray(0).GetObject<ElementsListBinaryData>();
-                _tc.TableContent.AddElements(listBD.elements, true);
+                var elementsList = message.GetByteArray(0).GetObject<ElementsListBinaryData>();
+                _tc.TableContent.AddElements(elementsList.elements, true);
             }
             else if (message.Type == "ResizeBase")
             {
-                var fromUserId = message.GetInt(0);
-                var oldHeight = message.GetFloat(1);
-                var oldWidth = message.GetFloat(2);
-                var newHeight = message.GetInt(3);
-                var newWidth = message.GetInt(4);
-                var translation = message.GetFloat(5);
-                var bd = message.GetByteArray(6).GetObject<ElementsPositionsListBinaryData>();
+                var uniqueId = message.GetInt(0);
+                var containerWidth = message.GetFloat(1);
+                var containerLength = message.GetFloat(2);
+                var columns = message.GetInt(3);
+                var rows = message.GetInt(4);
+                var formationSpace = message.GetFloat(5);
+                var positions = message.GetByteArray(6).GetObject<ElementsPositionsListBinaryData>();
 
-                _tc.TableContent.RepositionModelsOfResizedBase(fromUserId, oldHeight, oldWidth, newHeight, newWidth,
-                    translation, bd);
+                _tc.TableContent.RepositionModelsOfResizedBase(uniqueId, containerWidth, containerLength, columns, rows,
+                    formationSpace, positions);
             }
             else if (message.Type == "DeleteModels")
             {
-                var bd = message.GetByteArray(0).GetObject<ListIntBinaryData>();
-                _tc.TableContent.DeleteModels(bd);
+                var uniqueIds = message.GetByteArray(0).GetObject<ListIntBinaryData>();
+                _tc.TableContent.DeleteModels(uniqueIds);
             }
             else if (message.Type == "ChangeModelInfo")
             {
@@ -151,21 +151,21 @@ namespace Game.Table
             }
             else if (message.Type == "ChangeModelExtra")
             {
-                var fromUserId = message.GetInt(0);
-                var info = message.GetString(1);
-                _tc.TableContent.ChangeModelExtra(fromUserId, info);
+                var uniqueId = message.GetInt(0);
+                var extra = message.GetString(1);
+                _tc.TableContent.ChangeModelExtra(uniqueId, extra);
             }
             else if (message.Type == "ChangeModelHidden")
             {
-                var fromUserId = message.GetInt(0);
-                var hiddenState = message.GetInt(1);
-                _tc.TableContent.ChangeModelHidden(fromUserId, hiddenState);
+                var uniqueId = message.GetInt(0);
+                var hidden = message.GetInt(1);
+                _tc.TableContent.ChangeModelHidden(uniqueId, hidden);
             }
             else if (message.Type == "ModelsActivation")
             {
-                var bd = message.GetByteArray(0).GetObject<ListIntBinaryData>();
+                var uniqueIds = message.GetByteArray(0).GetObject<ListIntBinaryData>();
                 var activate = message.GetInt(1);
-                _tc.TableCommandsUndoRedo.ExecuteCommand(new UndoCommands.ActivationCommand(bd.ints, activate));
+                _tc.TableCommandsUndoRedo.ExecuteCommand(new UndoCommands.ActivationCommand(uniqueIds.ints, activate));
             }
             else if (message.Type == "Drawing")
             {
@@ -176,8 +176,8 @@ namespace Game.Table
             }
             else if (message.Type == "UpdateElements")
             {
-                var bd = message.GetByteArray(0).GetObject<ElementsListBinaryData>();
-                foreach (var element in bd.elements)
+                var elementsList = message.GetByteArray(0).GetObject<ElementsListBinaryData>();
+                foreach (var element in elementsList.elements)
                 {
                     if (_tc.TableContent.AllElementsOnTable.TryGetValue(element.uniqueId, out var elementOnTable))
                     {

@@ -53,13 +53,13 @@ namespace Game.Table
             float mapInvert = 1;
             if (Locator.Get<TableMapService>().Model.Rotated) mapInvert = -1;
 
-            var pos = _tc.Ground.transform.parent.InverseTransformPoint(centerPoint);
+            var pointBeforeScale = _tc.Ground.transform.parent.InverseTransformPoint(centerPoint);
 
             _tc.Ground.transform.parent.SetScale(Mathf.Min(_tc.Ground.transform.parent.GetScale() * scale, 20));
 
-            var pos2 = _tc.Ground.transform.parent.InverseTransformPoint(centerPoint);
-            _tc.Ground.transform.parent.SetX((mapInvert * (pos2.x - pos.x)) * _tc.Ground.transform.parent.GetScale(), true);
-            _tc.Ground.transform.parent.SetY((mapInvert * (pos2.y - pos.y)) * _tc.Ground.transform.parent.GetScale(), true);
+            var pointAfterScale = _tc.Ground.transform.parent.InverseTransformPoint(centerPoint);
+            _tc.Ground.transform.parent.SetX((mapInvert * (pointAfterScale.x - pointBeforeScale.x)) * _tc.Ground.transform.parent.GetScale(), true);
+            _tc.Ground.transform.parent.SetY((mapInvert * (pointAfterScale.y - pointBeforeScale.y)) * _tc.Ground.transform.parent.GetScale(), true);
 
             _tc.TableContent.PositionAroundModelModifiers();
             IsFitted = false;
@@ -75,14 +75,14 @@ namespace Game.Table
             float mapInvert = 1;
             if (Locator.Get<TableMapService>().Model.Rotated) mapInvert = -1;
 
-            var pos = _tc.Ground.transform.parent.InverseTransformPoint(centerPoint);
+            var pointBeforeScale = _tc.Ground.transform.parent.InverseTransformPoint(centerPoint);
 
             _tc.Ground.transform.parent.SetScale(Mathf.Max(_tc.Ground.transform.parent.GetScale() * scale,
                 GetTableMinScale()));
 
-            var pos2 = _tc.Ground.transform.parent.InverseTransformPoint(centerPoint);
-            _tc.Ground.transform.parent.SetX((mapInvert * (pos2.x - pos.x)) * _tc.Ground.transform.parent.GetScale(), true);
-            _tc.Ground.transform.parent.SetY((mapInvert * (pos2.y - pos.y)) * _tc.Ground.transform.parent.GetScale(), true);
+            var pointAfterScale = _tc.Ground.transform.parent.InverseTransformPoint(centerPoint);
+            _tc.Ground.transform.parent.SetX((mapInvert * (pointAfterScale.x - pointBeforeScale.x)) * _tc.Ground.transform.parent.GetScale(), true);
+            _tc.Ground.transform.parent.SetY((mapInvert * (pointAfterScale.y - pointBeforeScale.y)) * _tc.Ground.transform.parent.GetScale(), true);
 
             if (_tc.Ground.transform.parent.GetScale() <= GetTableMinScale() && Input.touchCount < 2)
                 ResetTableFit();
@@ -92,22 +92,22 @@ namespace Game.Table
 
         public void Update()
         {
-            var pe = ExtendedStandaloneInputModule.Instance.GetPointerEventData().pointerEnter;
+            var pointerEnter = ExtendedStandaloneInputModule.Instance.GetPointerEventData().pointerEnter;
 
-            if (pe != null)
-                if (pe == _tc.Background || pe == _tc.GroundCollider.gameObject ||
-                    (pe.transform.parent != null &&
-                     pe.transform.parent.parent == _tc.GroundCollider.transform.parent) ||
-                    (pe.transform.parent != null && pe.transform.parent.parent != null &&
-                     pe.transform.parent.parent.parent == _tc.GroundCollider.transform.parent))
+            if (pointerEnter != null)
+                if (pointerEnter == _tc.Background || pointerEnter == _tc.GroundCollider.gameObject ||
+                    (pointerEnter.transform.parent != null &&
+                     pointerEnter.transform.parent.parent == _tc.GroundCollider.transform.parent) ||
+                    (pointerEnter.transform.parent != null && pointerEnter.transform.parent.parent != null &&
+                     pointerEnter.transform.parent.parent.parent == _tc.GroundCollider.transform.parent))
                 {
-                    float v2 = Input.GetAxis("Mouse ScrollWheel");
-                    if (v2 > 0)
+                    float scrollDelta = Input.GetAxis("Mouse ScrollWheel");
+                    if (scrollDelta > 0)
                     {
                         //scroll up
                         ZoomIn(1.1f, TouchManager.GetTouchPosition());
                     }
-                    else if (v2 < 0)
+                    else if (scrollDelta < 0)
                     {
                         //scroll down
                         ZoomOut(0.9f, TouchManager.GetTouchPosition());

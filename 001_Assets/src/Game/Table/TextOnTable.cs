@@ -16,13 +16,13 @@ namespace Game.Table
 
             ((RectTransform) _text.transform).sizeDelta = new Vector2(286, 24);
 
-            var w = Mathf.Min(286, _text.preferredWidth);
-            var h = _text.preferredHeight;
+            var width = Mathf.Min(286, _text.preferredWidth);
+            var height = _text.preferredHeight;
 
-            ((RectTransform) _text.transform).sizeDelta = new Vector2(w, h);
+            ((RectTransform) _text.transform).sizeDelta = new Vector2(width, height);
 
-            _bg.SetScaleX(w + 14);
-            _bg.SetScaleY(h + 10);
+            _bg.SetScaleX(width + 14);
+            _bg.SetScaleY(height + 10);
 
             Model.width = _bg.GetScaleX();
             Model.length = _bg.GetScaleY();

@@ -38,9 +38,9 @@ namespace Game.Table
                     if (Model.info.StartsWith("S"))
                     {
                         _playing.Value = false;
-                        if (long.TryParse(Model.info.Substring(1, Model.info.Length - 1), out var result))
+                        if (long.TryParse(Model.info.Substring(1, Model.info.Length - 1), out var pausedSeconds))
                         {
-                            _pausedSeconds = result;
+                            _pausedSeconds = pausedSeconds;
                         }
 
                         _ticker.SafeDispose();
@@ -75,8 +75,8 @@ namespace Game.Table
 
         private void PauseTimer()
         {
-            TimeSpan timeParsed = DateTime.UtcNow - GetParsedTime();
-            UpdateInfo($"S{(long) timeParsed.TotalSeconds}");
+            TimeSpan elapsed = DateTime.UtcNow - GetParsedTime();
+            UpdateInfo($"S{(long) elapsed.TotalSeconds}");
         }
 
         private void StartTimer()
@@ -108,8 +108,7 @@ namespace Game.Table
 
         private DateTime GetParsedTime()
         {
-            var parsedTime = _pausedSeconds > 0 ? DateTime.UtcNow.AddSeconds(-_pausedSeconds) : _lastDateTime;
-            return parsedTime;
+            return _pausedSeconds > 0 ? DateTime.UtcNow.AddSeconds(-_pausedSeconds) : _lastDateTime;
         }
 
         protected override void OnDestroy()

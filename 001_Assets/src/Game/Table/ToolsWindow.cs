@@ -68,12 +68,12 @@ namespace Game.Table
 
         private void LoadCategoryModel(Category category)
         {
-            var dic = EndPoints.GetRequestBase("event", "getModels");
-            dic.Add("id", (int) category);
+            var request = EndPoints.GetRequestBase("event", "getModels");
+            request.Add("id", (int) category);
 
             _loading.Value = true;
             Locator.Get<Framework.Data.IRemoteCaller>()
-                .Call<ArmyDataModel>(EndPoints.Army, dic,
+                .Call<ArmyDataModel>(EndPoints.Army, request,
                     (ArmyDataModel armyData) =>
                     {
                         if (armyData != null)
@@ -84,7 +84,7 @@ namespace Game.Table
                             {
                                 list.Insert(0, new ModelDataModel
                                 {
-                                    id = 27,
+                                    id = LocalConstants.SPECIAL_METER_ID,
                                     name = "Special Meter",
                                 });
                             }
@@ -92,14 +92,14 @@ namespace Game.Table
                             {
                                 list.Insert(0, new ModelDataModel
                                 {
-                                    id = 28,
+                                    id = LocalConstants.TEXT_ON_TABLE_ID,
                                     name = "Note",
                                     info = "..."
                                 });
                                 
                                 list.Insert(0, new ModelDataModel
                                 {
-                                    id = 29,
+                                    id = LocalConstants.TIMER_ON_TABLE_ID,
                                     name = "Timer"
                                 });
                             }

@@ -75,46 +75,46 @@ namespace Game.Table
 
             var activateList = new List<int>();
             var deactivateList = new List<int>();
-            foreach (var e in allSelected)
+            foreach (var element in allSelected)
             {
-                if (e == null)
+                if (element == null)
                     continue;
-                if (!e.IsInteractable)
+                if (!element.IsInteractable)
                     continue;
-                var elementType = e.ElementType;
+                var elementType = element.ElementType;
                 if (!(elementType == ElementType.Model || elementType == ElementType.Container))
                     continue;
-                if (_tc.TableContent.SelectedModels.Count == 1 || !((e as ModelOnTable)?.ModelsBaseContainerLink != null))
+                if (_tc.TableContent.SelectedModels.Count == 1 || !((element as ModelOnTable)?.ModelsBaseContainerLink != null))
                 {
-                    if (e.ActivationSpriteRenderer != null && e.ActivationSpriteRenderer.gameObject.activeSelf)
+                    if (element.ActivationSpriteRenderer != null && element.ActivationSpriteRenderer.gameObject.activeSelf)
                     {
-                        deactivateList.Add(e.Model.uniqueId);
+                        deactivateList.Add(element.Model.uniqueId);
                         continue;
                     }
 
-                    activateList.Add(e.Model.uniqueId);
+                    activateList.Add(element.Model.uniqueId);
                 }
                 else
                 {
-                    if (e.Model.activated == 1)
-                        deactivateList.Add(e.Model.uniqueId);
+                    if (element.Model.activated == 1)
+                        deactivateList.Add(element.Model.uniqueId);
                 }
             }
 
             var activate = activateList.Count > 0 ? 1 : 0;
-            var bd = new ListIntBinaryData
+            var uniqueIds = new ListIntBinaryData
             {
                 ints = activateList.Count > 0 ? activateList : deactivateList
             };
 
-            Locator.Get<IMultiplayerServerService>().SendMessage("ModelsActivation", bd.GetBinaryData(), activate);
+            Locator.Get<IMultiplayerServerService>().SendMessage("ModelsActivation", uniqueIds.GetBinaryData(), activate);
         }
 
-        public void ModelsActivation(List<int> ints, int activated)
+        public void ModelsActivation(List<int> uniqueIds, int activated)
         {
-            foreach (var i in ints)
+            foreach (var uniqueId in uniqueIds)
             {
-                if (_tc.TableContent.AllElementsOnTable.TryGetValue(i, out var e))
+                if (_tc.TableContent.AllElementsOnTable.TryGetValue(uniqueId, out var e))
                 {
                     var elementType = e.ElementType;
                     if (elementType == ElementType.Model || elementType == ElementType.Container)

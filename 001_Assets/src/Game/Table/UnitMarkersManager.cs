@@ -106,9 +106,9 @@ namespace Game.Table
 
             if (!anyMarkerChange)
             {
-                foreach (var countermarkerVM in markerVMsToRemove)
+                foreach (var markerVM in markerVMsToRemove)
                 {
-                    RemoveMarker(countermarkerVM);
+                    RemoveMarker(markerVM);
                 }
             }
             

@@ -38,7 +38,7 @@ namespace Game.Table
         public void Assemble(ElementOnTable elementOnTable, WheelingRotationPivot rotationPivotValue)
         {
             if (!gameObject.activeSelf) gameObject.SetActive(true);
-            transform.SetScaleX(rotationPivotValue == WheelingRotationPivot.Left ? 25.4f : -25.4f, false);
+            transform.SetScaleX(rotationPivotValue == WheelingRotationPivot.Left ? LocalConstants.INCH_TO_PIXEL : -LocalConstants.INCH_TO_PIXEL, false);
             
             var mX = elementOnTable.Model.x;
             var mY = elementOnTable.Model.y;
@@ -65,7 +65,7 @@ namespace Game.Table
             if (_lastBaseSize.x != bW)
             {
                 _lastBaseSize.x = bW;
-                Model.Size = bW / 25.4f;
+                Model.Size = bW / LocalConstants.INCH_TO_PIXEL;
                 Model.RaiseChange();
             }
         }

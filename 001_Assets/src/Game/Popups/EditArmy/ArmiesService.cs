@@ -72,21 +72,21 @@ namespace Game.Popups.EditArmy
             if (_maxArmiesPerUser == 0)
                 _maxArmiesPerUser = int.Parse(_dataService.GameData.game_configs.max_personal_armies);
 
-            var d = EndPoints.GetRequestBase("event", "getArmies");
+            var request = EndPoints.GetRequestBase("event", "getArmies");
 
             if (Model.Category == Category.Featured)
-                d.Add("featured", 1);
+                request.Add("featured", 1);
             else if (Model.Category == Category.Favourite)
-                d.Add("favourite", 1);
+                request.Add("favourite", 1);
             else if (Model.Category == Category.Search)
             {
-                d.Add("search", Model.SearchFilter ?? "");
-                d.Add("page", Model.SearchPage);
+                request.Add("search", Model.SearchFilter ?? "");
+                request.Add("page", Model.SearchPage);
             }
 
             Model.Loading = true;
 
-            Locator.Get<IRemoteCaller>().Call<ArmyDataModel[]>(EndPoints.Army, d, (ArmyDataModel[] armies) =>
+            Locator.Get<IRemoteCaller>().Call<ArmyDataModel[]>(EndPoints.Army, request, (ArmyDataModel[] armies) =>
             {
                 if (armies != null)
                 {
@@ -102,12 +102,12 @@ namespace Game.Popups.EditArmy
                     }
                     else
                     {
-                        var b = new List<ArmyButton>();
+                        var buttons = new List<ArmyButton>();
 
-                        foreach (var a in armies)
-                            b.Add(new ArmyButton { Name = a.name, Army = a });
+                        foreach (var army in armies)
+                            buttons.Add(new ArmyButton { Name = army.name, Army = army });
 
-                        Model.Armies = b;
+                        Model.Armies = buttons;
                     }
 
                     if (armies.Length > 0)
@@ -143,27 +143,27 @@ namespace Game.Popups.EditArmy
 
         void ShowSelectedFeaturedCategory()
         {
-            var b = new List<ArmyButton>();
-            List<string> catagories = new List<string>();
+            var buttons = new List<ArmyButton>();
+            List<string> categories = new List<string>();
 
             foreach (var army in M.AllFeaturedArmies)
             {
                 if (army.name.Contains(" - "))
                 {
-                    var xs = army.name.Split(" - ");
+                    var nameParts = army.name.Split(" - ");
 
-                    if (!catagories.Contains(xs[0]))
+                    if (!categories.Contains(nameParts[0]))
                     {
-                        catagories.Add(xs[0]);
-                        b.Add(new ArmyButton { Name = xs[0], Template = ArmyButton.Templates.Category });
+                        categories.Add(nameParts[0]);
+                        buttons.Add(new ArmyButton { Name = nameParts[0], Template = ArmyButton.Templates.Category });
                     }
 
-                    if (Model.FeaturedCategory == xs[0])
-                        b.Add(new ArmyButton { Name = xs[1], Army = army });
+                    if (Model.FeaturedCategory == nameParts[0])
+                        buttons.Add(new ArmyButton { Name = nameParts[1], Army = army });
                 }
             }
 
-            Model.Armies = b;
+            Model.Armies = buttons;
         }
 
         public void SetCategory(Category category)
@@ -181,10 +181,10 @@ namespace Game.Popups.EditArmy
             Model.Loading = true;
             Model.RaiseChange();
 
-            var d = EndPoints.GetRequestBase("event", "getModels");
-            d.Add("id", army.id);
+            var request = EndPoints.GetRequestBase("event", "getModels");
+            request.Add("id", army.id);
 
-            Locator.Get<IRemoteCaller>().Call<ArmyDataModel>(EndPoints.Army, d, SetLoadedArmy, null, false);
+            Locator.Get<IRemoteCaller>().Call<ArmyDataModel>(EndPoints.Army, request, SetLoadedArmy, null, false);
         }
 
         void SetLoadedArmy(ArmyDataModel army)
@@ -193,17 +193,17 @@ namespace Game.Popups.EditArmy
             {
                 if (Model?.Armies != null)
                 {
-                    foreach (var b in Model.Armies)
+                    foreach (var button in Model.Armies)
                     {
-                        if (b?.Army != null && b.Army.id == army.id)
+                        if (button?.Army != null && button.Army.id == army.id)
                         {
-                            b.Army.models = army.models;
-                            b.Army.username = army.username;
-                            b.Army.favourite = army.favourite;
-                            b.RaiseChange();
+                            button.Army.models = army.models;
+                            button.Army.username = army.username;
+                            button.Army.favourite = army.favourite;
+                            button.RaiseChange();
 
                             // Make sure that we reference the same object as the first armies
-                            army = b.Army;
+                            army = button.Army;
 
                             break;
                         }
@@ -232,10 +232,10 @@ namespace Game.Popups.EditArmy
                 army.favourite = !army.favourite;
                 army.RaiseChange();
 
-                var d = EndPoints.GetRequestBase("event", "favourite");
-                d.Add("id", army.id);
+                var request = EndPoints.GetRequestBase("event", "favourite");
+                request.Add("id", army.id);
 
-                Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, d);
+                Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, request);
             }
         }
 
@@ -271,10 +271,10 @@ namespace Game.Popups.EditArmy
                 {
                     SetLoading(true);
 
-                    var d = EndPoints.GetRequestBase("event", "new");
-                    d.Add("name", Words.army.Localize());
+                    var request = EndPoints.GetRequestBase("event", "new");
+                    request.Add("name", Words.army.Localize());
 
-                    Locator.Get<IRemoteCaller>().Call<ArmyDataModel>(EndPoints.Army, d,
+                    Locator.Get<IRemoteCaller>().Call<ArmyDataModel>(EndPoints.Army, request,
                         (ArmyDataModel army) =>
                         {
                             if (army != null)
@@ -292,11 +292,11 @@ namespace Game.Popups.EditArmy
             }
         }
 
-        void SetLoading(bool b)
+        void SetLoading(bool loading)
         {
-            if (Model.Loading != b)
+            if (Model.Loading != loading)
             {
-                Model.Loading = b;
+                Model.Loading = loading;
                 Model.RaiseChange();
             }
         }
@@ -309,19 +309,19 @@ namespace Game.Popups.EditArmy
 
                 Locator.Get<MessagePromptDeliveryService>().Deliver(Words.areYouSureDeleteArmy.Localize(), () =>
                 {
-                    var d = EndPoints.GetRequestBase("event", "delete");
-                    d.Add("id", id.ToString());
-                    Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, d);
+                    var request = EndPoints.GetRequestBase("event", "delete");
+                    request.Add("id", id.ToString());
+                    Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, request);
 
                     Model.LoadedArmy = null;
                     Model.IsLoadedArmyPersonal = false;
                     Model.HighlightedModel = null;
 
-                    foreach (var a in Model.Armies)
+                    foreach (var button in Model.Armies)
                     {
-                        if (a.Army.id == id)
+                        if (button.Army.id == id)
                         {
-                            Model.Armies.Remove(a);
+                            Model.Armies.Remove(button);
                             break;
                         }
                     }
@@ -339,9 +339,9 @@ namespace Game.Popups.EditArmy
 
                 Locator.Get<MessagePromptDeliveryService>().Deliver(Words.ARE_YOU_SURE_CLONE_ARMY.Localize(), () =>
                 {
-                    var d = EndPoints.GetRequestBase("event", "clone");
-                    d.Add("id", id.ToString());
-                    Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, d);
+                    var request = EndPoints.GetRequestBase("event", "clone");
+                    request.Add("id", id.ToString());
+                    Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, request);
 
                     Model.Category = Category.Mine;
                     Model.RaiseChange();
@@ -358,15 +358,15 @@ namespace Game.Popups.EditArmy
             {
                 Model.LoadedArmy.name = armyName;
                 Model.LoadedArmy.RaiseChange();
-                foreach (var b in Model.Armies)
-                    if (b.Army == Model.LoadedArmy) { b.Name = armyName; b.RaiseChange(); }
+                foreach (var button in Model.Armies)
+                    if (button.Army == Model.LoadedArmy) { button.Name = armyName; button.RaiseChange(); }
 
-                var d = EndPoints.GetRequestBase();
-                d.Add("event", "changeName");
-                d.Add("id", Model.LoadedArmy.id.ToString());
-                d.Add("name", armyName);
+                var request = EndPoints.GetRequestBase();
+                request.Add("event", "changeName");
+                request.Add("id", Model.LoadedArmy.id.ToString());
+                request.Add("name", armyName);
 
-                Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, d);
+                Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, request);
             }
         }
 
@@ -394,9 +394,9 @@ namespace Game.Popups.EditArmy
         {
             if (model != null)
             {
-                var d = EndPoints.GetRequestBase("event", "delete");
-                d.Add("id", model.id);
-                Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Model, d);
+                var request = EndPoints.GetRequestBase("event", "delete");
+                request.Add("id", model.id);
+                Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Model, request);
 
                 // Remove the item from the loaded army
                 for (var i = 0; i < Model.LoadedArmy.models.Length; i++)
@@ -462,26 +462,26 @@ namespace Game.Popups.EditArmy
         {
             if (army != null)
             {
-                var ud = Locator.Get<IDataService>().UserData;
+                var userData = Locator.Get<IDataService>().UserData;
 
-                if (ud.HasProStatus || army.free == 1)
+                if (userData.HasProStatus || army.free == 1)
                 {
-                    ud.defaultArmyId = army.id;
-                    PlayerPrefsProxy.SetInt("defaultArmyId", army.id);
-                    ud.RaiseChange();
+                    userData.defaultArmyId = army.id;
+                    PlayerPrefsProxy.SetInt(LocalConstants.DEFAULT_ARMY_ID, army.id);
+                    userData.RaiseChange();
 
-                    var d = EndPoints.GetRequestBase("event", "setDefault");
-                    d.Add("id", army.id);
-                    Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, d);
+                    var request = EndPoints.GetRequestBase("event", "setDefault");
+                    request.Add("id", army.id);
+                    Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Army, request);
                 }
                 else
                     Locator.Get<BuyProOrRegisterGateService>().InvokeGate();
             }
         }
         
-        public void SetFeaturedCategory(string s)
+        public void SetFeaturedCategory(string category)
 		{
-            M.FeaturedCategory = M.FeaturedCategory != s ? s : null;
+            M.FeaturedCategory = M.FeaturedCategory != category ? category : null;
             ShowSelectedFeaturedCategory();
             M.RaiseChange();
         }

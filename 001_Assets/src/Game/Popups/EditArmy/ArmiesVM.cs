@@ -28,20 +28,20 @@ namespace Game.Popups.EditArmy
             SetAction("DeleteLoadedArmy", () => S.DeleteLoadedArmy());
             SetAction("CloneLoadedArmy", () => S.CloneLoadedArmy());
 
-            SetAction<string>("SaveLoadedArmyName", o => S.SaveLoadedArmyName(o));
+            SetAction<string>("SaveLoadedArmyName", armyName => S.SaveLoadedArmyName(armyName));
 
-            SetAction<string>("SearchArmiesByUsername", o => S.SearchArmiesByUsername(o));
-            SetAction<int>("SearchArmiesByArmyId", o => S.SearchArmiesByArmyId(o));
-            SetAction<string>("SetSearchFilter", o => S.SetSearchFilter(o));
-            SetAction<int>("SetSearchPage", o => S.SetSearchPage(o));
+            SetAction<string>("SearchArmiesByUsername", username => S.SearchArmiesByUsername(username));
+            SetAction<int>("SearchArmiesByArmyId", armyId => S.SearchArmiesByArmyId(armyId));
+            SetAction<string>("SetSearchFilter", searchFilter => S.SetSearchFilter(searchFilter));
+            SetAction<int>("SetSearchPage", searchPage => S.SetSearchPage(searchPage));
 
-            SetAction<ModelDataModel>("HighlightModel", o => S.HighlightModel(o));
-            SetAction<int>("SetHighlightedModelIndex", o => S.SetHighlightedModelIndex(o));
+            SetAction<ModelDataModel>("HighlightModel", model => S.HighlightModel(model));
+            SetAction<int>("SetHighlightedModelIndex", index => S.SetHighlightedModelIndex(index));
             SetAction("SaveHighlightedModelIndex", () => S.SaveHighlightedModelIndex());
 
-            SetAction<ArmyDataModel>("SetDefaultArmy", o => S.SetDefaultArmy(o));
+            SetAction<ArmyDataModel>("SetDefaultArmy", army => S.SetDefaultArmy(army));
 
-            SetAction<string>("SetFeaturedCategory", o => S.SetFeaturedCategory(o));
+            SetAction<string>("SetFeaturedCategory", category => S.SetFeaturedCategory(category));
         }
 
         protected override void SetObservables()

@@ -45,12 +45,12 @@ namespace Game.Popups.EditModel
 
         public static Transform GetPieceTransformByModel(ModelDataModel model, ModelPiecePositionModel piecePositionModel, Transform piecesContainer)
         {
-            var i = Array.IndexOf(model.parsedCode.modelPiecePositions, piecePositionModel);
-            var t = piecesContainer.GetChild(i);
+            var pieceIndex = Array.IndexOf(model.parsedCode.modelPiecePositions, piecePositionModel);
+            var pieceSlot = piecesContainer.GetChild(pieceIndex);
 
-            if(t.childCount > 0)
+            if(pieceSlot.childCount > 0)
             {
-                return t.GetChild(0);
+                return pieceSlot.GetChild(0);
             }
             return null;
         }
@@ -60,29 +60,29 @@ namespace Game.Popups.EditModel
             return model.parsedCode.modelPiecePositions[t.parent.GetSiblingIndex()];
         }
 
-        public static LayerNameIndexColor GetLayerNameIndexColor(ModelPiecePositionModel m, Transform t)
+        public static LayerNameIndexColor GetLayerNameIndexColor(ModelPiecePositionModel piecePosition, Transform layerTransform)
         {
             LayerNameIndexColor result = null;
-            foreach (var l in m.layers)
+            foreach (var layer in piecePosition.layers)
             {                
-                if( l.n == t.name )
+                if( layer.n == layerTransform.name )
                 {                    
-                    result = l;
+                    result = layer;
                     break; 
                 }
             }                        
             if(result == null)
             {                
                 result = new LayerNameIndexColor();
-                m.layers.Add(result);
+                piecePosition.layers.Add(result);
             }
 
-            result.n = t.name;            
-            for (var i = 0; i < t.childCount; i++)
+            result.n = layerTransform.name;            
+            for (var i = 0; i < layerTransform.childCount; i++)
             {
-                if (t.GetChild(i).gameObject.activeSelf)
+                if (layerTransform.GetChild(i).gameObject.activeSelf)
                 {
-                    result.i = t.GetChild(i).name;
+                    result.i = layerTransform.GetChild(i).name;
                     break;
                 }
             }

@@ -32,13 +32,13 @@ namespace Game.Popups.EditModel
         }
         private void FetchModelPieces()
         {
-            List<ModelPieceDataModel> temp = new List<ModelPieceDataModel>();
-            foreach (var m in _dataService.GameData.model_pieces)
+            List<ModelPieceDataModel> pieces = new List<ModelPieceDataModel>();
+            foreach (var piece in _dataService.GameData.model_pieces)
             {                
-                if (m.category == Model.Category.ToString().ToLowerInvariant())                
-                    temp.Add(m);                
+                if (piece.category == Model.Category.ToString().ToLowerInvariant())                
+                    pieces.Add(piece);                
             }
-            Model.InventoryModelPieces = temp.ToArray();
+            Model.InventoryModelPieces = pieces.ToArray();
         }
 
         public void AddPieceToModel(int id)

@@ -9,9 +9,9 @@ namespace Game.Popups.EditModel
     {        
         protected override void OnServiceInitialized()
         {
-            SetAction("SetCategory", (Category c) => S.SetCategory(c));
-            SetAction("SetEditingModel", (Game.Data.ModelDataModel o) => S.SetEditingModel(o));
-            SetAction("AddPieceToModel", (int o) => S.AddPieceToModel(o));
+            SetAction("SetCategory", (Category category) => S.SetCategory(category));
+            SetAction("SetEditingModel", (Game.Data.ModelDataModel model) => S.SetEditingModel(model));
+            SetAction("AddPieceToModel", (int pieceId) => S.AddPieceToModel(pieceId));
             SetAction("Undo", () => S.Undo());
             SetAction("Redo", () => S.Redo());
         }

@@ -41,17 +41,17 @@ namespace Game.Popups.EditModel
 
             foreach (LayerNameIndexColor layer in M.layers)
             {
-                Transform t = piece.transform.Find(layer.n);
-                if (t == null)
+                Transform layerTransform = piece.transform.Find(layer.n);
+                if (layerTransform == null)
                 {
                     continue;
                 }
-                SetColor(t, layer.cr, layer.cg, layer.cb, layer.ch, layer.cs, layer.cv);
+                SetColor(layerTransform, layer.cr, layer.cg, layer.cb, layer.ch, layer.cs, layer.cv);
                 if (layer.i != null)
                 {
-                    for (int i = 0; i < t.childCount; i++)
+                    for (int i = 0; i < layerTransform.childCount; i++)
                     {
-                        t.GetChild(i).gameObject.SetActive(t.GetChild(i).name == layer.i);
+                        layerTransform.GetChild(i).gameObject.SetActive(layerTransform.GetChild(i).name == layer.i);
                     }
                 }
             }

@@ -26,23 +26,22 @@ namespace Game.Popups.Map
 
         public void LoadMaps()
         {
-            var data = EndPoints.GetRequestBase("event", "getMaps");
+            var request = EndPoints.GetRequestBase("event", "getMaps");
             if (Model.Category == Category.Mostused)
             {                
-                data["mapsOwnerUserId"] = 1;
+                request["mapsOwnerUserId"] = 1;
             }
             else if (Model.Category == Category.Search)
             {
-                data.Add("search", Model.SearchFilter ?? "");
-                data.Add("page", Model.SearchPage);
+                request.Add("search", Model.SearchFilter ?? "");
+                request.Add("page", Model.SearchPage);
             }
             else if (Model.Category == Category.Mine)
             {
-                data["mapsOwnerUserId"] = _dataService.UserData.id;
+                request["mapsOwnerUserId"] = _dataService.UserData.id;
             }
             Model.Loading = true;
-            var c = Locator.Get<IRemoteCaller>();
-            c.Call(EndPoints.Map, data, (RawDBMatchDataModel[] maps) =>
+            Locator.Get<IRemoteCaller>().Call(EndPoints.Map, request, (RawDBMatchDataModel[] maps) =>
             {
                 if (maps != null)
                 {
@@ -85,9 +84,9 @@ namespace Game.Popups.Map
                 var id = Model.LoadedMap.id;                
                 Locator.Get<MessagePromptDeliveryService>().Deliver(Words.sureMapDelete.Localize(), () => 
                 {                    
-                    var data = EndPoints.GetRequestBase("event", "delete");
-                    data.Add("id", id.ToString());                    
-                    Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Map, data);
+                    var request = EndPoints.GetRequestBase("event", "delete");
+                    request.Add("id", id.ToString());                    
+                    Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Map, request);
                     if (Model.Maps != null)
                     {
                         foreach (var m in Model.Maps)
@@ -130,10 +129,10 @@ namespace Game.Popups.Map
                     ids.Add(id);
                 }
             }
-            var data = EndPoints.GetRequestBase("event", "getListOfModelsBasedOnIDs");
-            data.Add("ids", ids);
+            var request = EndPoints.GetRequestBase("event", "getListOfModelsBasedOnIDs");
+            request.Add("ids", ids);
 
-            var call = Locator.Get<IRemoteCaller>().Call<ModelDataModel[]>(EndPoints.Model, data, OnLoadAllModelsInfo);
+            var call = Locator.Get<IRemoteCaller>().Call<ModelDataModel[]>(EndPoints.Model, request, OnLoadAllModelsInfo);
             Locator.Get<LoadingSpinnerService>().Add(call);
         }
 
@@ -146,30 +145,30 @@ namespace Game.Popups.Map
                 {
                     models.Add(modelDataModels[i].id, modelDataModels[i]);
                 }
-                ElementsListBinaryData data = new ElementsListBinaryData();
-                data.elements = new List<ElementBinaryData>();
-                foreach (var e in _matchDataModel.elements)
+                ElementsListBinaryData elementsList = new ElementsListBinaryData();
+                elementsList.elements = new List<ElementBinaryData>();
+                foreach (var savedElement in _matchDataModel.elements)
                 {
                     ElementBinaryData element = new ElementBinaryData();
-                    data.elements.Add(element);
+                    elementsList.elements.Add(element);
 
-                    element.userId = e.userId;
-                    element.modelId = e.id;
-                    element.elementType = (byte)e.t;
-                    element.x = e.x;
-                    element.y = e.y;
-                    element.rotation = e.r;
-                    element.name = e.name;
-                    element.info = e.info;
-                    element.extra = e.extra;
-                    element.hidden = e.hidden;                    
-                    element.activated = e.activated;
-                    element.wounds = e.w;
+                    element.userId = savedElement.userId;
+                    element.modelId = savedElement.id;
+                    element.elementType = (byte)savedElement.t;
+                    element.x = savedElement.x;
+                    element.y = savedElement.y;
+                    element.rotation = savedElement.r;
+                    element.name = savedElement.name;
+                    element.info = savedElement.info;
+                    element.extra = savedElement.extra;
+                    element.hidden = savedElement.hidden;                    
+                    element.activated = savedElement.activated;
+                    element.wounds = savedElement.w;
 
                     element.uniqueId = 0;
-                    if (models.ContainsKey(e.id))
+                    if (models.ContainsKey(savedElement.id))
                     {
-                        var model = models[e.id];
+                        var model = models[savedElement.id];
                         element.width = model.width;
                         element.length = model.length;
                         element.pivot_x = model.pivot_x;
@@ -196,7 +195,7 @@ namespace Game.Popups.Map
                         element.image_scale = 4f;
                     }
                 }                                                             
-                Locator.Get<IMultiplayerServerService>().SendMessage("AddElementsList", data.GetBinaryData());
+                Locator.Get<IMultiplayerServerService>().SendMessage("AddElementsList", elementsList.GetBinaryData());
             }
         }
 
@@ -236,16 +235,16 @@ namespace Game.Popups.Map
             Model.RaiseChange();
         }
 
-        public void SaveLoadedMapName(string s)
+        public void SaveLoadedMapName(string mapName)
         {            
-            s = s.Trim();
-            if (s != "" && s != Model.LoadedMap.name && Model.LoadedMap.user_id == _dataService.UserData.id)
+            mapName = mapName.Trim();
+            if (mapName != "" && mapName != Model.LoadedMap.name && Model.LoadedMap.user_id == _dataService.UserData.id)
             {
-                Model.LoadedMap.name = s;
+                Model.LoadedMap.name = mapName;
                 var data = EndPoints.GetRequestBase();
                 data.Add("event", "changeName");
                 data.Add("id", Model.LoadedMap.id.ToString());
-                data.Add("name", s);
+                data.Add("name", mapName);
                 Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Map, data);
             }
 

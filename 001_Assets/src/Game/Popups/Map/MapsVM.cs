@@ -19,14 +19,14 @@ namespace Game.Popups.Map
         }
         protected override void OnServiceInitialized()
         {
-            SetAction("SetCategory", (Category c) => S.SetCategory(c));
-            SetAction("ListAllUserMaps", (string u) => S.ListAllUserMaps(u));
+            SetAction("SetCategory", (Category category) => S.SetCategory(category));
+            SetAction("ListAllUserMaps", (string username) => S.ListAllUserMaps(username));
             SetAction("DeleteLoadedMap", () => S.DeleteLoadedMap());
-            SetAction("SaveLoadedMapName", (string o) => S.SaveLoadedMapName(o));
-            SetAction("SetSearchFilter", (string o) => S.SetSearchFilter(o));
-            SetAction("SetSearchPage", (int o) => S.SetSearchPage(o));
+            SetAction("SaveLoadedMapName", (string mapName) => S.SaveLoadedMapName(mapName));
+            SetAction("SetSearchFilter", (string searchFilter) => S.SetSearchFilter(searchFilter));
+            SetAction("SetSearchPage", (int searchPage) => S.SetSearchPage(searchPage));
             SetAction("LoadMapOnTable", () => S.LoadMapOnTable());
-            SetAction("SelectMap", (RawDBMatchDataModel o) => S.SelectMap(o));
+            SetAction("SelectMap", (RawDBMatchDataModel map) => S.SelectMap(map));
         }
         protected override void SetObservables()
         {

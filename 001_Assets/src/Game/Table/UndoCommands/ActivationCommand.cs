@@ -6,23 +6,23 @@ namespace Game.Table.UndoCommands
 {
     public class ActivationCommand : ICommand
     {
-        private List<int> _listInts = null;
+        private List<int> _uniqueIds = null;
         private int _activated = 0;
 
-        public ActivationCommand(List<int> listInts, int activated)
+        public ActivationCommand(List<int> uniqueIds, int activated)
         {
-            _listInts = listInts;
+            _uniqueIds = uniqueIds;
             _activated = activated;
         }
 
         public void Execute()
         {
-            Get<TableComponents>().UnitActivationManager.ModelsActivation(_listInts, _activated);
+            Get<TableComponents>().UnitActivationManager.ModelsActivation(_uniqueIds, _activated);
         }
 
         public void Undo()
         {
-            Get<TableComponents>().UnitActivationManager.ModelsActivation(_listInts, _activated == 1 ? 0 : 1);
+            Get<TableComponents>().UnitActivationManager.ModelsActivation(_uniqueIds, _activated == 1 ? 0 : 1);
         }
     }
 }

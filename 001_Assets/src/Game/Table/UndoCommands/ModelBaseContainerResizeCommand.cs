@@ -87,7 +87,7 @@ namespace Game.Table.UndoCommands
 
         private void ResizeBase(ModelsBaseContainer mbc, int columns, int rows, bool hasFormationSpace)
         {
-            var columnsOldInt = mbc.Columns;
+            var oldColumns = mbc.Columns;
 
             var baseSize = new Vector2(mbc.Model.width, mbc.Model.length);
 
@@ -101,8 +101,7 @@ namespace Game.Table.UndoCommands
                     continue;
                 }
 
-                var push = (model, mbc.GetModelColumnRowInBase(model.Model.x, model.Model.y, model.Model));
-                modelsInTable.Add(push);
+                modelsInTable.Add((model, mbc.GetModelColumnRowInBase(model.Model.x, model.Model.y, model.Model)));
             }
 
             SetContainerSize(mbc, columns, rows, hasFormationSpace, false);
@@ -168,43 +167,43 @@ namespace Game.Table.UndoCommands
                 return 0;
             });
 
-            var auxIdx = 0;
-            var auxIdy = 0;
+            var nextColumn = 0;
+            var nextRow = 0;
 
             for (var i = 0; i < modelsInTable.Count; i++)
             {
-                var cr = modelsInTable[i];
-                if (cr.cr.x < 0) continue;
-                if (cr.cr.x >= columnsOldInt) continue;
+                var entry = modelsInTable[i];
+                if (entry.cr.x < 0) continue;
+                if (entry.cr.x >= oldColumns) continue;
                 
-                cr.cr.x = auxIdx;
-                cr.cr.y = auxIdy;
-                modelsInTable[i] = cr;
+                entry.cr.x = nextColumn;
+                entry.cr.y = nextRow;
+                modelsInTable[i] = entry;
 
-                auxIdx++;
-                if (auxIdx == columnsOldInt)
+                nextColumn++;
+                if (nextColumn == oldColumns)
                 {
-                    auxIdx = 0;
-                    auxIdy++;
+                    nextColumn = 0;
+                    nextRow++;
                 }
             }
             
             foreach (var (element, cr) in modelsInTable)
             {
-                var index = cr.y * columnsOldInt + cr.x;
+                var index = cr.y * oldColumns + cr.x;
 
                 var newCr = Vector2Int.zero;
                 newCr.y = index / mbc.Columns;
-                if (cr.x >= 0 && cr.x < columnsOldInt)
+                if (cr.x >= 0 && cr.x < oldColumns)
                 {
                     newCr.x = index % mbc.Columns;
                 }
                 else
                 {
                     newCr = new Vector2Int(cr.x, cr.y);
-                    if (cr.x >= columnsOldInt)
+                    if (cr.x >= oldColumns)
                     {
-                        newCr.x = cr.x - columnsOldInt + mbc.Columns;
+                        newCr.x = cr.x - oldColumns + mbc.Columns;
                     }
                 }
                 
@@ -219,7 +218,7 @@ namespace Game.Table.UndoCommands
         private void SetContainerSize(ModelsBaseContainer mbc, int columns, int rows, bool hasFormationSpace, bool keepTopLeft)
         {
             var mainModel = mbc.GetLastMainModel();
-            var formationSpace = hasFormationSpace ? 12.5f : 0f;
+            var formationSpace = hasFormationSpace ? ModelsBaseContainer.FORMATION_SPACE : 0f;
             var newSize = new Game.Common.Multiplayer.GameMultiplayerServerLogic(Get<BinaryDataConverterParser>()).GetContainerSize(mainModel.Model.width, mainModel.Model.length, columns, rows, formationSpace);
             mbc.SetSize(columns, rows, formationSpace, newSize.width, newSize.height, keepTopLeft);
         }
@@ -254,12 +253,12 @@ namespace Game.Table.UndoCommands
 
         private void SetPositions(ElementsPositionsListBinaryData positions)
         {
-            foreach (var t in positions.elements)
+            foreach (var position in positions.elements)
             {
-                if (!_allElementsOnTable.TryGetValue(t.uniqueId, out var element)) continue;
-                element.Model.x = t.x;
-                element.Model.y = t.y;
-                element.Model.rotation = t.rotation;
+                if (!_allElementsOnTable.TryGetValue(position.uniqueId, out var element)) continue;
+                element.Model.x = position.x;
+                element.Model.y = position.y;
+                element.Model.rotation = position.rotation;
                 element.Model.RaiseChange();
             }
         }
