@@ -38,9 +38,9 @@ namespace Game.Chat
             GameConsole.AddCallback("Chat", "AddRandomMessage", AddRandomConsoleMessage, "Add console messages");
         }
 
-        private void AddRandomConsoleMessage(string amounts)
+        private void AddRandomConsoleMessage(string amountText)
         {
-            if (!int.TryParse(amounts, out int amount))
+            if (!int.TryParse(amountText, out int amount))
             {
                 Debug.LogError("[Chat] Amount must be a number!");
                 amount = 1;

@@ -9,8 +9,8 @@ namespace Game.Login
     {
         public LoginModel()
         {
-            Username = PlayerPrefsProxy.GetString("username", "");
-            Password = PlayerPrefsProxy.GetString("password", "");
+            Username = PlayerPrefsProxy.GetString(LocalConstants.USERNAME, "");
+            Password = PlayerPrefsProxy.GetString(LocalConstants.PASSWORD, "");
         }
 
         public string Username { get; set; }

@@ -31,8 +31,8 @@ namespace Game.Login
         {
             Model.Username = username;
             Model.Password = password;
-            PlayerPrefsProxy.SetString("username", Model.Username);
-            PlayerPrefsProxy.SetString("password", MiscUtils.MD5String(Model.Password));
+            PlayerPrefsProxy.SetString(LocalConstants.USERNAME, Model.Username);
+            PlayerPrefsProxy.SetString(LocalConstants.PASSWORD, MiscUtils.MD5String(Model.Password));
             Model.RaiseChange();
         }
 
@@ -52,9 +52,9 @@ namespace Game.Login
                 _guestLogin = false;
                 Debug.Log("Try to SignIn Username: " + Model.Username);
                 // Only the password's MD5 is saved (LoadUser takes it as p): restored at start as the password, it is sent as saved
-                var hashedPassword = Model.Password == PlayerPrefsProxy.GetString("password", "") && Regex.IsMatch(Model.Password, "^[0-9a-f]{32}$") ? Model.Password : MiscUtils.MD5String(Model.Password);
-                PlayerPrefsProxy.SetString("username", Model.Username);
-                PlayerPrefsProxy.SetString("password", hashedPassword);
+                var hashedPassword = Model.Password == PlayerPrefsProxy.GetString(LocalConstants.PASSWORD, "") && Regex.IsMatch(Model.Password, "^[0-9a-f]{32}$") ? Model.Password : MiscUtils.MD5String(Model.Password);
+                PlayerPrefsProxy.SetString(LocalConstants.USERNAME, Model.Username);
+                PlayerPrefsProxy.SetString(LocalConstants.PASSWORD, hashedPassword);
                 var parameters = new Dictionary<string, string> { { "u", Model.Username }, { "p", hashedPassword } };
                 var request = Locator.Get<IRemoteCaller>().Call<UserDataModel>(EndPoints.LoadUser, parameters, OnSignInResponse);
                 Locator.Get<LoadingSpinnerService>().Add(request);
@@ -72,18 +72,18 @@ namespace Game.Login
         {
             Model.DidError = false;
             Model.RaiseChange();
-            var guestName = PlayerPrefsProxy.GetString("guestUsername", GuestNamesFactory.GenerateGuestName());
-            var guestId = PlayerPrefsProxy.GetInt("guestId", UnityEngine.Random.Range(11111111, 99999999));
+            var guestName = PlayerPrefsProxy.GetString(LocalConstants.GUEST_USERNAME, GuestNamesFactory.GenerateGuestName());
+            var guestId = PlayerPrefsProxy.GetInt(LocalConstants.GUEST_ID, UnityEngine.Random.Range(11111111, 99999999));
             var userData = new UserDataModel
             {
                 username = guestName,
                 id = guestId,
                 rank = 0,
-                defaultArmyId = PlayerPrefsProxy.GetInt("defaultArmyId", 17)
+                defaultArmyId = PlayerPrefsProxy.GetInt(LocalConstants.DEFAULT_ARMY_ID, 17)
             };
             _dataService.UserData = userData;
             _guestLogin = true;
-            PlayerPrefsProxy.SetString("password", "");
+            PlayerPrefsProxy.SetString(LocalConstants.PASSWORD, "");
             OnSignInResponse(_dataService.UserData);
         }
 
@@ -91,7 +91,7 @@ namespace Game.Login
         {
             if (userData != null)
             {
-                PlayerPrefsProxy.SetInt("autoLogin", _guestLogin ? 0 : 1);
+                PlayerPrefsProxy.SetInt(LocalConstants.AUTO_LOGIN, _guestLogin ? 0 : 1);
                 _dataService.UserData = userData;
                 var deviceService = Locator.Get<DeviceService>();
 
@@ -183,7 +183,7 @@ namespace Game.Login
 
         public void SignOut()
         {
-            PlayerPrefsProxy.SetString("password", "");
+            PlayerPrefsProxy.SetString(LocalConstants.PASSWORD, "");
             Model.Connected = false;
             Locator.Get<IMultiplayerServerService>().Logout();
             Model.RaiseChange();

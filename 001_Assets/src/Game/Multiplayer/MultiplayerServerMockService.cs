@@ -94,13 +94,12 @@ namespace Game.Multiplayer
 
         private Message PlayerJoinedMessage(int id,string username, int rank)
         {
-            var playerLocalPlayerData = new Game.Common.Data.PlayerBasicData();
-            playerLocalPlayerData.id = id;
-            playerLocalPlayerData.username = username;
-            playerLocalPlayerData.isSpectator = true;
-            playerLocalPlayerData.rank = rank;
-            var messagePlayerJoined = PlayerIOClient.Message.Create("PlayerJoined", playerLocalPlayerData.GetBinaryData());
-            return messagePlayerJoined;
+            var playerData = new Game.Common.Data.PlayerBasicData();
+            playerData.id = id;
+            playerData.username = username;
+            playerData.isSpectator = true;
+            playerData.rank = rank;
+            return PlayerIOClient.Message.Create("PlayerJoined", playerData.GetBinaryData());
         }
 
         private Message ChatMessage(int id, string message)

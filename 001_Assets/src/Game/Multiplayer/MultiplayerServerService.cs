@@ -20,12 +20,12 @@ namespace Game.Multiplayer
         {
             PlayerIO.UseSecureApiRequests = true;
 
-            var userData = Locator.Get<IDataService>();
+            var dataService = Locator.Get<IDataService>();
 
             var parameters = new Dictionary<string, string>
                 {
-                    { "userId", userData.UserData.id.ToString() },
-                    { "username", userData.UserData.username }
+                    { "userId", dataService.UserData.id.ToString() },
+                    { "username", dataService.UserData.username }
                 }
             ;
 
@@ -79,9 +79,9 @@ namespace Game.Multiplayer
             Locator.Get<MessagePromptDeliveryService>().Deliver("Error", "Disconnected: " + message);
         }
 
-        private void HandleMessagesForQueue(object sender, PlayerIOClient.Message m)
+        private void HandleMessagesForQueue(object sender, PlayerIOClient.Message message)
         {
-            _messages.Add(m);
+            _messages.Add(message);
         }
 
         public List<PlayerIOClient.Message> GetQueuedMessages()

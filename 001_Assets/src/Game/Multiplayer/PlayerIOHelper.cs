@@ -15,7 +15,7 @@ namespace Game.Multiplayer
         public static Dictionary<string, string> GetRoomData(string name, string password, bool isLobby)
         {
             var dataService = Locator.Get<IDataService>();
-            var roomData = new Dictionary<string, string>
+            return new Dictionary<string, string>
             {
                 { "name", name },
                 { "password", password },
@@ -23,19 +23,17 @@ namespace Game.Multiplayer
                 { "isLobby", isLobby ? "1" : "0"},
                 { "inactivityCheckInterval", "90000"}
             };
-            return roomData;
         }
 
         public static Dictionary<string, string> GetJoinData()
         {
             var dataService = Locator.Get<IDataService>();
-            var roomData = new Dictionary<string, string>
+            return new Dictionary<string, string>
             {
                 { "userId", dataService.UserData.id.ToString() },
                 { "username", dataService.UserData.username },
                 { "rank", dataService.UserData.rank.ToString() }
             };
-            return roomData;
         }
 
         public static AsyncSuccessCallback Authenticate(Action<bool> callback)

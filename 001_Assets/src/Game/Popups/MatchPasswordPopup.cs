@@ -41,9 +41,9 @@ namespace Game.Popups
             PlayerIOHelper.JoinRoom(Model.RoomId, Model.RoomName, Model.Password, OnJoined);
         }
 
-        private void OnJoined(bool b)
+        private void OnJoined(bool success)
         {
-            if (b)
+            if (success)
             {
                 Locator.Get<LobbyService>().GoToTable();
             }

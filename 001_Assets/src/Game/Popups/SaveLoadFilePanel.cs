@@ -22,10 +22,10 @@ namespace Game.Popups
         public void LoadPanel(Action<string> loadCallback)
         {
             _loadCallback = loadCallback;
-            string[] path = StandaloneFileBrowser.OpenFilePanel("Open File", "", "ub2", false);
-            if (path.Length > 0 && !string.IsNullOrEmpty(path[0]))
+            string[] paths = StandaloneFileBrowser.OpenFilePanel("Open File", "", "ub2", false);
+            if (paths.Length > 0 && !string.IsNullOrEmpty(paths[0]))
             {
-                _loadCallback.Invoke(File.ReadAllText(path[0]).GZipStringDecompress());
+                _loadCallback.Invoke(File.ReadAllText(paths[0]).GZipStringDecompress());
             }
         }
 

@@ -212,7 +212,7 @@ namespace Game.Table
 
 		private void Start()
 		{
-			_isNameLabelsActive.Value = PlayerPrefsProxy.GetInt("LABELS_NAME_ACTIVE", 0) == 1;
+			_isNameLabelsActive.Value = PlayerPrefsProxy.GetInt(LocalConstants.LABELS_NAME_ACTIVE, 0) == 1;
 			_trashSelectedModels.Value = TrashSelectedModels;
 			_toggleMovementAxisLocked.Value = ToggleMovementAxisLocked;
 			_isBaseTongueActive.Value = true;
@@ -228,8 +228,8 @@ namespace Game.Table
 			_addWound.Value = AddWound;
 			_removeWound.Value = RemoveWound;
 			_rotationArrow.SetTouchDelegate(OnRotationArrowTouch, true);
-			((Component)_sortingArrows.transform.Find("ArrowUp")).GetComponent<TouchManager>().SetTouchUpDelegate(OnSortingArrowUpTouchUp, true);
-			((Component)_sortingArrows.transform.Find("ArrowDown")).GetComponent<TouchManager>().SetTouchUpDelegate(OnSortingArrowDownTouchUp, true);
+			_sortingArrows.transform.Find("ArrowUp").GetComponent<TouchManager>().SetTouchUpDelegate(OnSortingArrowUpTouchUp, true);
+			_sortingArrows.transform.Find("ArrowDown").GetComponent<TouchManager>().SetTouchUpDelegate(OnSortingArrowDownTouchUp, true);
 		}
 
 		private void AddWound()
@@ -280,7 +280,7 @@ namespace Game.Table
 		{
 			_isNameLabelsActive.Value = !_isNameLabelsActive.Value;
 			var labelsNameActive = _isNameLabelsActive.Value ? 1 : 0;
-			PlayerPrefsProxy.SetInt("LABELS_NAME_ACTIVE", labelsNameActive);
+			PlayerPrefsProxy.SetInt(LocalConstants.LABELS_NAME_ACTIVE, labelsNameActive);
 			var modelBases = _tc.ModelBases.Elements;
 			var count = modelBases.Count;
 			for (var i = 0; i < count; i++)
@@ -321,12 +321,12 @@ namespace Game.Table
 		private void SetWheelingCurves()
 		{
 			var rotationPivot = _rotationPivot.Value;
-			var b = _canEditRotationPivot.Value && rotationPivot != WheelingRotationPivot.Center && SelectedModels.Count == 1;
-			if (b)
+			var showWheelingCurves = _canEditRotationPivot.Value && rotationPivot != WheelingRotationPivot.Center && SelectedModels.Count == 1;
+			if (showWheelingCurves)
 			{
 				var elementType = SelectedModels[0].ElementType;
-				var flag = elementType == ElementType.Container || elementType == ElementType.Model;
-				if (flag)
+				var isContainerOrModel = elementType == ElementType.Container || elementType == ElementType.Model;
+				if (isContainerOrModel)
 				{
 					_wheelingCurves.Assemble(SelectedModels[0], rotationPivot);
 				}
@@ -387,15 +387,15 @@ namespace Game.Table
 				{
 					continue;
 				}
-				if (elementBinaryData2.modelId == 27)
+				if (elementBinaryData2.modelId == LocalConstants.SPECIAL_METER_ID)
 				{
 					CreateSpecialMeter(elementBinaryData2);
 				}
-				else if (elementBinaryData2.modelId == 28)
+				else if (elementBinaryData2.modelId == LocalConstants.TEXT_ON_TABLE_ID)
 				{
 					CreateTextOnTable(elementBinaryData2);
 				}
-				else if (elementBinaryData2.modelId == 29)
+				else if (elementBinaryData2.modelId == LocalConstants.TIMER_ON_TABLE_ID)
 				{
 					CreateTimerOnTable(elementBinaryData2);
 				}
@@ -432,8 +432,8 @@ namespace Game.Table
 					{
 						currentContainerId = (SelectedModels[0] as ModelsBaseContainer).UniqueId;
 					}
-					var isSelectedModelsBase = !(count4 == 1 && (SelectedModels[0] as ModelsBaseContainer) != null && elements2 == 1 && elements[0].containerUniqueId == currentContainerId);
-					if (isSelectedModelsBase)
+					var replaceSelection = !(count4 == 1 && (SelectedModels[0] as ModelsBaseContainer) != null && elements2 == 1 && elements[0].containerUniqueId == currentContainerId);
+					if (replaceSelection)
 					{
 						UnselectAll();
 						if (allModels)
@@ -481,9 +481,9 @@ namespace Game.Table
 				element.userId = 0;
 			}
 			var name = element.name;
-			var num = _elementsCreated + 1;
-			_elementsCreated = num;
-			var modelOnTable = new GameObject(name + num, typeof(ModelOnTable)).GetComponent<ModelOnTable>();
+			var elementNumber = _elementsCreated + 1;
+			_elementsCreated = elementNumber;
+			var modelOnTable = new GameObject(name + elementNumber, typeof(ModelOnTable)).GetComponent<ModelOnTable>();
 			modelOnTable.Model = element;
 			modelOnTable.SetDefaultSprite(_defaultMissingElementSprite);
 			modelOnTable.LoadModel();
@@ -504,8 +504,8 @@ namespace Game.Table
 					_tc.Models.Elements.Add(modelOnTable);
 					_tc.Models.ScheduleResort = true;
 					modelOnTable.gameObject.transform.SetParent(_tc.Models.transform, false);
-					var hasContainer = element.containerUniqueId == 0;
-					if (hasContainer)
+					var hasNoContainer = element.containerUniqueId == 0;
+					if (hasNoContainer)
 					{
 						modelOnTable.ToggleElementNameLabel(_isNameLabelsActive.Value);
 					}
@@ -517,14 +517,14 @@ namespace Game.Table
 					_tc.Tools.ScheduleResort = true;
 					modelOnTable.gameObject.transform.SetParent(_tc.Tools.transform, false);
 				}
-				var hasContainer2 = element.containerUniqueId != 0;
-				if (hasContainer2)
+				var hasContainer = element.containerUniqueId != 0;
+				if (hasContainer)
 				{
 					var componentsInChildren = _tc.ModelBases.GetComponentsInChildren<ModelsBaseContainer>();
-					var num2 = 0;
-					while (num2 < componentsInChildren.Length)
+					var i = 0;
+					while (i < componentsInChildren.Length)
 					{
-						var modelsBaseContainer = componentsInChildren[num2];
+						var modelsBaseContainer = componentsInChildren[i];
 						var isSameContainer = modelsBaseContainer.UniqueId == element.containerUniqueId;
 						if (isSameContainer)
 						{
@@ -532,7 +532,7 @@ namespace Game.Table
 							modelOnTable.ModelsBaseContainerLink = modelsBaseContainer;
 							break;
 						}
-						num2++;
+						i++;
 					}
 				}
 			}
@@ -560,7 +560,7 @@ namespace Game.Table
 			{
 				moveAmount *= -1f;
 			}
-			moveAmount *= 25.4f;
+			moveAmount *= LocalConstants.INCH_TO_PIXEL;
 			if (nudge)
 			{
 				moveAmount *= 0.1f;
@@ -592,12 +592,12 @@ namespace Game.Table
 					var isShiftPressed = KeyboardHelper.IsShiftPressed();
 					if (isShiftPressed)
 					{
-						var num = vector.magnitude / 25.4f % 1f;
-						var num2 = num > 0f;
-						if (num2)
+						var inchFraction = vector.magnitude / LocalConstants.INCH_TO_PIXEL % 1f;
+						var hasInchFraction = inchFraction > 0f;
+						if (hasInchFraction)
 						{
-							vector.x -= Mathf.Cos(angle) * num * 25.4f;
-							vector.y -= Mathf.Sin(angle) * num * 25.4f;
+							vector.x -= Mathf.Cos(angle) * inchFraction * LocalConstants.INCH_TO_PIXEL;
+							vector.y -= Mathf.Sin(angle) * inchFraction * LocalConstants.INCH_TO_PIXEL;
 							angle = Mathf.Atan2(vector.y, vector.x);
 						}
 					}
@@ -606,21 +606,20 @@ namespace Game.Table
 					if (movementAxisLocked)
 					{
 						elementType = SelectedModels[0]?.ElementType;
-						var num3 = elementType != null;
-						movementAxisLocked = (num3 && (elementType.GetValueOrDefault() == Game.Common.Data.ElementType.Container ||
+						var hasElementType = elementType != null;
+						movementAxisLocked = (hasElementType && (elementType.GetValueOrDefault() == Game.Common.Data.ElementType.Container ||
 						                               elementType.GetValueOrDefault() == Game.Common.Data.ElementType.Model));
 					}
-					var condition = movementAxisLocked;
-					if (condition)
+					if (movementAxisLocked)
 					{
 						var magnitude = vector.magnitude;
-						var num4 = SelectedModels[0].Model.rotation;
-						angle *= 57.29578f;
-						var num5 = Mathf.Round((angle - num4) / 90f);
-						num4 += num5 * 90f;
-						num4 *= 0.017453292f;
-						vector.x = Mathf.Cos(num4) * magnitude;
-						vector.y = Mathf.Sin(num4) * magnitude;
+						var snappedRotation = SelectedModels[0].Model.rotation;
+						angle *= Mathf.Rad2Deg;
+						var quarterTurns = Mathf.Round((angle - snappedRotation) / 90f);
+						snappedRotation += quarterTurns * 90f;
+						snappedRotation *= Mathf.Deg2Rad;
+						vector.x = Mathf.Cos(snappedRotation) * magnitude;
+						vector.y = Mathf.Sin(snappedRotation) * magnitude;
 						angle = Mathf.Atan2(vector.y, vector.x);
 					}
 					var rotated = Framework.Common.Locator.Get<TableMapService>().Model.Rotated;
@@ -635,8 +634,7 @@ namespace Game.Table
 					}
 					_tc.TableCommandsUndoRedo.MoveRotateElementsCommand.AddToOriginalPosition(vector.x, vector.y, _isMagnetActive.Value);
 					var modelId = SelectedModels[0]?.ModelId;
-					var num6 = modelId;
-					if (num6 != 27)
+					if (modelId != LocalConstants.SPECIAL_METER_ID)
 					{
 						DistanceLine(vector.magnitude, angle, 1);
 					}
@@ -654,29 +652,28 @@ namespace Game.Table
 						_tc.TableZoom.ZoomIn(1.3f);
 						return;
 					}
-					var component = ((Component)touchManager).GetComponent<SpriteRendererTouchAlphaCheck>();
-					var spriteRendererTouchAlphaCheck = component;
-					if (spriteRendererTouchAlphaCheck)
+					var alphaCheck = touchManager.GetComponent<SpriteRendererTouchAlphaCheck>();
+					if (alphaCheck)
 					{
-						var hitTouchManager = component.GetHitTouchManager(touchManager);
+						var hitTouchManager = alphaCheck.GetHitTouchManager(touchManager);
 						var hitTouchManagerExists = hitTouchManager != null;
-						var hitTouchManagerHasTouch = hitTouchManagerExists && ((Component)hitTouchManager).GetComponent<ElementOnTable>();
+						var hitHasElementOnTable = hitTouchManagerExists && hitTouchManager.GetComponent<ElementOnTable>();
 						var controlOrCommandPressed = KeyboardHelper.IsControlOrCommandPressed();
 						var noControlOrCommandPressed = !controlOrCommandPressed;
-						var log = hitTouchManagerHasTouch && noControlOrCommandPressed;
-						if (log)
+						var useHitElement = hitHasElementOnTable && noControlOrCommandPressed;
+						if (useHitElement)
 						{
 							touchManager = hitTouchManager;
 						}
 						else
 						{
 							var controlOrCommandPressed2 = KeyboardHelper.IsControlOrCommandPressed();
-							var hitsGround = hitTouchManager == ((Component)_tc.GroundCollider).gameObject.GetOrAddComponent<TouchManager>();
+							var hitsGround = hitTouchManager == _tc.GroundCollider.gameObject.GetOrAddComponent<TouchManager>();
 							if (controlOrCommandPressed2 || hitsGround)
 							{
 								_simulatingGroundTouch = true;
 								var pointerDownHandlerAll = new PointerEventData(EventSystem.current);
-								ExecuteEvents.Execute<IPointerDownHandler>(((Component)_tc.GroundCollider).gameObject, pointerDownHandlerAll, ExecuteEvents.pointerDownHandler);
+								ExecuteEvents.Execute<IPointerDownHandler>(_tc.GroundCollider.gameObject, pointerDownHandlerAll, ExecuteEvents.pointerDownHandler);
 							}
 							return;
 						}
@@ -764,7 +761,7 @@ namespace Game.Table
 						{
 							_simulatingGroundTouch = false;
 							var pointerUpHandlerData = new PointerEventData(EventSystem.current);
-							ExecuteEvents.Execute<IPointerUpHandler>(((Component)_tc.GroundCollider).gameObject, pointerUpHandlerData, ExecuteEvents.pointerUpHandler);
+							ExecuteEvents.Execute<IPointerUpHandler>(_tc.GroundCollider.gameObject, pointerUpHandlerData, ExecuteEvents.pointerUpHandler);
 						}
 						else
 						{
@@ -803,9 +800,9 @@ namespace Game.Table
 			var isSelectionOne = (count == 1);
 			if (isSelectionOne)
 			{
-				var model = SelectedModels[0].ElementType;
-				var correctModel = (model == ElementType.Container || model == ElementType.Model);
-				if (correctModel)
+				var elementType = SelectedModels[0].ElementType;
+				var isContainerOrModel = (elementType == ElementType.Container || elementType == ElementType.Model);
+				if (isContainerOrModel)
 				{
 					var isSnapActive = _snapToEdgeIntent.Value;
 					var canSnap = _canSnapToEdge.Value;
@@ -823,7 +820,7 @@ namespace Game.Table
 
 		private ElementOnTable GetTouchedElement(TouchManager touchManager)
 		{
-			var component = ((Component)touchManager).GetComponent<ElementOnTable>();
+			var component = touchManager.GetComponent<ElementOnTable>();
 			var isNotBaseTongueVisible = !_isBaseTongueActive.Value;
 			var modelOnTable = component as ModelOnTable;
 			var extractModelBase = isNotBaseTongueVisible && component != null && component.ElementType != ElementType.Container && modelOnTable != null && modelOnTable.ModelsBaseContainerLink != null;
@@ -834,9 +831,9 @@ namespace Game.Table
 			return component;
 		}
 
-		private void SelectAllModelsOfContainer(ModelsBaseContainer mb)
+		private void SelectAllModelsOfContainer(ModelsBaseContainer container)
 		{
-			foreach (ModelOnTable modelOnTable in mb.ModelsOnTable)
+			foreach (ModelOnTable modelOnTable in container.ModelsOnTable)
 			{
 				var alreadySelected = SelectedModels.Contains(modelOnTable);
 				if (!alreadySelected)
@@ -868,18 +865,18 @@ namespace Game.Table
 					};
 				}
 				var linesOfSightModel = _linesOfSight.Model;
-				var selectedModelBaseContainer = SelectedModels[0].Model.base_shape == 2;
-				var selectedWidth = SelectedModels[0].Model.width / 25.4f;
-				var selectedHeight = SelectedModels[0].Model.length / 25.4f;
-				if (linesOfSightModel.IsRoundBase != selectedModelBaseContainer || linesOfSightModel.Width != selectedWidth || linesOfSightModel.Height != selectedHeight)
+				var isRoundBase = SelectedModels[0].Model.base_shape == 2;
+				var selectedWidth = SelectedModels[0].Model.width / LocalConstants.INCH_TO_PIXEL;
+				var selectedHeight = SelectedModels[0].Model.length / LocalConstants.INCH_TO_PIXEL;
+				if (linesOfSightModel.IsRoundBase != isRoundBase || linesOfSightModel.Width != selectedWidth || linesOfSightModel.Height != selectedHeight)
 				{
-					linesOfSightModel.IsRoundBase = selectedModelBaseContainer;
+					linesOfSightModel.IsRoundBase = isRoundBase;
 					linesOfSightModel.Width = selectedWidth;
 					linesOfSightModel.Height = selectedHeight;
 					linesOfSightModel.RaiseChange();
 				}
 				_linesOfSight.transform.SetPositionAndRotation2D(SelectedModels[0].Model.x, SelectedModels[0].Model.y, SelectedModels[0].Model.rotation);
-				var gameObject = ((Component)_linesOfSight).gameObject;
+				var gameObject = _linesOfSight.gameObject;
 				var activeSelf = gameObject.activeSelf;
 				var condition3 = !activeSelf;
 				if (condition3)
@@ -889,7 +886,7 @@ namespace Game.Table
 			}
 			else
 			{
-				var gameObject2 = ((Component)_linesOfSight).gameObject;
+				var gameObject2 = _linesOfSight.gameObject;
 				var activeSelf2 = gameObject2.activeSelf;
 				if (activeSelf2)
 				{
@@ -940,11 +937,10 @@ namespace Game.Table
 					if (elementIsTool)
 					{
 						var modelId = SelectedModels[0].ModelId;
-						var num = modelId;
-						switch (num)
+						switch (modelId)
 						{
-							case 27:
-							case 29:
+							case LocalConstants.SPECIAL_METER_ID:
+							case LocalConstants.TIMER_ON_TABLE_ID:
 								_rotationArrow.gameObject.SetActive(false);
 								break;
 						}
@@ -1130,15 +1126,15 @@ namespace Game.Table
 			var isDistanceValid = distance > 0f;
 			if (isDistanceValid)
 			{
-				var num = (float)Math.Round(distance / 25.4f, decimals);
-				var isDistanceRounded = num > 0f;
+				var distanceInInches = (float)Math.Round(distance / LocalConstants.INCH_TO_PIXEL, decimals);
+				var isDistanceRounded = distanceInInches > 0f;
 				if (isDistanceRounded)
 				{
 					var gameObject = _distanceLine.transform.Find("Line").gameObject;
 					gameObject.GetComponent<RectTransform>().SetSizeWidth(distance * _tc.Ground.transform.parent.GetScale());
-					gameObject.transform.SetRotation2D(angle * 57.29578f);
-					var text = num + "''";
-					var useCentimeters = PlayerPrefsProxy.GetInt("useCentimeters", 0) == 1;
+					gameObject.transform.SetRotation2D(angle * Mathf.Rad2Deg);
+					var text = distanceInInches + "''";
+					var useCentimeters = PlayerPrefsProxy.GetInt(LocalConstants.USE_CENTIMETERS, 0) == 1;
 					if (useCentimeters)
 					{
 						text = (text + "\n") + Math.Round(distance / 10f, decimals) + "cm";
@@ -1239,54 +1235,53 @@ namespace Game.Table
 				var hasSelectedModel = count6 == 1;
 				var elementType3 = SelectedModels[0]?.ElementType;
 				var modelSelectedAndIsModelOnTable = hasSelectedModel && elementType3 == ElementType.Model;
-				bool value3;
+				bool canUseMagnetValue;
 				if (modelSelectedAndIsModelOnTable)
 				{
-					var modelsBaseContainerLink = (SelectedModels[0] as ModelOnTable)?.ModelsBaseContainerLink != null;
-					value3 = modelsBaseContainerLink;
+					var isLinked = (SelectedModels[0] as ModelOnTable)?.ModelsBaseContainerLink != null;
+					canUseMagnetValue = isLinked;
 				}
 				else
 				{
-					value3 = false;
+					canUseMagnetValue = false;
 				}
-				canUseMagnet.Value = value3;
+				canUseMagnet.Value = canUseMagnetValue;
 				var canUseSnapToEdge = _canSnapToEdge;
 				var count7 = SelectedModels.Count;
 				var hasSelectedModel2 = count7 == 1;
 				var elementType4 = SelectedModels[0]?.ElementType;
 				var selectedIsBaseContainer = elementType4 == ElementType.Container;
 				var elementType5 = SelectedModels[0]?.ElementType;
-				var selectedIsModelAndNotModelOnTable = elementType5 == ElementType.Model && (SelectedModels[0] as ModelOnTable)?.ModelsBaseContainerLink == null;
-				var baseContainerOrModelSelected = selectedIsBaseContainer || selectedIsModelAndNotModelOnTable;
-				bool value5;
+				var selectedIsUnlinkedModel = elementType5 == ElementType.Model && (SelectedModels[0] as ModelOnTable)?.ModelsBaseContainerLink == null;
+				var baseContainerOrModelSelected = selectedIsBaseContainer || selectedIsUnlinkedModel;
+				bool canSnapValue;
 				if (hasSelectedModel2)
 				{
-					var flag = baseContainerOrModelSelected;
-					value5 = flag;
+					canSnapValue = baseContainerOrModelSelected;
 				}
 				else
 				{
-					value5 = false;
+					canSnapValue = false;
 				}
-				canUseSnapToEdge.Value = value5;
+				canUseSnapToEdge.Value = canSnapValue;
 				var count8 = SelectedModels.Count;
 				var isOnlyChosenOne = count8 == 1;
-				var modelBase = SelectedModels[0] is ModelOnTable;
-				var modelsBase = SelectedModels[0] is ModelsBaseContainer;
-				var choosenAnElement = isOnlyChosenOne && (modelBase || modelsBase);
-				_canAddWound.Value = choosenAnElement;
+				var isModelOnTable = SelectedModels[0] is ModelOnTable;
+				var isModelsBaseContainer = SelectedModels[0] is ModelsBaseContainer;
+				var chosenElement = isOnlyChosenOne && (isModelOnTable || isModelsBaseContainer);
+				_canAddWound.Value = chosenElement;
 				var canRemWound = _canRemoveWound;
-				bool value6;
+				bool canRemoveWoundValue;
 				if (_canAddWound.Value)
 				{
-					var num = ((SelectedModels[0] as ModelOnTable)?.Model.wounds > 0);
-					value6 = (num || ((SelectedModels[0] as ModelsBaseContainer)?.ModelsOnTable.Count > 0));
+					var hasWounds = ((SelectedModels[0] as ModelOnTable)?.Model.wounds > 0);
+					canRemoveWoundValue = (hasWounds || ((SelectedModels[0] as ModelsBaseContainer)?.ModelsOnTable.Count > 0));
 				}
 				else
 				{
-					value6 = false;
+					canRemoveWoundValue = false;
 				}
-				canRemWound.Value = value6;
+				canRemWound.Value = canRemoveWoundValue;
 			}
 			else
 			{
@@ -1407,26 +1402,26 @@ namespace Game.Table
 			var isSpectator = IsSpectator;
 			var notSpectator = !isSpectator;
 			var hideCursors = Framework.Common.Locator.Get<ChatService>().M.HideCursors;
-			var positionDiffers = !hideCursors;
-			var miliseconds = Framework.Common.Locator.Get<ChatService>().M.CursorIntervalMilliseconds;
-			var isCursorIntervalPositive = miliseconds > 0;
-			var isCursorActive = notSpectator && positionDiffers && isCursorIntervalPositive;
+			var showCursors = !hideCursors;
+			var cursorIntervalMilliseconds = Framework.Common.Locator.Get<ChatService>().M.CursorIntervalMilliseconds;
+			var isCursorIntervalPositive = cursorIntervalMilliseconds > 0;
+			var isCursorActive = notSpectator && showCursors && isCursorIntervalPositive;
 			if (isCursorActive)
 			{
 				var intervalMilliseconds = Framework.Common.Locator.Get<ChatService>().M.CursorIntervalMilliseconds;
-				var reductionValue = intervalMilliseconds / 1000f;
+				var intervalSeconds = intervalMilliseconds / 1000f;
 				var time = Time.time;
-				var isAboveInterval = time - _lastMousePositionSentTime > reductionValue;
+				var isAboveInterval = time - _lastMousePositionSentTime > intervalSeconds;
 				var playersAmount = Framework.Common.Locator.Get<ChatService>().Model.Players.Count;
 				var hasSomeoneElse = playersAmount > 1;
 				var condition = isAboveInterval && hasSomeoneElse;
 				if (condition)
 				{
-					var o2 = TouchManager.GetTouchPosition(-1);
-					var vector = _tc.Ground.transform.parent.InverseTransformPoint(o2);
-					var distance = Math.Abs(vector.x - _lastMousePosition.x);
+					var touchPosition = TouchManager.GetTouchPosition(-1);
+					var vector = _tc.Ground.transform.parent.InverseTransformPoint(touchPosition);
+					var distanceX = Math.Abs(vector.x - _lastMousePosition.x);
 					var distanceY = Math.Abs(vector.y - _lastMousePosition.y);
-					var differentPosition = distance > 8f || distanceY > 8f;
+					var differentPosition = distanceX > 8f || distanceY > 8f;
 					if (differentPosition)
 					{
 						var pointerEventData = ExtendedStandaloneInputModule.Instance.GetPointerEventData(-1);
@@ -1443,16 +1438,7 @@ namespace Game.Table
 								_lastMousePositionSentTime = Time.time;
 								_lastMousePosition = vector;
 								var id = Framework.Common.Locator.Get<Game.Data.IDataService>().UserData.id;
-								var x = _lastMousePosition.x;
-								var y = _lastMousePosition.y;
-								var message = "Cursor";
-								object[] data =
-								{
-									id,
-									x,
-									y
-								};
-								_multiplayer.SendMessage(message, data);
+								_multiplayer.SendMessage("Cursor", id, _lastMousePosition.x, _lastMousePosition.y);
 							}
 						}
 					}
@@ -1480,8 +1466,8 @@ namespace Game.Table
 				var canShowDistanceLine = hasSelectedElements && hasValidTouchManager && touchManager.isHovering;
 				if (canShowDistanceLine)
 				{
-					var model = SelectedModels[0].ElementType;
-					var condition2 = model == ElementType.Container || model == ElementType.Model;
+					var elementType = SelectedModels[0].ElementType;
+					var condition2 = elementType == ElementType.Container || elementType == ElementType.Model;
 					if (condition2)
 					{
 						var gameObjectSelected = SelectedModels[0].gameObject;
@@ -1538,13 +1524,13 @@ namespace Game.Table
 
 		private void SnapToClosestEdge(ElementOnTable elementToMove, ElementOnTable destinationElement)
 		{
-			var hasElementMove = (elementToMove as ModelOnTable)?.ModelsBaseContainerLink != null;
-			if (hasElementMove)
+			var isElementToMoveLinked = (elementToMove as ModelOnTable)?.ModelsBaseContainerLink != null;
+			if (isElementToMoveLinked)
 			{
 				elementToMove = (elementToMove as ModelOnTable).ModelsBaseContainerLink;
 			}
-			var hasDestinationElement = (destinationElement as ModelOnTable)?.ModelsBaseContainerLink != null;
-			if (hasDestinationElement)
+			var isDestinationLinked = (destinationElement as ModelOnTable)?.ModelsBaseContainerLink != null;
+			if (isDestinationLinked)
 			{
 				destinationElement = (destinationElement as ModelOnTable).ModelsBaseContainerLink;
 			}
@@ -1555,17 +1541,17 @@ namespace Game.Table
 				var rotatedRectangle = new RotatedRectangle(elementToMoveModel.x, elementToMoveModel.y, elementToMoveModel.width, elementToMoveModel.length, elementToMoveModel.rotation);
 				var destinationElementModel = destinationElement.M;
 				var rotatedRectangle2 = new RotatedRectangle(destinationElementModel.x, destinationElementModel.y, destinationElementModel.width, destinationElementModel.length, destinationElementModel.rotation);
-				var item = rotatedRectangle.FindApproximatedClosestPointFromTopPoint(rotatedRectangle2, true);
-				rotatedRectangle.rotation = item.Item1;
+				var closestRotationAndPoint = rotatedRectangle.FindApproximatedClosestPointFromTopPoint(rotatedRectangle2, true);
+				rotatedRectangle.rotation = closestRotationAndPoint.Item1;
 				var topPoint = rotatedRectangle.GetTopPoint();
 				var oldElementsList = new List<ElementOnTable>();
 				oldElementsList.Add(elementToMove);
 				var originalPosition = new Vector2(elementToMove.Model.x, elementToMove.Model.y);
 				var elementsPositionsList = GetElementsPositionsList(oldElementsList, true);
 				var moveRotateElementsCommand = new MoveRotateElementsCommand(elementsPositionsList, originalPosition);
-				var amountMoveX = item.Item2.x - topPoint.x;
-				var amountMoveY = item.Item2.y - topPoint.y;
-				var amountRotation = item.Item1 - elementToMove.Model.rotation;
+				var amountMoveX = closestRotationAndPoint.Item2.x - topPoint.x;
+				var amountMoveY = closestRotationAndPoint.Item2.y - topPoint.y;
+				var amountRotation = closestRotationAndPoint.Item1 - elementToMove.Model.rotation;
 				moveRotateElementsCommand.AddToOriginalPositionAndRotation(amountMoveX, amountMoveY, amountRotation, false);
 				_tc.TableCommandsUndoRedo.ExecuteCommand(moveRotateElementsCommand);
 				PositionAroundModelModifiers();
@@ -1656,9 +1642,9 @@ namespace Game.Table
 					value.Model.x = elementPositionBinaryData.x;
 					value.Model.y = elementPositionBinaryData.y;
 					value.Model.rotation = elementPositionBinaryData.rotation;
-					var orAddComponent = value.gameObject.GetOrAddComponent<Tweener>();
-					((TweenerManager)orAddComponent.TweenerManager).StopTween(true);
-					((TweenerManager)orAddComponent.TweenerManager).Tween(0.2f, 0f).MoveToX(elementPositionBinaryData.x).MoveToY(elementPositionBinaryData.y).RotateToZ(elementPositionBinaryData.rotation)
+					var tweener = value.gameObject.GetOrAddComponent<Tweener>();
+					tweener.TweenerManager.StopTween(true);
+					tweener.TweenerManager.Tween(0.2f, 0f).MoveToX(elementPositionBinaryData.x).MoveToY(elementPositionBinaryData.y).RotateToZ(elementPositionBinaryData.rotation)
 						.SetCompleteDelegate(delegate
 						{
 							value.Model.RaiseChange();
@@ -1667,8 +1653,7 @@ namespace Game.Table
 					{
 						logMovingElement = true;
 						var elementType = value.ElementType;
-						var elementType2 = elementType;
-						var isModel = elementType2 == ElementType.Container || elementType2 == ElementType.Model;
+						var isModel = elementType == ElementType.Container || elementType == ElementType.Model;
 						if (isModel)
 						{
 							Framework.Common.Locator.Get<ChatService>().LogMovingElement(userId, distance, rotation, value.Model.name);
@@ -1738,7 +1723,7 @@ namespace Game.Table
 							var hasContainer = elementBinaryData.containerUniqueId != 0;
 							if (hasContainer)
 							{
-								var flag = false;
+								var containerInList = false;
 								var count4 = elementsListBinaryData.elements.Count;
 								for (var k = 0; k < count4; k++)
 								{
@@ -1746,12 +1731,12 @@ namespace Game.Table
 									var isSameBase = elementBinaryData2.uniqueId == elementBinaryData.containerUniqueId;
 									if (isSameBase)
 									{
-										flag = true;
+										containerInList = true;
 										break;
 									}
 								}
-								var notFound = !flag;
-								if (notFound)
+								var containerMissing = !containerInList;
+								if (containerMissing)
 								{
 									elementBinaryData.containerUniqueId = 0;
 								}
@@ -1791,10 +1776,10 @@ namespace Game.Table
 				var modelOnTable = SelectedModels[0] as ModelOnTable;
 				var isLinked = modelOnTable.ModelsBaseContainerLink != null;
 				var selectedModelsOfZero = SelectedModels[0] as ModelOnTable;
-				var modelBase = selectedModelsOfZero.ModelsBaseContainerLink;
+				var linkedContainer = selectedModelsOfZero.ModelsBaseContainerLink;
 				if (isLinked)
 				{
-					_multiplayer.SendMessage("LinkModel", SelectedModels[0].UniqueId, modelBase.UniqueId, false);
+					_multiplayer.SendMessage("LinkModel", SelectedModels[0].UniqueId, linkedContainer.UniqueId, false);
 					LinkModelWithContainer(SelectedModels[0] as ModelOnTable, null);
 				}
 				else
@@ -1875,15 +1860,15 @@ namespace Game.Table
 			var hasSelectedModels = count > 0;
 			if (hasSelectedModels)
 			{
-				var num = _tc.Scenics.Elements.IndexOf(SelectedModels[0]);
-				var isIndexPositive = num > -1;
+				var index = _tc.Scenics.Elements.IndexOf(SelectedModels[0]);
+				var isIndexPositive = index > -1;
 				var count2 = _tc.Scenics.Elements.Count;
-				var isOverTheLimit = count2 > num + 1;
+				var isOverTheLimit = count2 > index + 1;
 				var condition = isIndexPositive && isOverTheLimit;
 				if (condition)
 				{
-					_tc.Scenics.Elements.RemoveAt(num);
-					_tc.Scenics.Elements.Insert(num + 1, SelectedModels[0]);
+					_tc.Scenics.Elements.RemoveAt(index);
+					_tc.Scenics.Elements.Insert(index + 1, SelectedModels[0]);
 					_tc.Scenics.ScheduleResort = true;
 				}
 			}
@@ -1895,12 +1880,12 @@ namespace Game.Table
 			var hasSelectedModels = count > 0;
 			if (hasSelectedModels)
 			{
-				var num = _tc.Scenics.Elements.IndexOf(SelectedModels[0]);
-				var isIndexPositive = num > -1;
+				var index = _tc.Scenics.Elements.IndexOf(SelectedModels[0]);
+				var isIndexPositive = index > -1;
 				if (isIndexPositive)
 				{
-					_tc.Scenics.Elements.RemoveAt(num);
-					_tc.Scenics.Elements.Insert(Math.Max(num - 1, 0), SelectedModels[0]);
+					_tc.Scenics.Elements.RemoveAt(index);
+					_tc.Scenics.Elements.Insert(Math.Max(index - 1, 0), SelectedModels[0]);
 					_tc.Scenics.ScheduleResort = true;
 				}
 			}
@@ -1962,8 +1947,8 @@ namespace Game.Table
 						Vector2 pivot;
 						var count2 = SelectedModels.Count;
 						var isMoreThanOneModel = count2 > 1;
-						var model = SelectedModels[0].ElementType;
-						var elementTypeIsScenicOrTool = model == ElementType.Scenic || model == ElementType.Tool;
+						var elementType = SelectedModels[0].ElementType;
+						var elementTypeIsScenicOrTool = elementType == ElementType.Scenic || elementType == ElementType.Tool;
 						if (isMoreThanOneModel || elementTypeIsScenicOrTool)
 						{
 							var selectedBounds = GetSelectedBounds(false);
@@ -1985,25 +1970,25 @@ namespace Game.Table
 						}
 						_tc.TableCommandsUndoRedo.MoveRotateElementsCommand = new MoveRotateElementsCommand(GetElementsPositionsList(SelectedModels, true), pivot);
 					}
-					var num = -touchManager.travelVector.y / 3f;
+					var rotationDelta = -touchManager.travelVector.y / 3f;
 					var isShiftPressed = KeyboardHelper.IsShiftPressed();
 					if (isShiftPressed)
 					{
-						num = Mathf.RoundToInt(num / 45f) * 45;
+						rotationDelta = Mathf.RoundToInt(rotationDelta / 45f) * 45;
 					}
-					_tc.TableCommandsUndoRedo.MoveRotateElementsCommand.AddToOriginalRotation(num);
+					_tc.TableCommandsUndoRedo.MoveRotateElementsCommand.AddToOriginalRotation(rotationDelta);
 					PositionAroundModelModifiers();
 					var isRotationPivot = _rotationPivot.Value != WheelingRotationPivot.Center;
 					if (isRotationPivot)
 					{
-						var num2 = (float)Math.Round(Framework.Extensions.MathExtensions.ArcDistanceFromOrigin(num, SelectedModels[0].Model.width) / 25.4f, 1);
-						var b = num2 + "''";
-						var useCentimeters = PlayerPrefsProxy.GetInt("useCentimeters", 0) == 1;
+						var pivotDistanceInches = (float)Math.Round(Framework.Extensions.MathExtensions.ArcDistanceFromOrigin(rotationDelta, SelectedModels[0].Model.width) / LocalConstants.INCH_TO_PIXEL, 1);
+						var pivotDistanceText = pivotDistanceInches + "''";
+						var useCentimeters = PlayerPrefsProxy.GetInt(LocalConstants.USE_CENTIMETERS, 0) == 1;
 						if (useCentimeters)
 						{
-							b = b + "\n" + Math.Round(num2 * 2.54f, 1) + "cm";
+							pivotDistanceText = pivotDistanceText + "\n" + Math.Round(pivotDistanceInches * 2.54f, 1) + "cm";
 						}
-						_pivotDistance.Value = b;
+						_pivotDistance.Value = pivotDistanceText;
 					}
 				}
 			}
@@ -2027,9 +2012,7 @@ namespace Game.Table
 			var gatedArea = buyProOrRegisterGateService.CanAccessGatedArea();
 			if (gatedArea)
 			{
-				var iPopupsStackService = Framework.Common.Locator.Get<IPopupsStackService>();
-				var saveLoadMatchPopupAssetSource = _tc.SaveLoadMatchPopupAssetSource;
-				iPopupsStackService.AddPopup(saveLoadMatchPopupAssetSource, null, null);
+				Framework.Common.Locator.Get<IPopupsStackService>().AddPopup(_tc.SaveLoadMatchPopupAssetSource, null, null);
 			}
 		}
 
@@ -2037,14 +2020,14 @@ namespace Game.Table
 		{
 			UnselectAll();
 			var name = modelName ?? modelDataModel.name;
-			var text = info ?? modelDataModel.info;
+			var modelInfo = info ?? modelDataModel.info;
 			var elementBinaryData = new ElementBinaryData
 			{
 				userId = userId,
 				modelId = modelDataModel.id,
 				elementType = (byte)elementType,
 				name = name,
-				info = text,
+				info = modelInfo,
 				extra = extra,
 				hidden = (hidden ? 1 : 0),
 				width = modelDataModel.width,
@@ -2067,13 +2050,13 @@ namespace Game.Table
 				var count = symbolsIds.Count;
 				for (var i = 0; i < count; i++)
 				{
-					var num = symbolsIds[i];
-					var unitSymbolById = Framework.Common.Locator.Get<Game.Data.IDataService>().GameData.GetUnitSymbolById(num);
+					var symbolId = symbolsIds[i];
+					var unitSymbolById = Framework.Common.Locator.Get<Game.Data.IDataService>().GameData.GetUnitSymbolById(symbolId);
 					var elementBinaryData2 = new ElementBinaryData
 					{
 						userId = userId,
-						modelId = num,
-						elementType = 3,
+						modelId = symbolId,
+						elementType = (byte)ElementType.Tool,
 						name = unitSymbolById.name + " " + name,
 						width = unitSymbolById.width,
 						length = unitSymbolById.length,

@@ -77,10 +77,10 @@ namespace Game.Table
 
         private void CalculateDistanceInInches()
         {
-            float num = (float)Math.Round(_totalDistance / 25.4f, 2);
-            string distanceString = num.ToString("F2") + "''";
+            float distanceInInches = (float)Math.Round(_totalDistance / LocalConstants.INCH_TO_PIXEL, 2);
+            string distanceString = distanceInInches.ToString("F2") + "''";
 
-            int useCentimeters = PlayerPrefsProxy.GetInt("useCentimeters", 0);
+            int useCentimeters = PlayerPrefsProxy.GetInt(LocalConstants.USE_CENTIMETERS, 0);
 
             if (useCentimeters == 1)
                 distanceString += "\n" + Math.Round(_totalDistance / 10f, 2).ToString("F2") + "cm";

@@ -48,8 +48,8 @@ namespace Game.Table
         {
             if (Model.Width != 0 && Model.Height != 0)
             {
-                float groundWidth = Model.Width * 25.4f;
-                float groundHeight = Model.Height * 25.4f;
+                float groundWidth = Model.Width * LocalConstants.INCH_TO_PIXEL;
+                float groundHeight = Model.Height * LocalConstants.INCH_TO_PIXEL;
 
                 Vector3 targetScale = new Vector3(groundWidth, groundHeight, 1);
                 _tc.GroundCollider.transform.localScale = targetScale;

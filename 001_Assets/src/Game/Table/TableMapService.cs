@@ -157,24 +157,24 @@ namespace Game.Table
             var requestBase = EndPoints.GetRequestBase("event", "count");
             var loading = Locator.Get<IRemoteCaller>().Call<MapsCount>(EndPoints.Map, requestBase, mapsCount =>
             {
-                var login = Locator.Get<IDataService>();
-                if (mapsCount.maps_count >= Convert.ToUInt32(login.GameData.game_configs.max_personal_maps))
+                var dataService = Locator.Get<IDataService>();
+                if (mapsCount.maps_count >= Convert.ToUInt32(dataService.GameData.game_configs.max_personal_maps))
                 {
                     Locator.Get<MessagePromptDeliveryService>().Deliver(Words.error.Localize(), Words.mapsSlotsFilled.Localize());
                     return;
                 }
 
-                var model = new MatchDataModel();
+                var mapData = new MatchDataModel();
 
                 _tc.RenderCamera.gameObject.SetActive(true);
                 _tc.RenderCamera.orthographicSize = _tc.Ground.transform.GetHeight() / 2 * _tc.Ground.transform.parent.GetScale();
                 var renderTexture = DisplayUtils.RenderCameraToTexture2D(_tc.RenderCamera, (int)(400 * (_tc.Ground.transform.GetWidth() / _tc.Ground.transform.GetHeight())), 400);
                 _tc.RenderCamera.gameObject.SetActive(false);
 
-                model.groundId = Model.GroundId;
-                model.groundWidth = (int)Mathf.Round(_tc.Ground.transform.GetWidth() / 25.4f);
-                model.groundHeight = (int)Mathf.Round(_tc.Ground.transform.GetHeight() / 25.4f);
-                model.elements = new List<ElementOnTableDataModel>();
+                mapData.groundId = Model.GroundId;
+                mapData.groundWidth = (int)Mathf.Round(_tc.Ground.transform.GetWidth() / LocalConstants.INCH_TO_PIXEL);
+                mapData.groundHeight = (int)Mathf.Round(_tc.Ground.transform.GetHeight() / LocalConstants.INCH_TO_PIXEL);
+                mapData.elements = new List<ElementOnTableDataModel>();
 
                 for (int i = 0; i < _tc.Scenics.Elements.Count; i++)
                 {
@@ -184,17 +184,17 @@ namespace Game.Table
                     element.y = (float)Math.Round(_tc.Scenics.Elements[i].Model.y, 2);
                     element.r = (float)Math.Round(_tc.Scenics.Elements[i].Model.rotation, 2);
                     element.t = 1;
-                    model.elements.Add(element);
+                    mapData.elements.Add(element);
                 }
 
-                var requestBase2 = EndPoints.GetRequestBase("event", "save");
-                requestBase2.Add("ground_id", model.groundId);
-                requestBase2.Add("name", login.UserData.username);
-                requestBase2.Add("code", JSONParser.ToJsonString(model));
-                requestBase2.Add("image", Convert.ToBase64String(renderTexture.texture.EncodeToPNG()));
-                var loading2 = Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Map, requestBase2);
+                var saveRequest = EndPoints.GetRequestBase("event", "save");
+                saveRequest.Add("ground_id", mapData.groundId);
+                saveRequest.Add("name", dataService.UserData.username);
+                saveRequest.Add("code", JSONParser.ToJsonString(mapData));
+                saveRequest.Add("image", Convert.ToBase64String(renderTexture.texture.EncodeToPNG()));
+                var saveCall = Locator.Get<IRemoteCaller>().Call<object>(EndPoints.Map, saveRequest);
 
-                Locator.Get<LoadingSpinnerService>().Add(loading2);
+                Locator.Get<LoadingSpinnerService>().Add(saveCall);
             });
 
             Locator.Get<LoadingSpinnerService>().Add(loading);

@@ -242,8 +242,8 @@ namespace Game.Popups.EditModel
 
         private void SelectLastPiece()
         {
-            var p = _editingModel.parsedCode.modelPiecePositions;
-            SelectPiece(p[p.Length -1]);
+            var piecePositions = _editingModel.parsedCode.modelPiecePositions;
+            SelectPiece(piecePositions[piecePositions.Length -1]);
         }
 
         private void SelectPiece(ModelPiecePositionModel piece)
@@ -436,8 +436,8 @@ namespace Game.Popups.EditModel
                 tags.AddUnique(Locator.Get<IDataService>().GameData.GetModelPieceById(modelPiece.id).filename);
             }
 
-            Rect trimedRect = _piecesContainer.transform.GetBounds().Union(_modelBase.GetBounds());
-            Debug.Log("Bounds " + trimedRect);
+            Rect piecesBounds = _piecesContainer.transform.GetBounds().Union(_modelBase.GetBounds());
+            Debug.Log("Bounds " + piecesBounds);
 
             float imageScale = 6f;
             IDataService dataService = Locator.Get<IDataService>();
@@ -489,13 +489,13 @@ namespace Game.Popups.EditModel
             Locator.Get<LoadingSpinnerService>().Add(remoteCall);
         }
 
-        private void OnSaveResponse(ModelDataModel m)
+        private void OnSaveResponse(ModelDataModel savedModel)
         {
 
-            if (m != null)
+            if (savedModel != null)
             {
-                Locator.Get<IAssetService>().UnloadCachedAsset("models/" + m.id + ".png");
-                DomainEvents.Raise(new ModelSavedEvent(m));
+                Locator.Get<IAssetService>().UnloadCachedAsset("models/" + savedModel.id + ".png");
+                DomainEvents.Raise(new ModelSavedEvent(savedModel));
                 if (_cloneInArmyId != 0)
                 {
                     MessagePromptModel message = new MessagePromptModel
@@ -545,13 +545,13 @@ namespace Game.Popups.EditModel
             {
                 pieceArrowsSelector.GetChild(i).gameObject.SetActive(false);
             }
-            GameObject go = pieceArrowsSelector.GetChild(paginationModel.CurrentValue - 1).gameObject;
-            go.SetActive(true);
+            GameObject activeOption = pieceArrowsSelector.GetChild(paginationModel.CurrentValue - 1).gameObject;
+            activeOption.SetActive(true);
             FitModelInContainer();
 
             ModelPiecePositionModel modelPiecePosition = EditModelHelper.GetPieceModelByTransform(_editingModel, pieceArrowsSelector.parent);
-            LayerNameIndexColor lnic = EditModelHelper.GetLayerNameIndexColor(modelPiecePosition, pieceArrowsSelector);
-            lnic.i = go.name;
+            LayerNameIndexColor layerNameIndexColor = EditModelHelper.GetLayerNameIndexColor(modelPiecePosition, pieceArrowsSelector);
+            layerNameIndexColor.i = activeOption.name;
         }
 
         private void SetPiecesAndColorPagination()
@@ -575,12 +575,12 @@ namespace Game.Popups.EditModel
                     for (int i = 0; i < parentPiece.childCount; i++)
                     {
                         Transform pieceArrowsSelector = parentPiece.GetChild(i);
-                        int activeSelf = 0;
+                        int activeChildIndex = 0;
                         for (int j = 0; j < pieceArrowsSelector.childCount; j++)
                         {
                             if (pieceArrowsSelector.GetChild(j).gameObject.activeSelf)
                             {
-                                activeSelf = j;
+                                activeChildIndex = j;
                                 break;
                             }
                         }
@@ -592,7 +592,7 @@ namespace Game.Popups.EditModel
                             paginationModel.Min = 1;
                             paginationModel.Max = pieceArrowsSelector.childCount;
                             paginationModel.Name = EditModelHelper.PiecesNames[pieceArrowsSelectorName];
-                            paginationModel.CurrentValue = activeSelf + 1;
+                            paginationModel.CurrentValue = activeChildIndex + 1;
                             paginationModel.Wrap = true;
                             paginationItems.Add(paginationModel);
 
@@ -650,11 +650,11 @@ namespace Game.Popups.EditModel
                 }
                 else
                 {
-                    LayerNameIndexColor lnic = EditModelHelper.GetLayerNameIndexColor(modelPiecePosition, _coloringPieceTransformGroups[_coloringGroup.Value.CurrentValue][0]);
-                    _selectedColor.Value = new Color(lnic.cr, lnic.cg, lnic.cb);
-                    _selectedHue.Value = lnic.ch;
-                    _selectedSaturation.Value = lnic.cs;
-                    _selectedValueLight.Value = lnic.cv;
+                    LayerNameIndexColor layerNameIndexColor = EditModelHelper.GetLayerNameIndexColor(modelPiecePosition, _coloringPieceTransformGroups[_coloringGroup.Value.CurrentValue][0]);
+                    _selectedColor.Value = new Color(layerNameIndexColor.cr, layerNameIndexColor.cg, layerNameIndexColor.cb);
+                    _selectedHue.Value = layerNameIndexColor.ch;
+                    _selectedSaturation.Value = layerNameIndexColor.cs;
+                    _selectedValueLight.Value = layerNameIndexColor.cv;
                 }
             }
         }
@@ -670,19 +670,19 @@ namespace Game.Popups.EditModel
             SetPieceColor(_coloringGroup.Value.CurrentValue, color: color);
         }
 
-        private void SetPieceHue(float f)
+        private void SetPieceHue(float hue)
         {
-            SetPieceColor(_coloringGroup.Value.CurrentValue, hue: f);
+            SetPieceColor(_coloringGroup.Value.CurrentValue, hue: hue);
         }
 
-        private void SetPieceSaturation(float f)
+        private void SetPieceSaturation(float saturation)
         {
-            SetPieceColor(_coloringGroup.Value.CurrentValue, saturation: f);
+            SetPieceColor(_coloringGroup.Value.CurrentValue, saturation: saturation);
         }
 
-        private void SetPieceValueLight(float f)
+        private void SetPieceValueLight(float valueLight)
         {
-            SetPieceColor(_coloringGroup.Value.CurrentValue, valueLight: f);
+            SetPieceColor(_coloringGroup.Value.CurrentValue, valueLight: valueLight);
         }
 
         private void ResetColors()

@@ -51,9 +51,9 @@ namespace Game.Popups.EditModel
 			base.SetObservables();
 		}
 
-		private void SetModelType(ModelType mt)
+		private void SetModelType(ModelType modelType)
 		{
-			M.modelType = mt;
+			M.modelType = modelType;
 			M.RaiseChange();
 		}
 
@@ -63,24 +63,24 @@ namespace Game.Popups.EditModel
 			M.RaiseChange();
 		}
 
-		private void SetBaseWidth(int i)
+		private void SetBaseWidth(int width)
 		{
-			Locator.Get<EditModelService>().ExecuteCommand(new SetBaseWidthCommand(M, i));
+			Locator.Get<EditModelService>().ExecuteCommand(new SetBaseWidthCommand(M, width));
 		}
 
-		private void SetBaseLength(int i)
+		private void SetBaseLength(int length)
 		{
-			Locator.Get<EditModelService>().ExecuteCommand(new SetBaseLengthCommand(M, i));
+			Locator.Get<EditModelService>().ExecuteCommand(new SetBaseLengthCommand(M, length));
 		}
 
-		private void SetBaseShape(int i)
+		private void SetBaseShape(int shape)
 		{
-			Locator.Get<EditModelService>().ExecuteCommand(new SetBaseShapeCommand(M, i));
+			Locator.Get<EditModelService>().ExecuteCommand(new SetBaseShapeCommand(M, shape));
 		}
 
-		private void SetBaseColor(uint i)
+		private void SetBaseColor(uint color)
 		{
-			Locator.Get<EditModelService>().ExecuteCommand(new SetBaseColorCommand(M, i));
+			Locator.Get<EditModelService>().ExecuteCommand(new SetBaseColorCommand(M, color));
 		}
 	}
 }

@@ -49,7 +49,7 @@ namespace Game.Table.UndoCommands
         
         private void UpdateElementsPositionsOnServer(ElementsPositionsListBinaryData positions, float movementDistance, float movementRotation)
         {
-            float movementDistanceInInches = (float) Math.Round(movementDistance / 25.4f, 1);
+            float movementDistanceInInches = (float) Math.Round(movementDistance / LocalConstants.INCH_TO_PIXEL, 1);
             
             if (positions.elements.Count > 0 && _tableContent.AllElementsOnTable.TryGetValue(positions.elements[0].uniqueId, out ElementOnTable element))
             {
@@ -112,7 +112,7 @@ namespace Game.Table.UndoCommands
         
         public void AddToOriginalRotation(float rotation)
         {
-            Quaternion invRotation = Quaternion.Euler(0f, 0f, rotation);
+            Quaternion rotationQuaternion = Quaternion.Euler(0f, 0f, rotation);
             
             if (_elementsPositionsList != null)
             {
@@ -130,14 +130,14 @@ namespace Game.Table.UndoCommands
                         Vector2 position = new Vector2(element.x, element.y);
                         position.x -= _center.x;
                         position.y -= _center.y;
-                        position = invRotation * position;
+                        position = rotationQuaternion * position;
                         position.x += _center.x;
                         position.y += _center.y;
 
                         newElement.x = position.x;
                         newElement.y = position.y;
                         
-                        if (elementOnTable.ModelId != 27 && elementOnTable.ModelId != 29)
+                        if (elementOnTable.ModelId != LocalConstants.SPECIAL_METER_ID && elementOnTable.ModelId != LocalConstants.TIMER_ON_TABLE_ID)
                         {
                             newElement.rotation = (element.rotation + rotation + 360) % 360;
                         }
@@ -160,7 +160,7 @@ namespace Game.Table.UndoCommands
         
         public void AddToOriginalPositionAndRotation(float x, float y, float rotation, bool snap)
         {
-            Quaternion invRotation = Quaternion.Euler(0f, 0f, rotation);
+            Quaternion rotationQuaternion = Quaternion.Euler(0f, 0f, rotation);
             if (_elementsPositionsList != null)
             {
                 if (_elementsPositionsListSummed == null)
@@ -177,13 +177,13 @@ namespace Game.Table.UndoCommands
                         Vector2 position = new Vector2(element.x, element.y);
                         position.x -= _center.x;
                         position.y -= _center.y;
-                        position = invRotation * position;
+                        position = rotationQuaternion * position;
                         position.x += _center.x;
                         position.y += _center.y;
                         
                         newElement.x = position.x;
                         newElement.y = position.y;
-                        if (elementOnTable.ModelId != 27 && elementOnTable.ModelId != 29)
+                        if (elementOnTable.ModelId != LocalConstants.SPECIAL_METER_ID && elementOnTable.ModelId != LocalConstants.TIMER_ON_TABLE_ID)
                         {
                             newElement.rotation = (element.rotation + rotation + 360f) % 360f;
                         }

@@ -27,8 +27,8 @@ namespace Game.Popups.EditModel.Commands
 				position.sx *= -1f;
 				position.r *= -1f;
 
-				float o = position.x;
-				float newX = _centerLineX * 2f - o;
+				float oldX = position.x;
+				float newX = _centerLineX * 2f - oldX;
 				position.x = newX;
 
 				position.RaiseChange();
@@ -41,8 +41,8 @@ namespace Game.Popups.EditModel.Commands
 			{
 				var position = _modelDataModel.parsedCode.modelPiecePositions[i];
 
-				float o = position.x;
-				float newX = _centerLineX * 2f - o;
+				float oldX = position.x;
+				float newX = _centerLineX * 2f - oldX;
 				position.x = newX;
 
 				position.r *= -1f;

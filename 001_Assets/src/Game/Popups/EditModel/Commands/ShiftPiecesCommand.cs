@@ -53,10 +53,10 @@ namespace Game.Popups.EditModel.Commands
 
 		private void ShiftLayerIndexSelectedPiece(int i, int shift)
 		{
-			int newIndex = Array.IndexOf(_newIndexes, i);
-			if (newIndex > -1)
+			int selectedSlot = Array.IndexOf(_newIndexes, i);
+			if (selectedSlot > -1)
 			{
-				if (_shift == shift || _newIndexes[newIndex] != _indexes[newIndex])
+				if (_shift == shift || _newIndexes[selectedSlot] != _indexes[selectedSlot])
 				{
 					if (Array.IndexOf(_newIndexes, i + shift) == -1)
 					{
@@ -66,7 +66,7 @@ namespace Game.Popups.EditModel.Commands
 						_modelDataModel.parsedCode.modelPiecePositions[i + shift] = thisOne;
 						_modelDataModel.parsedCode.modelPiecePositions[i] = otherOne;
 
-						_newIndexes[newIndex] = i + shift;
+						_newIndexes[selectedSlot] = i + shift;
 					}
 				}
 			}
