@@ -289,14 +289,14 @@ namespace Game.Table
 				elementOnTable.ToggleElementNameLabel(_isNameLabelsActive.Value);
 			}
 			var models = _tc.Models.Elements;
-			var count2 = models.Count;
-			for (var j = 0; j < count2; j++)
+			var modelsCount = models.Count;
+			for (var j = 0; j < modelsCount; j++)
 			{
-				var elementOnTable2 = models[j];
-				var hasNoModelsBaseLinked = (elementOnTable2 as ModelOnTable)?.ModelsBaseContainerLink == null;
+				var model = models[j];
+				var hasNoModelsBaseLinked = (model as ModelOnTable)?.ModelsBaseContainerLink == null;
 				if (hasNoModelsBaseLinked || !_isNameLabelsActive.Value)
 				{
-					elementOnTable2.ToggleElementNameLabel(_isNameLabelsActive.Value);
+					model.ToggleElementNameLabel(_isNameLabelsActive.Value);
 				}
 			}
 		}
@@ -381,27 +381,27 @@ namespace Game.Table
 			var count2 = elements.Count;
 			for (var j = 0; j < count2; j++)
 			{
-				var elementBinaryData2 = elements[j];
-				var isModel = elementBinaryData2.ElementType != ElementType.Container;
+				var element = elements[j];
+				var isModel = element.ElementType != ElementType.Container;
 				if (!isModel)
 				{
 					continue;
 				}
-				if (elementBinaryData2.modelId == LocalConstants.SPECIAL_METER_ID)
+				if (element.modelId == LocalConstants.SPECIAL_METER_ID)
 				{
-					CreateSpecialMeter(elementBinaryData2);
+					CreateSpecialMeter(element);
 				}
-				else if (elementBinaryData2.modelId == LocalConstants.TEXT_ON_TABLE_ID)
+				else if (element.modelId == LocalConstants.TEXT_ON_TABLE_ID)
 				{
-					CreateTextOnTable(elementBinaryData2);
+					CreateTextOnTable(element);
 				}
-				else if (elementBinaryData2.modelId == LocalConstants.TIMER_ON_TABLE_ID)
+				else if (element.modelId == LocalConstants.TIMER_ON_TABLE_ID)
 				{
-					CreateTimerOnTable(elementBinaryData2);
+					CreateTimerOnTable(element);
 				}
 				else
 				{
-					CreateModelOnTable(elementBinaryData2);
+					CreateModelOnTable(element);
 				}
 			}
 			if (selectElements)
@@ -413,26 +413,24 @@ namespace Game.Table
 					if (containerUniqueId != -1)
 					{
 						allModels = true;
-						var count3 = elements.Count;
-						for (var k = 0; k < count3; k++)
+						for (var k = 0; k < elementsCount; k++)
 						{
-							var elementBinaryData3 = elements[k];
-							var isModel2 = elementBinaryData3.ElementType != ElementType.Container;
-							var hasNoContainerUniqueId = elementBinaryData3.containerUniqueId != containerUniqueId;
-							if (isModel2 && hasNoContainerUniqueId)
+							var element = elements[k];
+							var isModel = element.ElementType != ElementType.Container;
+							var hasNoContainerUniqueId = element.containerUniqueId != containerUniqueId;
+							if (isModel && hasNoContainerUniqueId)
 							{
 								allModels = false;
 							}
 						}
 					}
-					var count4 = SelectedModels.Count;
-					var elements2 = elements.Count;
+					var selectedModelsCount = SelectedModels.Count;
 					var currentContainerId = 0;
-					if (count4 == 1 && (SelectedModels[0] as ModelsBaseContainer) != null)
+					if (selectedModelsCount == 1 && (SelectedModels[0] as ModelsBaseContainer) != null)
 					{
 						currentContainerId = (SelectedModels[0] as ModelsBaseContainer).UniqueId;
 					}
-					var replaceSelection = !(count4 == 1 && (SelectedModels[0] as ModelsBaseContainer) != null && elements2 == 1 && elements[0].containerUniqueId == currentContainerId);
+					var replaceSelection = !(selectedModelsCount == 1 && (SelectedModels[0] as ModelsBaseContainer) != null && elementsCount == 1 && elements[0].containerUniqueId == currentContainerId);
 					if (replaceSelection)
 					{
 						UnselectAll();
@@ -643,8 +641,7 @@ namespace Game.Table
 			else
 			{
 				var state = touchManager.State;
-				var condition2 = state == TouchManager.States.Down;
-				if (condition2)
+				if (state == TouchManager.States.Down)
 				{
 					var isDoubleClick = touchManager.isDoubleClick;
 					if (isDoubleClick)
@@ -717,8 +714,7 @@ namespace Game.Table
 						}
 						else
 						{
-							var needsAlignment2 = TryToAlignToEdge(touchedElement);
-							if (!needsAlignment2)
+							if (!TryToAlignToEdge(touchedElement))
 							{
 								UnselectAll();
 							}
@@ -730,8 +726,7 @@ namespace Game.Table
 						}
 						AddToSelectedModels(touchedElement);
 						MoveElementOnTopSortingOrder(touchedElement);
-						var isSelectedModelsBase2 = SelectedModels[0].ElementType == ElementType.Container;
-						if (isSelectedModelsBase2)
+						if (SelectedModels[0].ElementType == ElementType.Container)
 						{
 							(SelectedModels[0] as ModelsBaseContainer).Selected(true);
 							var hasLinkingModelContainer = _linkingModel != null;
@@ -754,8 +749,7 @@ namespace Game.Table
 				else
 				{
 					state = touchManager.State;
-					var condition3 = state == TouchManager.States.Up;
-					if (condition3)
+					if (state == TouchManager.States.Up)
 					{
 						if (_simulatingGroundTouch)
 						{
@@ -783,8 +777,7 @@ namespace Game.Table
 						if (isHovering)
 						{
 							_lastHoveringElementTouchManager = touchManager;
-							var isHovering2 = touchManager.isHovering;
-							if (isHovering2)
+							if (touchManager.isHovering)
 							{
 								_lastHoveringElementTime = Time.time;
 							}
@@ -849,8 +842,7 @@ namespace Game.Table
 			var selectedModelsIsOne = SelectedModels.Count == 1;
 			var modelElementType = selectedModelsIsOne ? SelectedModels[0].ElementType : (ElementType?)null;
 			var condition = modelElementType == ElementType.Container || modelElementType == ElementType.Model;
-			var condition2 = selectedModelsIsOne && condition;
-			var lineOfSightIsActive = isActive && condition2;
+			var lineOfSightIsActive = isActive && selectedModelsIsOne && condition;
 			if (lineOfSightIsActive)
 			{
 				if (_linesOfSight.Model == null)
@@ -878,19 +870,17 @@ namespace Game.Table
 				_linesOfSight.transform.SetPositionAndRotation2D(SelectedModels[0].Model.x, SelectedModels[0].Model.y, SelectedModels[0].Model.rotation);
 				var gameObject = _linesOfSight.gameObject;
 				var activeSelf = gameObject.activeSelf;
-				var condition3 = !activeSelf;
-				if (condition3)
+				if (!activeSelf)
 				{
 					gameObject.SetActive(true);
 				}
 			}
 			else
 			{
-				var gameObject2 = _linesOfSight.gameObject;
-				var activeSelf2 = gameObject2.activeSelf;
-				if (activeSelf2)
+				var gameObject = _linesOfSight.gameObject;
+				if (gameObject.activeSelf)
 				{
-					gameObject2.SetActive(false);
+					gameObject.SetActive(false);
 				}
 			}
 		}
@@ -1010,8 +1000,7 @@ namespace Game.Table
 						{
 							MoveElementOnTopSortingOrder(elements[i]);
 						}
-						var count2 = elements.Count;
-						var elementsCountIsOne = count2 == 1;
+						var elementsCountIsOne = elements.Count == 1;
 						var isModelsBase = elements[i].ElementType == ElementType.Container;
 						var containsModelsBases = elementsCountIsOne && isModelsBase;
 						if (containsModelsBases)
@@ -1068,8 +1057,8 @@ namespace Game.Table
 			if (hasSelectedModels)
 			{
 				var result = default(Rect);
-				var count2 = SelectedModels.Count;
-				for (var i = 0; i < count2; i++)
+				var selectedModelsCount = SelectedModels.Count;
+				for (var i = 0; i < selectedModelsCount; i++)
 				{
 					var selectedModelExists = SelectedModels[i] != null;
 					var isSelectedModelExists = selectedModelExists && SelectedModels[i].gameObject.IsDestroyed() == false;
@@ -1169,8 +1158,7 @@ namespace Game.Table
 			}
 			else
 			{
-				var count2 = SelectedModels.Count;
-				var singleElementSelected = count2 == 1;
+				var singleElementSelected = SelectedModels.Count == 1;
 				if (singleElementSelected)
 				{
 					_selection.Value = Selection.One;
@@ -1184,15 +1172,13 @@ namespace Game.Table
 					_singleElementData.Value = null;
 				}
 			}
-			var count3 = SelectedModels.Count;
-			var hasSelectedModels = count3 > 0;
+			var hasSelectedModels = SelectedModels.Count > 0;
 			var hasSelectedElements = hasSelectedModels && SelectedModels[0] != null;
 			var hasInteractableSelectedElement = hasSelectedElements && SelectedModels[0].IsInteractable;
 			if (hasInteractableSelectedElement)
 			{
 				_canEditCurrentSelection.Value = true;
-				var count4 = SelectedModels.Count;
-				var selectedOne = count4 == 1;
+				var selectedOne = SelectedModels.Count == 1;
 				var elementType = (SelectedModels[0] as ModelOnTable)?.ElementType;
 				var selectedModel = selectedOne && (elementType == ElementType.Model || elementType == ElementType.Tool);
 				if (selectedModel)
@@ -1205,10 +1191,9 @@ namespace Game.Table
 					_linkState.Value = Link.None;
 				}
 				var canEditRotationPivot = _canEditRotationPivot;
-				var count5 = SelectedModels.Count;
-				var onlyOneModel = count5 == 1;
-				var elementType2 = SelectedModels[0]?.ElementType;
-				var baseContainerOrModel = elementType2 == ElementType.Container || elementType2 == ElementType.Model;
+				var onlyOneModel = SelectedModels.Count == 1;
+				var selectedElementType = SelectedModels[0]?.ElementType;
+				var baseContainerOrModel = selectedElementType == ElementType.Container || selectedElementType == ElementType.Model;
 				var selectOneOrBaseContainerOrModel = onlyOneModel && baseContainerOrModel;
 				Observable<bool> observable = canEditRotationPivot;
 				if (selectOneOrBaseContainerOrModel)
@@ -1231,8 +1216,7 @@ namespace Game.Table
 					observable.Value = false;
 				}
 				var canUseMagnet = _canUseMagnet;
-				var count6 = SelectedModels.Count;
-				var hasSelectedModel = count6 == 1;
+				var hasSelectedModel = SelectedModels.Count == 1;
 				var elementType3 = SelectedModels[0]?.ElementType;
 				var modelSelectedAndIsModelOnTable = hasSelectedModel && elementType3 == ElementType.Model;
 				bool canUseMagnetValue;
@@ -1247,15 +1231,12 @@ namespace Game.Table
 				}
 				canUseMagnet.Value = canUseMagnetValue;
 				var canUseSnapToEdge = _canSnapToEdge;
-				var count7 = SelectedModels.Count;
-				var hasSelectedModel2 = count7 == 1;
-				var elementType4 = SelectedModels[0]?.ElementType;
-				var selectedIsBaseContainer = elementType4 == ElementType.Container;
-				var elementType5 = SelectedModels[0]?.ElementType;
-				var selectedIsUnlinkedModel = elementType5 == ElementType.Model && (SelectedModels[0] as ModelOnTable)?.ModelsBaseContainerLink == null;
+				var singleElementSelected = SelectedModels.Count == 1;
+				var selectedIsBaseContainer = SelectedModels[0]?.ElementType == ElementType.Container;
+				var selectedIsUnlinkedModel = SelectedModels[0]?.ElementType == ElementType.Model && (SelectedModels[0] as ModelOnTable)?.ModelsBaseContainerLink == null;
 				var baseContainerOrModelSelected = selectedIsBaseContainer || selectedIsUnlinkedModel;
 				bool canSnapValue;
-				if (hasSelectedModel2)
+				if (singleElementSelected)
 				{
 					canSnapValue = baseContainerOrModelSelected;
 				}
@@ -1264,8 +1245,7 @@ namespace Game.Table
 					canSnapValue = false;
 				}
 				canUseSnapToEdge.Value = canSnapValue;
-				var count8 = SelectedModels.Count;
-				var isOnlyChosenOne = count8 == 1;
+				var isOnlyChosenOne = SelectedModels.Count == 1;
 				var isModelOnTable = SelectedModels[0] is ModelOnTable;
 				var isModelsBaseContainer = SelectedModels[0] is ModelsBaseContainer;
 				var chosenElement = isOnlyChosenOne && (isModelOnTable || isModelsBaseContainer);
@@ -1467,8 +1447,7 @@ namespace Game.Table
 				if (canShowDistanceLine)
 				{
 					var elementType = SelectedModels[0].ElementType;
-					var condition2 = elementType == ElementType.Container || elementType == ElementType.Model;
-					if (condition2)
+					if (elementType == ElementType.Container || elementType == ElementType.Model)
 					{
 						var gameObjectSelected = SelectedModels[0].gameObject;
 						var isDifferentGameObject = gameObjectSelected != touchManager.gameObject;
@@ -1479,8 +1458,7 @@ namespace Game.Table
 							if (gameObjectAndElementValid)
 							{
 								var element = touchedElement.ElementType;
-								var condition5 = element == Game.Common.Data.ElementType.Container || element == Game.Common.Data.ElementType.Model;
-								if (condition5)
+								if (element == Game.Common.Data.ElementType.Container || element == Game.Common.Data.ElementType.Model)
 								{
 									var hasHoveringElementsContainerBase = touchedElement is ModelsBaseContainer;
 									var hasSelectedElementsContainerBase = SelectedModels[0] is ModelsBaseContainer;
@@ -1540,8 +1518,8 @@ namespace Game.Table
 				var elementToMoveModel = elementToMove.M;
 				var rotatedRectangle = new RotatedRectangle(elementToMoveModel.x, elementToMoveModel.y, elementToMoveModel.width, elementToMoveModel.length, elementToMoveModel.rotation);
 				var destinationElementModel = destinationElement.M;
-				var rotatedRectangle2 = new RotatedRectangle(destinationElementModel.x, destinationElementModel.y, destinationElementModel.width, destinationElementModel.length, destinationElementModel.rotation);
-				var closestRotationAndPoint = rotatedRectangle.FindApproximatedClosestPointFromTopPoint(rotatedRectangle2, true);
+				var destinationRectangle = new RotatedRectangle(destinationElementModel.x, destinationElementModel.y, destinationElementModel.width, destinationElementModel.length, destinationElementModel.rotation);
+				var closestRotationAndPoint = rotatedRectangle.FindApproximatedClosestPointFromTopPoint(destinationRectangle, true);
 				rotatedRectangle.rotation = closestRotationAndPoint.Item1;
 				var topPoint = rotatedRectangle.GetTopPoint();
 				var oldElementsList = new List<ElementOnTable>();
@@ -1620,8 +1598,7 @@ namespace Game.Table
 				}
 				else
 				{
-					var modelOnTable2 = AllElementsOnTable[modelUniqueId] as ModelOnTable;
-					LinkModelWithContainer(modelOnTable2, null);
+					LinkModelWithContainer(AllElementsOnTable[modelUniqueId] as ModelOnTable, null);
 				}
 			}
 		}
@@ -1707,13 +1684,12 @@ namespace Game.Table
 				elementsListBinaryData.elements = GetElementBinaryDataFromElementsOnTable(SelectedModels);
 				var binaryData = elementsListBinaryData.GetBinaryData();
 				elementsListBinaryData = binaryData.GetObject<ElementsListBinaryData>();
-				var count2 = elementsListBinaryData.elements.Count;
-				var moreThanZero = count2 > 0;
+				var moreThanZero = elementsListBinaryData.elements.Count > 0;
 				if (moreThanZero)
 				{
 					var playerBasicData = Framework.Common.Locator.Get<Game.Data.IDataService>().PlayerBasicData;
-					var count3 = elementsListBinaryData.elements.Count;
-					for (var i = 0; i < count3; i++)
+					var elementsCount = elementsListBinaryData.elements.Count;
+					for (var i = 0; i < elementsCount; i++)
 					{
 						var elementBinaryData = elementsListBinaryData.elements[i];
 						var elementIsEditableByPlayer = elementBinaryData.IsEditableByPlayer(playerBasicData);
@@ -1724,11 +1700,9 @@ namespace Game.Table
 							if (hasContainer)
 							{
 								var containerInList = false;
-								var count4 = elementsListBinaryData.elements.Count;
-								for (var k = 0; k < count4; k++)
+								for (var k = 0; k < elementsCount; k++)
 								{
-									var elementBinaryData2 = elementsListBinaryData.elements[k];
-									var isSameBase = elementBinaryData2.uniqueId == elementBinaryData.containerUniqueId;
+									var isSameBase = elementsListBinaryData.elements[k].uniqueId == elementBinaryData.containerUniqueId;
 									if (isSameBase)
 									{
 										containerInList = true;
@@ -1843,8 +1817,8 @@ namespace Game.Table
 				if (isModelsBase)
 				{
 					var modelsOnTable = (elementOnTable as ModelsBaseContainer).ModelsOnTable;
-					var count2 = modelsOnTable.Count;
-					for (var j = 0; j < count2; j++)
+					var modelsOnTableCount = modelsOnTable.Count;
+					for (var j = 0; j < modelsOnTableCount; j++)
 					{
 						var modelOnTable = modelsOnTable[j];
 						list.AddUnique(modelOnTable.Model);
@@ -1862,8 +1836,7 @@ namespace Game.Table
 			{
 				var index = _tc.Scenics.Elements.IndexOf(SelectedModels[0]);
 				var isIndexPositive = index > -1;
-				var count2 = _tc.Scenics.Elements.Count;
-				var isOverTheLimit = count2 > index + 1;
+				var isOverTheLimit = _tc.Scenics.Elements.Count > index + 1;
 				var condition = isIndexPositive && isOverTheLimit;
 				if (condition)
 				{
@@ -1945,8 +1918,7 @@ namespace Game.Table
 					if (moveRotateElementsCommand == null)
 					{
 						Vector2 pivot;
-						var count2 = SelectedModels.Count;
-						var isMoreThanOneModel = count2 > 1;
+						var isMoreThanOneModel = SelectedModels.Count > 1;
 						var elementType = SelectedModels[0].ElementType;
 						var elementTypeIsScenicOrTool = elementType == ElementType.Scenic || elementType == ElementType.Tool;
 						if (isMoreThanOneModel || elementTypeIsScenicOrTool)
@@ -2052,7 +2024,7 @@ namespace Game.Table
 				{
 					var symbolId = symbolsIds[i];
 					var unitSymbolById = Framework.Common.Locator.Get<Game.Data.IDataService>().GameData.GetUnitSymbolById(symbolId);
-					var elementBinaryData2 = new ElementBinaryData
+					var symbolElement = new ElementBinaryData
 					{
 						userId = userId,
 						modelId = symbolId,
@@ -2068,7 +2040,7 @@ namespace Game.Table
 						version = unitSymbolById.version,
 						base_shape = unitSymbolById.base_shape
 					};
-					elementsListBinaryData.elements.Add(elementBinaryData2);
+					elementsListBinaryData.elements.Add(symbolElement);
 				}
 			}
 			Framework.Common.Locator.Get<IMultiplayerServerService>().SendMessage("AddModel", elementBinaryData.GetBinaryData(), columns, rows, formationSpace, rotation, elementsListBinaryData.GetBinaryData());
